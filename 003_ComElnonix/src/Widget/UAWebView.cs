@@ -1,0 +1,8 @@
+using Android.Content;
+using Android.Util;
+using Android.Webkit;
+using Com.Elnonix.Richpush;
+
+namespace Com.Elnonix.Widget {
+    public partial class UAWebView {}
+}

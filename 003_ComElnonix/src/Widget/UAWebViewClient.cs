@@ -1,0 +1,3 @@
+namespace Com.Elnonix.Widget {
+    public partial class UAWebViewClient {}
+}

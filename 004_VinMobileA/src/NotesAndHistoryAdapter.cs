@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using LorleTro.Models;
+using VinScanner;
+using Uri = Android.Net.Uri;
+
+namespace VinMobileA
+{
+	public class NotesAndHistoryAdapter : ArrayAdapter<AutoLeadNotesAndHistory>
+	{
+
+		public event EventHandler<AutoLeadNotesAndHistory> Clicked;
+		public Activity Owner { get; set; }
+		private List<AutoLeadNotesAndHistory> items;
+
+		/// <summary>
+		/// Icons indexed by MessageType minus one, so type 1 maps to the first entry and a table of
+		/// 20 covers types 1 to 20.
+		/// </summary>
+		int[] images = new[] {
+			                   2130837771,
+			                   2130837766,
+			                   2130837769,
+			                   2130837765,
+			                   2130837770,
+			                   2130837767,
+			                   2130837759,
+			                   2130837760,
+			                   2130837764,
+			                   2130837774,
+			                   2130837761,
+			                   2130837775,
+			                   2130837768,
+			                   2130837773,
+			                   2130837772,
+			                   2130837766,
+			                   2130837765,
+			                   2130837762,
+			                   2130837762,
+			                   2130837763
+		                   }; 
+
+		public NotesAndHistoryAdapter (Context context, int textViewResourceId, List<AutoLeadNotesAndHistory> _items) : base(context, textViewResourceId, _items)
+		{
+			Owner = (Activity)context;
+			items = _items;
+		}
+
+		public override View GetView (int position, View convertView, ViewGroup parent)
+		{
+			var view = convertView;
+			ViewHolder holder = null; 
+			if (view != null)
+			{
+				holder = view.Tag as ViewHolder;
+			}
+
+			if (holder == null)
+			{
+				holder = new ViewHolder ();
+				view = App.RootActivity.LayoutInflater.Inflate(Resource.Layout.lkv_notes_and_history, null);
+				holder.Title = view.FindViewById<TextView>(Resource.Id.lblTitle);
+				holder.Time = view.FindViewById<TextView>(Resource.Id.lblTime);
+				holder.By = view.FindViewById<TextView>(Resource.Id.lblBy);
+				holder.Image = view.FindViewById<ImageView>(Resource.Id.imgHist);
+				holder.WebView = view.FindViewById<WebView>(Resource.Id.webDescr);
+				// Software layer and no focus let the list row, not the WebView, keep focus;
+				// Clickable keeps touch events reaching the Touch handler.
+				holder.WebView.SetLayerType(LayerType.Software, null);
+				holder.WebView.Settings.JavaScriptEnabled = false;
+				holder.WebView.Focusable = holder.WebView.FocusableInTouchMode = false;
+				holder.WebView.Clickable = true;
+				view.Tag = holder;
+		    }
+
+		    var note = items [position];                
+
+      
+			holder.Title.Text = note.Title;
+			holder.Time.Text = note.MessageDateTimeUTC.ToShortTimeString();
+			holder.By.Text = "By: " + (string.IsNullOrEmpty(note.AssociatedUserFullName) ? "System" : note.AssociatedUserFullName);
+
+			// Types 21 and 22 lie past the table and get the failure icon; other types outside 1
+			// to 20 keep whatever image the recycled row last showed.
+			if (note.MessageType == 21 || note.MessageType == 22)
+			{
+				holder.Image.SetImageResource(Resource.Drawable.failed);
+			}
+			else if (note.MessageType <= images.Length && note.MessageType > 0)
+			{
+				holder.Image.SetImageResource(images[note.MessageType-1]);
+			}
+			// Red title for types 2 and 21 only; the colour is never reset, so a recycled row can
+			// keep it.
+			if (note.MessageType == 2 || note.MessageType == 21)
+			{
+				holder.Title.SetTextColor(Color.Rgb(204, 5, 5));
+			}
+			if (!string.IsNullOrEmpty(note.Description))
+			{
+
+				// Descriptions are loaded as HTML with JavaScript disabled; an empty description
+				// leaves the recycled row's previous content in place.
+				holder.WebView.LoadData(note.Description, "text/html; charset=UTF-8", null);
+                // A handler is added each time a row is bound and never removed, so a reused view
+                // can raise Clicked several times, with earlier notes.
+                holder.WebView.Touch += (sender, e) =>
+                {
+                    if (e.Event.Action == MotionEventActions.Up && Clicked != null)
+                    	Clicked(null, note);
+                    
+                };
+
+			}
+			return view;
+		}
+
+		internal class ViewHolder : Java.Lang.Object
+		{
+			public TextView Title { get; set; }
+			public TextView Time { get; set; }
+			public TextView By { get; set; }
+			public ImageView Image { get; set; }
+			public WebView WebView { get; set; }
+		}
+	}
+}
