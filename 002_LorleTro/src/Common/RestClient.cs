@@ -70,6 +70,7 @@ namespace LorleTro.Common
                 try
                 {
                     var response = await request.GetResponseAsync().ConfigureAwait(false);
+                    UpdateAuthToken(response);
                     using (var stream = response.GetResponseStream())
                     {
                         result = readResponse(stream);
@@ -81,6 +82,7 @@ namespace LorleTro.Common
                     // the caller can parse, so it is returned like a success.
                     if (ex.Response != null && ex.Status == WebExceptionStatus.ProtocolError)
                     {
+                        UpdateAuthToken(ex.Response);
                         using (var stream = ex.Response.GetResponseStream())
                         {
                            result = readResponse(stream);
@@ -278,7 +280,7 @@ namespace LorleTro.Common
         private static async Task<HttpWebRequest> prepRequest(string method, string contentType, Dictionary<string, string> headers, byte[] content, string url)
         {
             HttpWebRequest result;
-            var request = new HttpWebRequest(new Uri(url));
+            var request = (HttpWebRequest)WebRequest.Create(new Uri(url));
             request.Method = method;
             // ContentLength starts at zero so a request with no body sends an explicit zero
             // length.
@@ -313,7 +315,7 @@ namespace LorleTro.Common
         private static async Task<HttpWebRequest> prepRequest(string method, string contentType, Dictionary<string, string> headers, Stream content, string url)
         {
             HttpWebRequest result;
-            var request = new HttpWebRequest(new Uri(url));
+            var request = (HttpWebRequest)WebRequest.Create(new Uri(url));
             request.Method = method;
             request.ContentLength = 0;
             // Only this marker value gets the boundary added; any other content type is passed

@@ -6,9 +6,9 @@ using LorleTro.Enums;
 
 namespace LorleTro.Common
 {
-    public class Utils
+    public static class Utils
     {
-        public Utils()
+        static Utils()
         {
         }
 
@@ -54,7 +54,7 @@ namespace LorleTro.Common
         /// Negative values mean "no value" and return nullValue; zero formats as "0". Grouping
         /// follows the current culture, e.g. 12345 becomes "12,345" under en-US.
         /// </summary>
-        public static string FormatInt(int value, string nullValue)
+        public static string FormatInt(int value, string nullValue = "")
         {
             return (value < 0) ? nullValue : string.Format("{0:n0}", value);
         }
@@ -75,7 +75,7 @@ namespace LorleTro.Common
             return (value < 0) ? nullValue : string.Format("{0:n0}", value);
         }
 
-        public static string FormatFloatAsPrice(float value, string nullValue)
+        public static string FormatFloatAsPrice(float value, string nullValue = "")
         {
             return (value < 0) ? nullValue : string.Format("${0:n0}", value);
         }
@@ -235,7 +235,7 @@ namespace LorleTro.Common
         /// The pattern is unanchored, so text containing an address-like part passes. A match
         /// taking over one second counts as invalid.
         /// </summary>
-        public static bool ValidateEmail(string email)
+        public static bool ValidateEmail(this string email)
         {
             if (String.IsNullOrEmpty(email))
             {
@@ -297,7 +297,7 @@ namespace LorleTro.Common
         /// both have equal digit counts. "2.4" against "2.4.1" gives 240 and 241. Text that does
         /// not parse yields 0, and a null argument throws.
         /// </summary>
-        public static void ConvertVersionText(string currentVersionStr, string requiredVersionStr, out int currentVersion, out int requiredVersion)
+        public static void ConvertVersionText(string currentVersionStr, string requiredVersionStr, ref int currentVersion, ref int requiredVersion)
         {
             currentVersion = 0;
             requiredVersion = 0;

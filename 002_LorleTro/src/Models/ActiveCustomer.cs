@@ -1,6 +1,4 @@
 using LorleTro.Common;
-using LorleTro.Common.CustomerFilters;
-using LorleTro.Common.Helpers;
 
 namespace LorleTro.Models
 {

@@ -19,7 +19,9 @@ namespace LorleTro.Models
 		{
 			Day = 0,
 			Evening = 1,
-			Cell = 2
+			Cell = 2,
+			Home = Evening,
+			Work = Day
 		}
 
 		/// <summary>
@@ -201,7 +203,7 @@ namespace LorleTro.Models
 		/// pageNo is not sent here; the search adapter always returns its own result set for the
 		/// text.
 		/// </summary>
-		public static async Task<List<Customer>> Load(string query, int pageNo)
+		public static async Task<List<Customer>> Load(string query, int pageNo = 1)
 		{
 			var url = string.Format("{0}SearchAdapter?searchtext={1}", Global.SearchBaseUrl, query);
 			return await LoadCustomers(url);

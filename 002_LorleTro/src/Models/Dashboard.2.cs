@@ -58,7 +58,7 @@ namespace LorleTro.Models
 	}
 
 
-	public class DashboardResultAppointment : ServiceResult<List<Appointment>>
+	public class DashboardResultAppointment : ServiceResult<List<DashboardObjects.Appointment>>
 	{
 
 		public DashboardResultAppointment ()
@@ -77,10 +77,10 @@ namespace LorleTro.Models
 			if (Success && JsonData["Data"] != null)
 			{
 				var appts = JsonData.Value<JArray>("Data");
-				Data = new List<Appointment>();
+				Data = new List<DashboardObjects.Appointment>();
 				foreach (JToken item in appts)
 				{
-					var appt = new Appointment();
+					var appt = new DashboardObjects.Appointment();
 					appt.GlobalCustomerId = item.Value<int>("GlobalCustomerID");
 					appt.FullName = item.Value<string>("FullName");
 					appt.Vehicle = item.Value<string>("Vehicle");

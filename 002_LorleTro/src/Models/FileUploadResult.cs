@@ -1,5 +1,3 @@
-using Android.Content;
-using Java.IO;
 
 namespace LorleTro.Models
 {

@@ -1,7 +1,3 @@
-using Android.App;
-using Android.Database;
-using HtmlAgilityPack;
-using Mono.Data.Sqlite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -267,6 +267,11 @@ namespace LorleTro.Models
             return newList;
         }
 
+        public static List<T> GetList<T>(ServiceResult result)
+        {
+            return GetList<T>(result, null);
+        }
+
         public static List<T> GetList<T>(JObject result, string key, Action<T, JObject> callback)
         {
             var newList = new List<T>();

@@ -5,7 +5,7 @@ using LorleTro.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using LorleTro.Models;
-using VinMobile.Enums;
+using LorleTro.Enums;
 
 namespace LorleTro.Models
 {

@@ -44,7 +44,7 @@ namespace LorleTro.Models
         public int LeadAge { get; set; }
         public bool Disabled { get; set; }
 
-        public static async Task<List<VinTask>> Load(int globalCustomerId, bool showAll)
+        public static async Task<List<VinTask>> Load(int globalCustomerId, bool showAll = false)
         {
             string url = string.Format("{0}activities/tasks/?globalCustomerId={1}&showAll={2}", Global.BaseCRMUrl, globalCustomerId, showAll ? "true" : "false");
             string json = await RestClient.Request2(url);

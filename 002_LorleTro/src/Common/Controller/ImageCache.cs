@@ -1,9 +1,7 @@
 using System;
 using System.Runtime;
 using Newtonsoft.Json;
-using HtmlAgilityPack;
 using System.Linq;
-using LorleTro.Common.Data;
 
 namespace LorleTro.Common.Controller
 {

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using LorleTro.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
-using LorleTro.Models.ActivityObjects;
 using System.Threading.Tasks;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LorleTro.Enums;
 using Newtonsoft.Json.Linq;
 using LorleTro.Common;
-using LorleTro.Data;
 using System.Threading.Tasks;
 
 namespace LorleTro.Models.DashboardObjects

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using LorleTro.Common;
 using Newtonsoft.Json;
 using LorleTro.Models;
-using VinMobile.Enums;
+using LorleTro.Enums;
 
 namespace LorleTro.Models.DashboardObjects
 {

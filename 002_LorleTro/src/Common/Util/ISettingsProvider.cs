@@ -1,0 +1,7 @@
+namespace LorleTro.Common.Util
+{
+    public interface ISettingsProvider
+    {
+        bool IsWifiOnly { get; }
+    }
+}

@@ -1,0 +1,154 @@
+// Stand-in for the Android SDK (Mono.Android): Android.Graphics Canvas, Paint, Matrix, Rect, RectF and Point, drawing through SkiaSharp.
+using System;
+using SkiaSharp;
+
+namespace Android.Graphics
+{
+    public class Canvas : Java.Lang.Object
+    {
+        readonly SKCanvas sk;
+
+        public Canvas(Bitmap bitmap) { sk = new SKCanvas(bitmap.Sk); }
+
+        public int Save() { return sk.Save(); }
+        public void Restore() { sk.Restore(); }
+        public void Translate(float dx, float dy) { sk.Translate(dx, dy); }
+        public void Rotate(float degrees) { sk.RotateDegrees(degrees); }
+        public void Scale(float sx, float sy) { sk.Scale(sx, sy); }
+        public void DrawColor(Color color) { sk.Clear(new SKColor((uint)color.ToArgb())); }
+
+        public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint)
+        {
+            var s = src == null ? new SKRect(0, 0, bitmap.Width, bitmap.Height) : new SKRect(src.Left, src.Top, src.Right, src.Bottom);
+            using (var image = SKImage.FromBitmap(bitmap.Sk))
+                sk.DrawImage(image, s, new SKRect(dst.Left, dst.Top, dst.Right, dst.Bottom), Paint.Sampling(paint));
+        }
+
+        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
+        {
+            using (var image = SKImage.FromBitmap(bitmap.Sk))
+                sk.DrawImage(image, left, top, Paint.Sampling(paint));
+        }
+
+        public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint)
+        {
+            sk.Save();
+            var m = matrix.Sk;
+            sk.Concat(in m);
+            DrawBitmap(bitmap, 0, 0, paint);
+            sk.Restore();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) sk.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    [Flags]
+    public enum PaintFlags
+    {
+        AntiAlias = 1,
+        FilterBitmap = 2,
+        UnderlineText = 8,
+        StrikeThruText = 16,
+    }
+
+    public class Paint : Java.Lang.Object
+    {
+        public Paint() { Flags = PaintFlags.FilterBitmap; TextSize = 12; }
+        public Paint(PaintFlags flags) { Flags = flags; TextSize = 12; }
+
+        public PaintFlags Flags { get; set; }
+        public float TextSize { get; set; }
+
+        public float MeasureText(string text) { return MeasureText(text, 0, text == null ? 0 : text.Length); }
+
+        public float MeasureText(string text, int start, int end)
+        {
+            if (string.IsNullOrEmpty(text)) return 0;
+            using (var font = new SKFont(SKTypeface.Default, TextSize))
+                return font.MeasureText(text.Substring(start, end - start));
+        }
+
+        internal static SKSamplingOptions Sampling(Paint paint)
+        {
+            return paint != null && (paint.Flags & PaintFlags.FilterBitmap) != 0 ? new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.None) : SKSamplingOptions.Default;
+        }
+    }
+
+    public class Matrix : Java.Lang.Object
+    {
+        internal SKMatrix Sk = SKMatrix.Identity;
+
+        public Matrix() { }
+        public Matrix(Matrix src) { Sk = src.Sk; }
+
+        public void Reset() { Sk = SKMatrix.Identity; }
+        public void Set(Matrix src) { Sk = src == null ? SKMatrix.Identity : src.Sk; }
+        public bool IsIdentity { get { return Sk.IsIdentity; } }
+
+        public bool PostRotate(float degrees) { Sk = Sk.PostConcat(SKMatrix.CreateRotationDegrees(degrees)); return true; }
+        public bool PostRotate(float degrees, float px, float py) { Sk = Sk.PostConcat(SKMatrix.CreateRotationDegrees(degrees, px, py)); return true; }
+        public bool PostScale(float sx, float sy) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy)); return true; }
+        public bool PostScale(float sx, float sy, float px, float py) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy, px, py)); return true; }
+        public bool PostTranslate(float dx, float dy) { Sk = Sk.PostConcat(SKMatrix.CreateTranslation(dx, dy)); return true; }
+
+        public void GetValues(float[] values)
+        {
+            var v = Sk.Values;
+            Array.Copy(v, values, 9);
+        }
+
+        public bool MapRect(RectF rect)
+        {
+            var r = Sk.MapRect(new SKRect(rect.Left, rect.Top, rect.Right, rect.Bottom));
+            rect.Set(r.Left, r.Top, r.Right, r.Bottom);
+            return Sk.SkewX == 0 && Sk.SkewY == 0;
+        }
+    }
+
+    public class Rect : Java.Lang.Object
+    {
+        public Rect() { }
+        public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
+
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Right { get; set; }
+        public int Bottom { get; set; }
+
+        public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public int Width() { return Right - Left; }
+        public int Height() { return Bottom - Top; }
+        public int CenterX() { return (Left + Right) >> 1; }
+        public int CenterY() { return (Top + Bottom) >> 1; }
+    }
+
+    public class Point : Java.Lang.Object
+    {
+        public Point() { }
+        public Point(int x, int y) { X = x; Y = y; }
+
+        public int X { get; set; }
+        public int Y { get; set; }
+    }
+
+    public class RectF : Java.Lang.Object
+    {
+        public RectF() { }
+        public RectF(float left, float top, float right, float bottom) { Set(left, top, right, bottom); }
+
+        public float Left { get; set; }
+        public float Top { get; set; }
+        public float Right { get; set; }
+        public float Bottom { get; set; }
+
+        public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public float Width() { return Right - Left; }
+        public float Height() { return Bottom - Top; }
+        public float CenterX() { return (Left + Right) / 2; }
+        public float CenterY() { return (Top + Bottom) / 2; }
+    }
+}
