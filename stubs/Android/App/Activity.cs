@@ -184,18 +184,19 @@ namespace Android.App
         internal static void Launch(Intent intent, Activity caller, Fragment fragment, int requestCode)
         {
             var previous = Device.Current;
-            if ((intent.Flags & ActivityFlags.ClearTop) != 0)
+            var existing = Stack.LastOrDefault(x => x.GetType() == intent.Component && !x.finished);
+            if (existing != null && (intent.Flags & (ActivityFlags.ClearTop | ActivityFlags.NewTask | ActivityFlags.ReorderToFront | ActivityFlags.SingleTop)) != 0)
             {
-                var existing = Stack.LastOrDefault(x => x.GetType() == intent.Component);
-                if (existing != null)
-                {
+                // An existing instance is reused: those above it are finished (ClearTop) or it is moved to the top.
+                if ((intent.Flags & ActivityFlags.ClearTop) != 0)
                     foreach (var above in Stack.Skip(Stack.IndexOf(existing) + 1).Reverse().ToList()) { above.finished = true; Remove(above); }
-                    Device.Current = existing;
-                    existing.DoNewIntent(intent);
-                    existing.DoRestart();
-                    existing.DoResume();
-                    return;
-                }
+                else if (existing != previous) { previous?.DoPause(); Stack.Remove(existing); Stack.Add(existing); previous?.DoStop(); }
+                Device.Current = existing;
+                existing.DoPause();
+                existing.DoNewIntent(intent);
+                existing.DoRestart();
+                existing.DoResume();
+                return;
             }
             var a = (Activity)Device.Create(intent.Component);
             a.intent = intent;

@@ -10,6 +10,7 @@ namespace Android.App
         public static Context Context { get; internal set; }
 
         public Application() { }
+        public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual void OnCreate() { }
         public virtual void OnTerminate() { }

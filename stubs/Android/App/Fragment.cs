@@ -186,7 +186,7 @@ namespace Android.App
         internal readonly Activity activity;
         internal readonly Fragment parent;
         internal readonly List<Fragment> active = new List<Fragment>();
-        readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
+        readonly List<Action> pending = new List<Action>();
         readonly List<FragmentTransaction> backStack = new List<FragmentTransaction>();
         bool executing, scheduled;
         int nextIndex;
@@ -222,13 +222,22 @@ namespace Android.App
             if (t.committed) throw new InvalidOperationException("commit already called");
             t.committed = true;
             t.Index = t.addToBackStack ? nextIndex++ : -1;
-            pending.Add(t);
+            Schedule(() =>
+            {
+                Run(t, false);
+                if (t.addToBackStack) { backStack.Add(t); NotifyBackStack(); }
+            });
+            return t.Index;
+        }
+
+        void Schedule(Action action)
+        {
+            pending.Add(action);
             if (!scheduled)
             {
                 scheduled = true;
                 Device.Post(() => { scheduled = false; ExecutePendingTransactions(); });
             }
-            return t.Index;
         }
 
         public bool ExecutePendingTransactions()
@@ -240,10 +249,9 @@ namespace Android.App
             {
                 while (pending.Count > 0)
                 {
-                    var t = pending[0];
+                    var next = pending[0];
                     pending.RemoveAt(0);
-                    Run(t, false);
-                    if (t.addToBackStack) { backStack.Add(t); NotifyBackStack(); }
+                    next();
                     any = true;
                 }
             }
@@ -273,12 +281,12 @@ namespace Android.App
                         foreach (var old in active.Where(x => x.added && x.containerId == op.containerId && x != f).ToList())
                         {
                             op.removed.Add(old);
-                            RemoveFragment(old, t.addToBackStack);
+                            RemoveFragment(old, !reverse && t.addToBackStack);
                         }
                         AddFragment(f, op.containerId, op.tag);
                         break;
                     case OpKind.Remove:
-                        RemoveFragment(f, t.addToBackStack);
+                        RemoveFragment(f, !reverse && t.addToBackStack);
                         break;
                     case OpKind.Show:
                     case OpKind.Hide:
@@ -345,14 +353,19 @@ namespace Android.App
             f.removing = false;
         }
 
-        public void PopBackStack() => Device.Post(() => PopBackStackImmediate(null, PopBackStackFlags.None));
-        public void PopBackStack(string name, PopBackStackFlags flags) => Device.Post(() => PopBackStackImmediate(name, flags));
-        public void PopBackStack(int id, PopBackStackFlags flags) => Device.Post(() => PopBackStackImmediate(id, flags));
+        public void PopBackStack() => Schedule(() => PopState(null, PopBackStackFlags.None));
+        public void PopBackStack(string name, PopBackStackFlags flags) => Schedule(() => PopState(name, flags));
+        public void PopBackStack(int id, PopBackStackFlags flags) => Schedule(() => PopState(id, flags));
         public bool PopBackStackImmediate() => PopBackStackImmediate(null, PopBackStackFlags.None);
 
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
         {
             ExecutePendingTransactions();
+            return PopState(name, flags);
+        }
+
+        bool PopState(string name, PopBackStackFlags flags)
+        {
             if (backStack.Count == 0) return false;
             int stop;
             if (name == null && flags == PopBackStackFlags.None) stop = backStack.Count - 1;
@@ -370,6 +383,11 @@ namespace Android.App
         public bool PopBackStackImmediate(int id, PopBackStackFlags flags)
         {
             ExecutePendingTransactions();
+            return PopState(id, flags);
+        }
+
+        bool PopState(int id, PopBackStackFlags flags)
+        {
             int stop = backStack.FindIndex(t => t.Index == id);
             if (stop < 0) return false;
             if ((flags & PopBackStackFlags.Inclusive) == 0) stop++;

@@ -49,6 +49,31 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetClass(Context packageContext, Type type) { Component = type; return this; }
+        /// <summary>The component's class, found by its managed or Java name among the loaded types.</summary>
+        public Intent SetComponent(ComponentName component)
+        {
+            Component = component == null ? null : FindType(component.ClassName) ?? throw new ArgumentException("Unknown component " + component);
+            return this;
+        }
+
+        static Type FindType(string className)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic) continue;
+                var t = asm.GetType(className, false, true);
+                if (t != null) return t;
+            }
+            var simple = className.Substring(className.LastIndexOfAny(new[] { '.', '$' }) + 1);
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, x => x != null); }
+                foreach (var t in types) if (t.Name == simple && typeof(Context).IsAssignableFrom(t)) return t;
+            }
+            return null;
+        }
 
         public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
         public Intent PutExtra(string name, string value) { E.Map[name] = value; return this; }
@@ -79,6 +104,6 @@ namespace Android.Content
     public enum ActivityFlags
     {
         NewTask = 0x10000000, ClearTop = 0x04000000, SingleTop = 0x20000000, NoHistory = 0x40000000,
-        ClearTask = 0x00008000, ReorderToFront = 0x00020000, NoAnimation = 0x00010000,
+        ClearTask = 0x00008000, ReorderToFront = 0x00020000, NoAnimation = 0x00010000, BroughtToFront = 0x00400000,
     }
 }

@@ -5,7 +5,7 @@ using SkiaSharp;
 
 namespace Android.Graphics
 {
-    public class Bitmap : Java.Lang.Object
+    public class Bitmap : Java.Lang.Object, Android.OS.IParcelable
     {
         public sealed class Config
         {

@@ -94,6 +94,9 @@ namespace Android.Graphics
         public bool PostScale(float sx, float sy) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy)); return true; }
         public bool PostScale(float sx, float sy, float px, float py) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy, px, py)); return true; }
         public bool PostTranslate(float dx, float dy) { Sk = Sk.PostConcat(SKMatrix.CreateTranslation(dx, dy)); return true; }
+        public bool PostConcat(Matrix other) { Sk = Sk.PostConcat(other.Sk); return true; }
+
+        public const int MscaleX = 0, MskewX = 1, MtransX = 2, MskewY = 3, MscaleY = 4, MtransY = 5;
 
         public void GetValues(float[] values)
         {

@@ -33,7 +33,7 @@ namespace Android.Media
                 Read(s);
         }
 
-        public ExifInterface(Stream stream) { Read(stream); }
+        public ExifInterface(System.IO.Stream stream) { Read(stream); }
 
         public string GetAttribute(string tag)
         {
@@ -47,7 +47,7 @@ namespace Android.Media
             return values.TryGetValue(tag, out v) ? v : defaultValue;
         }
 
-        void Read(Stream s)
+        void Read(System.IO.Stream s)
         {
             var r = new BinaryReader(s);
             try

@@ -23,7 +23,7 @@ namespace Android.Net
         public bool IsAvailable => true;
     }
 
-    public class Uri : Java.Lang.Object
+    public class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string text;
         Uri(string text) { this.text = text; }

@@ -31,6 +31,7 @@ namespace Android.OS
         public void PutFloat(string key, float value) => Map[key] = value;
         public void PutStringArray(string key, string[] value) => Map[key] = value;
         public void PutIntArray(string key, int[] value) => Map[key] = value;
+        public void PutByteArray(string key, byte[] value) => Map[key] = value;
         public void PutStringArrayList(string key, IList<string> value) => Map[key] = value;
         public void PutBundle(string key, Bundle value) => Map[key] = value;
         public void PutParcelable(string key, IParcelable value) => Map[key] = value;
@@ -49,10 +50,18 @@ namespace Android.OS
         public float GetFloat(string key) => Get(key, 0f);
         public string[] GetStringArray(string key) => Get<string[]>(key, null);
         public int[] GetIntArray(string key) => Get<int[]>(key, null);
+        public byte[] GetByteArray(string key) => Get<byte[]>(key, null);
         public IList<string> GetStringArrayList(string key) => Get<IList<string>>(key, null);
         public Bundle GetBundle(string key) => Get<Bundle>(key, null);
         public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
         public object GetSerializable(string key) => Get<object>(key, null);
+    }
+
+    public static class SystemClock
+    {
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static long UptimeMillis() => clock.ElapsedMilliseconds;
+        public static long ElapsedRealtime() => clock.ElapsedMilliseconds;
     }
 
     public sealed class Looper : Java.Lang.Object

@@ -31,6 +31,10 @@ namespace Android.Runtime
         public bool Conditional;
     }
 
+    // Marks an int parameter or return value that the binding exposes as an enum.
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
+
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ResourceDesignerAttribute : Attribute
     {

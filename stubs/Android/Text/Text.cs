@@ -69,7 +69,8 @@ namespace Android.Text
             s = Regex.Replace(s, @"<\s*br\s*/?\s*>", "\n", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"<\s*/\s*(p|div|h[1-6]|li|tr)\s*>|<\s*p[^>]*>", "\n", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"<[^>]*>", "");
-            return new SpannedString(WebUtility.HtmlDecode(s).Replace('\u00a0', ' ').Trim(' '));
+            s = Regex.Replace(WebUtility.HtmlDecode(s).Replace('\u00a0', ' '), @" *\n *", "\n");
+            return new SpannedString(s.Trim(' '));
         }
         public static ISpanned FromHtml(string source, FromHtmlOptions flags) => FromHtml(source);
         public static string EscapeHtml(string text) => WebUtility.HtmlEncode(text ?? "");

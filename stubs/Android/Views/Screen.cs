@@ -53,7 +53,7 @@ namespace Android.Views
             if (v == null || v.Visibility == ViewStates.Gone) return;
             var state = State(v);
             var name = IdName(v);
-            bool plain = name == null && state.Length == 0 && v.GetType().Namespace?.StartsWith("Android") == true && v is ViewGroup && prefix == null;
+            bool plain = name == null && state.Length == 0 && v.GetType().Namespace?.StartsWith("Android") == true && v is ViewGroup && !(v is AdapterView) && prefix == null;
             if (!plain)
             {
                 sb.Append(' ', depth * 2).Append(prefix).Append(v.GetType().Name);

@@ -20,6 +20,16 @@ namespace Android.Content.Res
         public ScreenLayout ScreenLayout { get; set; } = ScreenLayout.SizeNormal;
     }
 
+    public class AssetFileDescriptor : Java.Lang.Object
+    {
+        internal AssetFileDescriptor(string path) { Path = path; Length = new FileInfo(path).Length; }
+        /// <summary>The file's path on the host.</summary>
+        public string Path { get; }
+        public long StartOffset => 0;
+        public long Length { get; }
+        public void Close() { }
+    }
+
     public class Resources : Java.Lang.Object
     {
         static readonly Dictionary<string, Dictionary<string, XElement>> valuesByDir = new Dictionary<string, Dictionary<string, XElement>>();
@@ -91,6 +101,14 @@ namespace Android.Content.Res
         public virtual int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
         public virtual Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(ColorValue(id));
         public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id) => new Android.Graphics.Drawables.Drawable { ResourceId = id };
+        /// <summary>A raw resource file (Resources/raw/NAME.*).</summary>
+        public virtual AssetFileDescriptor OpenRawResourceFd(int id)
+        {
+            var name = ResourceNames.NameOf("Raw", id) ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
+            var dir = Path.Combine(ResourceNames.ResourcesDir, "raw");
+            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
+            return file != null ? new AssetFileDescriptor(file) : throw new NotFoundException("raw/" + name);
+        }
         public virtual string GetResourceEntryName(int id) => ResourceNames.IdName(id);
 
         /// <summary>A colour value as ARGB (#rgb, #argb, #rrggbb, #aarrggbb, or a reference).</summary>

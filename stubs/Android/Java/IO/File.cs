@@ -30,3 +30,14 @@ namespace Java.IO
         public override string ToString() => Path;
     }
 }
+
+namespace Java.IO
+{
+    [Register("java/io/FileDescriptor")]
+    public sealed class FileDescriptor : Java.Lang.Object
+    {
+        public FileDescriptor(string path) { Path = path; }
+
+        public string Path { get; }
+    }
+}

@@ -10,7 +10,7 @@ namespace Com.Elnonix.Push.Iam.View {
         /// build from emitting a Java wrapper class, because the Java type already exists.
         /// </summary>
         [Register ("com/elnonix/push/iam/view/Banner", DoNotGenerateAcw=true)]
-        internal class IBannerInvoker : Java.Lang.Object, IBanner {
+        internal partial class IBannerInvoker : Java.Lang.Object, IBanner {
                 /// <summary>
                 /// Looked up once, when the type is first used, and kept for the process. Validate
                 /// checks every incoming handle against it.

@@ -26,7 +26,7 @@ namespace Com.Elnonix.Push.Iam.View {
         /// No Java wrapper class is generated because the Java interface already exists.
         /// </summary>
         [Register ("com/elnonix/push/iam/view/Banner$OnActionClickListener", DoNotGenerateAcw=true)]
-        internal class IBannerOnActionClickListenerInvoker : Java.Lang.Object, IBannerOnActionClickListener {
+        internal partial class IBannerOnActionClickListenerInvoker : Java.Lang.Object, IBannerOnActionClickListener {
                 static IntPtr java_class_ref = JNIEnv.FindClass ("com/elnonix/push/iam/view/Banner$OnActionClickListener");
 
                 IntPtr class_ref;
