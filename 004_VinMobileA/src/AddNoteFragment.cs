@@ -10,8 +10,6 @@ using Android.Text;
 
 using LorleTro.Models;
 using LorleTro.Common;
-using VinMobile.UI;
-using XHUD;
 
 namespace VinMobileA
 {

@@ -14,7 +14,7 @@ using Android.Text;
 using Android.Text.Method;
 
 using LorleTro.Common;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using LorleTro.Models;
 
 using HUD = XHUD.HUD;

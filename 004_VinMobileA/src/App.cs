@@ -7,17 +7,9 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using VinMobileA.Maps;
-using Xamarin;
 using System.Collections.Generic;
-using VinMobileA.Auction;
 using Android.Telephony;
-using VinScannerBindings;
-using VinScannerBindings.Api;
-using VinMobileA.Common.Model;
-using XHUD;
 using LorleTro.Common.Util;
-using LorleTro.Common.Service;
 using LorleTro.Common.Model;
 
 namespace VinMobileA

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using XHUD;
-using VinMobile.Infrastructure;
 
 namespace VinMobileA
 {

@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using XHUD;
-using VinMobile.Infrastructure;
 using LorleTro.Models;
 using LorleTro.Models.DashboardObjects;
 using System.Collections.Generic;

@@ -9,12 +9,10 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using XHUD;
 
 using VinMobileA.Views.Common;
 using LorleTro.Common;
 using LorleTro.Models;
-using IxroVio;
 
 namespace VinMobileA
 {

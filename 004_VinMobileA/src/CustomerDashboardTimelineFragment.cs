@@ -11,7 +11,6 @@ using Android.Widget;
 using VinMobileA.Views.Common;
 using LorleTro.Common;
 using LorleTro.Models;
-using XHUD;
 
 namespace VinMobileA
 {

@@ -14,7 +14,7 @@ using Android.Graphics;
 using Android.Util;
 using LorleTro.Models;
 
-using Utils = VinMobile.Utils;
+using Utils = VinMobileA.Utils;
 using System.Threading.Tasks;
 using XHUD;
 using LorleTro.Common;

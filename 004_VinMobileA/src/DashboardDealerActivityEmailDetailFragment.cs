@@ -20,7 +20,7 @@ namespace VinMobileA
         {
         }
         public CustomerLeadDetail CustomerLeadDetail { get; set; }
-        public VinMobile.Enums.DASHBOARD_REPORTS ReportType { get; set; }
+        public LorleTro.Enums.DASHBOARD_REPORTS ReportType { get; set; }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -50,7 +50,7 @@ namespace VinMobileA
             base.OnPrepareOptionsMenu(menu);
             // The menu item stays in the menu for all reports but is hidden unless the report is
             // EMAIL_LEAD.
-            menu.FindItem(Resource.Id.actionEmailReply).SetVisible(ReportType == VinMobile.Enums.DASHBOARD_REPORTS.EMAIL_LEAD);
+            menu.FindItem(Resource.Id.actionEmailReply).SetVisible(ReportType == LorleTro.Enums.DASHBOARD_REPORTS.EMAIL_LEAD);
         }
 
         public void OnReplySelected()

@@ -9,7 +9,6 @@ using XHUD;
 using Android.Util;
 using Android.Graphics;
 using Android.Hardware;
-using VinScanner;
 using LorleTro.Models.DashboardObjects;
 
 namespace VinMobileA
@@ -40,7 +39,7 @@ namespace VinMobileA
 
             // Each list is cached separately and only the one matching ReportType is loaded or
             // rebound.
-            if (ReportType == VinMobile.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == VinMobile.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
+            if (ReportType == LorleTro.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == LorleTro.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
             {
                 if (callLeadDetails == null)
                     LoadCallLeadData(false);
@@ -64,7 +63,7 @@ namespace VinMobileA
         /// </summary>
         protected override void LoadData(bool fromPullToRefresh)
         {
-            if (ReportType == VinMobile.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == VinMobile.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
+            if (ReportType == LorleTro.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == LorleTro.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
                 LoadCallLeadData(fromPullToRefresh);
             else
                 LoadCustomerLeadData(fromPullToRefresh);
@@ -160,7 +159,7 @@ namespace VinMobileA
             // Replaced in both branches; the initial plain Fragment is never pushed.
             var fragment = new Fragment();
 
-            if (ReportType == VinMobile.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == VinMobile.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
+            if (ReportType == LorleTro.Enums.DASHBOARD_REPORTS.INBOUND_PHONE || ReportType == LorleTro.Enums.DASHBOARD_REPORTS.OUTBOUND_PHONE)
             {
                 var item = ((DashboardDealerListItem<CallLeadDetails>)(lstItems.Adapter).GetItem(e.Position)).Value;
                 fragment = new DashboardDealerActivityPhoneDetailFragment

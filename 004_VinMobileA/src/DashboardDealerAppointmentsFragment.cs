@@ -6,7 +6,7 @@ using Android.App;
 using Android.Views;
 using XHUD;
 using LorleTro.Models.DashboardObjects;
-using VinMobile.Enums;
+using LorleTro.Enums;
 
 namespace VinMobileA
 {    

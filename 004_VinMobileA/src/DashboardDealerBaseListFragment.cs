@@ -8,9 +8,8 @@ using Android.Widget;
 using Android.OS;
 using Android.Util;
 using Java.Text;
-using VinMobile;
+using Enums = LorleTro.Enums;
 using LorleTro.Models.DashboardObjects;
-using VinMobile.Extensions;
 using Android.Support.V4.Widget;
 
 namespace VinMobileA

@@ -9,9 +9,8 @@ using XHUD;
 using Android.Util;
 using Android.Graphics;
 using Android.Hardware;
-using VinScanner;
 using LorleTro.Models.DashboardObjects;
-using VinMobile.Enums;
+using LorleTro.Enums;
 
 namespace VinMobileA
 {

@@ -9,7 +9,7 @@ using Android.Widget;
 using Android.Graphics;
 using LorleTro.Models;
 using LorleTro.Models.DashboardObjects;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using VinMobileA.Views;
 
 namespace VinMobileA
@@ -180,7 +180,7 @@ namespace VinMobileA
             // Before any spinner has fired, filteredSold is null and the whole sold list is shown.
             // After that, the last filtered array is used, even if a later load replaced sold,
             // until a spinner changes again.
-            var decorated = filteredSold ?? sold;
+            IEnumerable<Sold> decorated = filteredSold ?? (IEnumerable<Sold>)sold;
 
             // The makes list is built only once per adapter, from the sold items passed on the
             // first call. A later refresh does not add makes that were not in the first load.

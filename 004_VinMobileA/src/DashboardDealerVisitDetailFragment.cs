@@ -15,7 +15,7 @@ namespace VinMobileA
     public class DashboardDealerVisitDetailFragment : Fragment
     {
         public Visit Visit;
-        public VinMobile.Enums.DASHBOARD_REPORTS ReportType;
+        public LorleTro.Enums.DASHBOARD_REPORTS ReportType;
         private View _view;
 
 

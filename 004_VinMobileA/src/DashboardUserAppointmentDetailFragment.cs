@@ -2,7 +2,7 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using VinMobile.Enums;
+using LorleTro.Enums;
 
 namespace VinMobileA
 {

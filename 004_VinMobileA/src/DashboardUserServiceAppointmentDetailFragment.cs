@@ -5,8 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using LorleTro.Models;
-using VinMobile.DataTasks;
-using VinMobile.Infrastructure;
 
 namespace VinMobileA
 {

@@ -12,7 +12,6 @@ using Android.Media;
 using Android.Provider;
 
 using Xamarin.Media;
-using XHUD;
 
 using LorleTro.Common;
 using LorleTro.Models;

@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using VinMobileA.Code.Adapters;
 using VinMobileA.Views.Tradeins;
-using VinMobileA.Views.Tradeins.Events;
 using LorleTro.Models;
 
 namespace VinMobileA

@@ -21,19 +21,12 @@ using Android.Support.V4.View;
 using Android.Util;
 
 using LorleTro.Common;
-using LorleTro.Common.Messages;
 using VinMobileA.Views.Dashboard;
-using VinMobileA.Views.LeadMessages;
 using LorleTro.Models;
 using LorleTro.Common.Model;
 using LorleTro.Common.Model.Enums;
 
-using VinMobileA.Core.DataAccess;
-using LorleTro.Common.Cache;
-using LorleTro.Common.Services;
 using VinMobileA.Code.Services;
-using VinMobileA.Interface;
-using VinMobileA.Views.Inventory;
 
 namespace VinMobileA
 {

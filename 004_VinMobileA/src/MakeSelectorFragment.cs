@@ -2,7 +2,6 @@ using Android.App;
 using System.Collections.Generic;
 using Android.Widget;
 using System;
-using VinMobile;
 using LorleTro.Common;
 using LorleTro.Models;
 using XHUD;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Widget;
 using System;
-using VinMobile;
 using LorleTro.Common;
 using LorleTro.Common.Model;
 using XHUD;

@@ -7,8 +7,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using LorleTro.Models;
-using VinMobile.Enums;
-using XHUD;
+using LorleTro.Enums;
 
 namespace VinMobileA
 {

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using LorleTro.Models;
-using VinScanner;
 using Uri = Android.Net.Uri;
 
 namespace VinMobileA

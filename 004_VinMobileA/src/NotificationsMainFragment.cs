@@ -5,14 +5,13 @@ using Android.Views;
 using Android.Widget;
 using System.Collections.Generic;
 using Android.Support.V4.Widget;
-using VinMobile.Services;
 using LorleTro.Models;
 using Android.Content;
 using LorleTro.Models.DashboardObjects;
-using VinMobileA.Common;
 using LorleTro.Common;
 using XHUD;
-using Utils = VinMobileA.Common.Utils;
+using Utils = VinMobileA.Utils;
+using Notification = LorleTro.Models.Notification;
 
 namespace VinMobileA
 {

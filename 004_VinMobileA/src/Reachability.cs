@@ -10,7 +10,7 @@ namespace VinMobileA
 		/// </summary>
 		public static bool IsConnected;
 
-		public static bool GetConnectionStatus(bool showdialog)
+		public static bool GetConnectionStatus(bool showdialog = true, bool ignoreWifiNotAssociated = false)
 		{
 			var connectivityManager = (ConnectivityManager)App.RootActivity.GetSystemService(Android.Content.Context.ConnectivityService);
 			var activeConnection = connectivityManager.ActiveNetworkInfo;

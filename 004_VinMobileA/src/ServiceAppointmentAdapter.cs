@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using VinMobile;
 using LorleTro.Models;
 
 namespace VinMobileA

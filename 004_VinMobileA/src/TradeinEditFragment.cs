@@ -5,7 +5,7 @@ using Android.Content;
 using Android.Widget;
 using Android.Views;
 using LorleTro.Models;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using VinMobileA.Views.Tradeins;
 using Android.Media;
 using System.Threading.Tasks;
@@ -441,6 +441,14 @@ namespace VinMobileA
             DidDelete = true;
             Utils.PopFragment(this);
             return true;
+        }
+
+        private void HandleScanResult(string vin)
+        {
+            if (string.IsNullOrEmpty(vin)) return;
+            mediaPlayer?.Start();
+            txtVIN.Text = vin;
+            DoDecode(vin);
         }
 
         private void InitBeepSound()

@@ -7,7 +7,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using LorleTro.Models;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using LorleTro.Common.Model;
 
 namespace VinMobileA

@@ -19,12 +19,12 @@ namespace VinMobileA
 	/// </summary>
 	public class UserAlertTaskDetailAdapter : ArrayAdapter<VinTask>
 	{
-		public UserAlertTaskDetailAdapter(Context context, int textViewResourceId, List<VinTask> _items, bool showStatus)
+		public UserAlertTaskDetailAdapter(Context context, int textViewResourceId, List<VinTask> _items, bool asDismissed = false)
 			: base(context, textViewResourceId, _items)
 		{
 			Owner = (Activity)context;
 			Tasks = _items;
-			this.showStatus = showStatus;
+			this.showStatus = asDismissed;
 		}
 
 		public event EventHandler<int> Clicked;

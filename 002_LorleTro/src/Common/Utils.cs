@@ -274,7 +274,7 @@ namespace LorleTro.Common
         /// <summary>
         /// Splits at the first whitespace after trimming. A single word goes wholly to firstname,
         /// leaving lastname empty. For "Mary Ann Smith", firstname is "Mary" and lastname holds
-        /// everything from the separating space on.
+        /// the rest, "Ann Smith".
         /// </summary>
         public static void Splitname(string name, out string firstname, out string lastname)
         {
@@ -287,7 +287,7 @@ namespace LorleTro.Common
             int i;
             for (i = 0; (i < name.Length) && !Char.IsWhiteSpace(name[i]); i++) ;
             firstname = name.Substring(0, i).TrimEnd();
-            lastname = name.Substring(i);
+            lastname = name.Substring(i).TrimStart();
         }
 
         #endregion string methods

@@ -9,7 +9,6 @@ using Android.Widget;
 using System.Threading.Tasks;
 using AndHUD = XHUD.HUD;
 using LorleTro.Common.Model;
-using VinMobile.ServiceLayer;
 using LorleTro.Models;
 
 

@@ -7,7 +7,7 @@ using Android.Text;
 using LorleTro.Common;
 using Android.Graphics;
 
-namespace SyleLin
+namespace VinMobileA
 {
     /// <summary>
     /// Shows customer search results in one of two layouts; QuickSearch has to be set before the

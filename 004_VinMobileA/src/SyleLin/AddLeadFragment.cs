@@ -14,7 +14,7 @@ using LorleTro.Common.Model;
 using LorleTro.Enums;
 using LorleTro.Models;
 
-namespace SyleLin {
+namespace VinMobileA {
 	internal class AddLeadFragment : Fragment {
 		private const string LeadTypeId_WalkIn = "2";
 

@@ -5,7 +5,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using LorleTro.Models.DashboardObjects;
 
-namespace SyleLin
+namespace VinMobileA
 {
     /// <summary>
     /// Lists lead messages by time and message type; items come from BaseListAdapter.

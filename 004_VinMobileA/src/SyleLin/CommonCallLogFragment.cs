@@ -20,7 +20,7 @@ using LorleTro.Enums;
 
 using XHUD;
 
-namespace SyleLin {
+namespace VinMobileA {
 	public class CommonCallLogFragment : Android.App.Fragment {
 
 		public Customer Customer;

@@ -6,7 +6,7 @@ using Android.Widget;
 using System.Collections.Generic;
 using LorleTro.Models.DashboardObjects;
 
-namespace SyleLin
+namespace VinMobileA
 {
     /// <summary>
     /// Lists lead messages as the time on the first line and the first part of the content on the

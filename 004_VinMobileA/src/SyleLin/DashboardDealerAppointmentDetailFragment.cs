@@ -9,8 +9,9 @@ using LorleTro.Common;
 using LorleTro.Enums;
 using LorleTro.Models;
 using LorleTro.Models.DashboardObjects;
+using Appointment = LorleTro.Models.DashboardObjects.Appointment;
 
-namespace SyleLin
+namespace VinMobileA
 {
     /// <summary>
     /// Shows one appointment and its customer's contact details; Appointment must be set before the

@@ -10,7 +10,7 @@ using LorleTro.Models;
 using Android.Webkit;
 using LorleTro.Common;
 
-namespace SyleLin
+namespace VinMobileA
 {
 	public class EmailDetailFragment : Fragment
 	{

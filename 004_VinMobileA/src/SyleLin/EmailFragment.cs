@@ -13,7 +13,7 @@ using Android.Content.PM;
 using Android.Webkit;
 using Java.Interop;
 
-namespace SyleLin
+namespace VinMobileA
 {
 	public class EmailFragment : Fragment
 	{

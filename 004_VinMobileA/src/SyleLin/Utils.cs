@@ -22,11 +22,10 @@ using LorleTro.Common.Model.Enums;
 using LorleTro.Models;
 using LorleTro.Models.DashboardObjects;
 
-using SyleLin.Controls;
-using SyleLin.Views;
-using SyleLin.Views.Dashboard;
+using VinMobileA.Views;
+using VinMobileA.Views.Dashboard;
 
-namespace SyleLin
+namespace VinMobileA
 {
 	/// <summary>
 	/// Button-touch helpers, call placement, fragment navigation, action bar setup, popups, toasts,
@@ -241,6 +240,8 @@ namespace SyleLin
 			return true;
 		}
 
+		public static string FormatPhone(string phone) => LorleTro.Common.Utils.FormatPhone(phone);
+
 		public static string CreateEmailReplyHeader(string from, DateTime messageDate)
 		{
 			// The date uses the current culture's default DateTime format.
@@ -256,8 +257,8 @@ namespace SyleLin
 			int dealerILMTemplateId,
 			string recipientName,
 			string emailAddress,
-			string subject,
-			string body)
+			string subject = "",
+			string body = "")
 		{
 			// With no address, no email screen is opened.
 			if (string.IsNullOrEmpty(emailAddress))
@@ -280,8 +281,9 @@ namespace SyleLin
 		/// Always replaces layoutPhoneContent. Pass addToBackStack false when Back should not
 		/// return to the current screen.
 		/// </summary>
-		public static void PushFragment(FragmentManager fm, Fragment f, bool addToBackStack = true)
+		public static void PushFragment(FragmentManager fm, Fragment f, bool addToBackStack = true, bool popCurrent = false)
 		{
+			if (popCurrent) fm.PopBackStack();
 			var trans = fm.BeginTransaction();
 			trans.SetCustomAnimations(Resource.Animation.fragment_slide_right_enter, Resource.Animation.fragment_slide_left_exit);
 			trans.Replace(Resource.Id.layoutPhoneContent, f);
@@ -358,7 +360,7 @@ namespace SyleLin
 			reference.CallVoidMethod("setCustomView", new[] { "android.view.View" }, new object[] { null });
 		}
 
-		public static void SetupDefaultActionBar(ActionBar ab, string title, ActionBarNavigationMode navMode)
+		public static void SetupDefaultActionBar(ActionBar ab, string title, ActionBarNavigationMode navMode = ActionBarNavigationMode.Standard)
 		{
 			ab.Title = title;
 			ab.NavigationMode = navMode;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Android.Graphics;
 using Android.Media;
+using Stream = System.IO.Stream;
 
 namespace VinMobileA.Util
 {
@@ -12,7 +13,7 @@ namespace VinMobileA.Util
         /// Decodes on a worker thread, downsampled to fit width by height and rotated upright from
         /// the EXIF orientation. width and height must be non-zero.
         /// </summary>
-        public static Task<Bitmap> ReadFile(string fn, int width, int height)
+        public static Task<Bitmap> ReadFile(this string fn, int width, int height)
         {
             return Task.Factory.StartNew<Bitmap>(() =>
             {

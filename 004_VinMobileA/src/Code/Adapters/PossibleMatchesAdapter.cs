@@ -6,7 +6,6 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 
-using VinMobile.Code.Managers;
 using LorleTro.Common;
 using LorleTro.Models;
 using Object = Java.Lang.Object;

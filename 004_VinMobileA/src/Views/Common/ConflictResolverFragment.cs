@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 
 using LorleTro.Common;
 using LorleTro.Models;
-using VinMobile.Views.Common;
 
 using VinMobileA;
 using VinMobileA.Code.Adapters;

@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using LorleTro.Common.Model.CallTrackingResult;
 using LorleTro.Common;
 using LorleTro.Models;
 using VinMobileA.Views.Common;

@@ -1,7 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Widget;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using LorleTro.Models;
 using System;
 using System.Threading.Tasks;

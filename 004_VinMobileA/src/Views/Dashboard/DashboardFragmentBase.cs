@@ -5,8 +5,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using VinMobile.Enums;
-using VinMobile.Model.Dashboard;
+using LorleTro.Enums;
 using LorleTro.Models;
 using XHUD;
 using Android.Graphics;
@@ -25,7 +24,7 @@ namespace VinMobileA.Views.Dashboard
     {
 		private SwipeRefreshLayout refresh;
 		private TextView dealerNameView;
-		private VinMobile.Enums.DASHBOARD_DATES _dateType;
+		private LorleTro.Enums.DASHBOARD_DATES _dateType;
 
 		private PopupWindow dealerSelectorPopup;
 
@@ -33,9 +32,9 @@ namespace VinMobileA.Views.Dashboard
 		protected abstract int LayoutResId { get; }
 		protected abstract void UpdateDashboardCounts(TDashboard db);
 		protected abstract void InitializeView(View v);
-		protected abstract Task<TDashboard> RequestData(VinMobile.Enums.DASHBOARD_DATES dateType);
+		protected abstract Task<TDashboard> RequestData(LorleTro.Enums.DASHBOARD_DATES dateType);
 
-		protected VinMobile.Enums.DASHBOARD_DATES DateType
+		protected LorleTro.Enums.DASHBOARD_DATES DateType
 		{
 			set { _dateType = value;}
 			get { return _dateType; }

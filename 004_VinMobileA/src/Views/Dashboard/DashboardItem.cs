@@ -5,7 +5,6 @@ using Android.App;
 using Android.Support.V4.App;
 using Java.Lang;
 using LorleTro.Models;
-using VinMobile.Data;
 using LorleTro.Common;
 
 namespace VinMobileA.Views.Dashboard

@@ -3,7 +3,7 @@ using Android.Widget;
 using LorleTro.Models;
 using System.Threading.Tasks;
 using Android.Views;
-using VinMobile.Enums;
+using LorleTro.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -17,11 +17,13 @@ namespace Android.Content.PM
             {
                 if (root != null && rootDir == Device.AppDir) return root;
                 rootDir = Device.AppDir;
-                foreach (var p in new[] { "AndroidManifest.xml", Path.Combine("Properties", "AndroidManifest.xml") })
-                {
-                    var f = Path.Combine(rootDir, p);
-                    if (File.Exists(f)) return root = XDocument.Load(f).Root;
-                }
+                var appDir = Path.GetDirectoryName(Android.Views.ResourceNames.ResourcesDir);
+                foreach (var dir in new[] { rootDir, appDir })
+                    foreach (var p in new[] { "AndroidManifest.xml", Path.Combine("Properties", "AndroidManifest.xml") })
+                    {
+                        var f = Path.Combine(dir ?? "", p);
+                        if (File.Exists(f)) return root = XDocument.Load(f).Root;
+                    }
                 return root = new XElement("manifest");
             }
         }

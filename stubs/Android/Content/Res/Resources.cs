@@ -25,6 +25,7 @@ namespace Android.Content.Res
         internal AssetFileDescriptor(string path) { Path = path; Length = new FileInfo(path).Length; }
         /// <summary>The file's path on the host.</summary>
         public string Path { get; }
+        public Java.IO.FileDescriptor FileDescriptor => new Java.IO.FileDescriptor(Path);
         public long StartOffset => 0;
         public long Length { get; }
         public void Close() { }

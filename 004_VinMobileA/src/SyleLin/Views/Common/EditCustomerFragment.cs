@@ -10,17 +10,14 @@ using Android.Views;
 using Android.Widget;
 using LorleTro.Common;
 using LorleTro.Models;
-using XHUD;
-using LorleTro.Common.Exceptions;
-using LorleTro.Interfaces;
-using SyleLin.Modern;
+using VinMobileA.Modern;
 using Android.Support.V4.App;
 using LorleTro.Common.Model;
-using SyleLin.Code;
+using VinMobileA.Code;
 using LorleTro.Enums;
 using LorleTro.Common.Customers;
 
-namespace SyleLin.Views.Common
+namespace VinMobileA.Views.Common
 {
     public class EditCustomerFragment : Android.App.Fragment, PossibleMatchesFragment.ICallbacks, ConflictResolverFragment.ICallbacks, View.IOnFocusChangeListener
     {
