@@ -24,9 +24,9 @@ namespace LorleTro.Models.DashboardObjects
 
 		public static async Task<List<ShowroomActivity>> Load(DASHBOARD_REPORTS reportType, DASHBOARD_DATES date)
 		{			
-			// Slots follow the report enum order from TOTAL_DESKED_CUSTOMERS; the fourth slot is
-			// empty, so that report builds a URL with an empty path segment.
-			string[] reportUrl = {"desked", "demos", "managertos", String.Empty, "writeups"};
+			// Slots follow the report enum order from TOTAL_DESKED_CUSTOMERS; the last slot (all
+			// visits) is empty, so that report builds a URL with an empty path segment.
+			string[] reportUrl = {"desked", "demos", "managertos", "writeups", String.Empty};
 			var url = string.Format("{0}activities/showroom/{1}/?period={2}", Global.BaseCRMUrl, reportUrl[(int)reportType - (int)DASHBOARD_REPORTS.TOTAL_DESKED_CUSTOMERS], (int)date + 1);
 
 			var json = await RestClient.Request2 (url);
