@@ -123,8 +123,8 @@ namespace VinMobileA
             // The adapter must hold DashboardDealerListItem<Lead> items, as set in BindData, or
             // this cast throws.
             var lead = ((DashboardDealerListItem<Lead>)(lstItems.Adapter).GetItem(e.Position)).Value;
-            var fragment = new CustomerDashboardFragment();
-            fragment.GlobalCustomerId = lead.GlobalCustomerId;
+            var fragment = new DashboardDealerLeadDetailFragment();
+            fragment.Lead = lead;
 
             Utils.PushFragment(FragmentManager, fragment, true);
         }

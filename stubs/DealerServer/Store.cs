@@ -131,8 +131,8 @@ public partial class Service
         {
             ["AutoLeadMessageID"] = m["AutoLeadMessageID"], ["AutoLeadID"] = Int(m, "AutoLeadID"),
             ["LeadMessageTypeID"] = Int(m, "LeadMessageTypeID"), ["LeadMessageTypeName"] = Str(MessageType(m), "Name"),
-            ["MessageField1"] = Str(m, "MessageField1") ?? Str(m, "Subject"), ["MessageField2"] = Str(m, "MessageField2") ?? Str(m, "From"),
-            ["MessageField3"] = Str(m, "MessageField3") ?? Str(m, "To"),
+            ["MessageField1"] = Str(m, "MessageField1") ?? Str(m, "Subject"), ["MessageField2"] = Str(m, "MessageField2") ?? Str(m, "To"),
+            ["MessageField3"] = Str(m, "MessageField3") ?? Str(m, "From"),
             ["MessageContentFirst300"] = content.Length > 300 ? content.Substring(0, 300) : content,
             ["MessageTimeUTC"] = m["MessageTimeUTC"], ["SalesPersonFullName"] = UserName(Int(m, "UserID")),
         };

@@ -123,6 +123,14 @@ namespace Android.Gms.Maps
             Changed?.Invoke();
         }
 
+        /// <summary>A tap on the last marker's info window; false when there is no marker.</summary>
+        public bool ClickInfoWindow()
+        {
+            if (markers.Count == 0) return false;
+            InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(markers[markers.Count - 1]));
+            return true;
+        }
+
         public Marker AddMarker(MarkerOptions options)
         {
             var marker = new Marker("m" + markers.Count, options);
@@ -139,7 +147,7 @@ namespace Android.Gms.Maps
     }
 
     /// <summary>
-    /// Shows its map as a text view that follows the map's camera and markers.
+    /// Shows its map as a text view that follows the map's camera and markers; a tap on it taps the last marker's info window.
     /// </summary>
     public class MapFragment : Fragment
     {
@@ -159,6 +167,7 @@ namespace Android.Gms.Maps
         {
             var view = new TextView(Activity) { Text = Map.ToString() };
             Map.Changed += () => view.Text = Map.ToString();
+            view.Click += (s, e) => Map.ClickInfoWindow();
             return view;
         }
     }

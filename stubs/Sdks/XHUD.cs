@@ -31,9 +31,8 @@ namespace XHUD
 
         public static void ShowToast(string message, MaskType maskType, bool showToastCentered = true, double timeoutMs = 1000)
         {
-            var toast = new Overlay("HUD toast", message, -1, maskType);
-            Open(toast);
-            handler.PostDelayed(() => Close(toast), (long)timeoutMs);
+            // Shown as the device's own toast, which stays on the screen until it has been seen.
+            Android.Widget.Toast.MakeText(Application.Context, message, Android.Widget.ToastLength.Short).Show();
         }
 
         public static void Dismiss()

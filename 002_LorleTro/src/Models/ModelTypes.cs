@@ -84,9 +84,9 @@ namespace LorleTro.Models
         /// </summary>
         public enum MessageTypes
         {
-            Note = 1,
-            Email = 2,
-            InboundEmail = 3,
+            Note = 14,
+            Email = 15,
+            InboundEmail = 1,
         }
     }
 }

@@ -73,7 +73,8 @@ namespace Android.App
             created = true;
             if (!finished) { OnPostCreate(state); FragmentManager.MoveAll(FragmentManager.ActivityCreated); }
         }
-        internal void DoStart() { if (!started) { started = true; OnStart(); FragmentManager.MoveAll(FragmentManager.Started); } }
+        // As Android's performStart: transactions committed in OnCreate run before OnStart.
+        internal void DoStart() { if (!started) { started = true; FragmentManager.ExecutePendingTransactions(); OnStart(); FragmentManager.MoveAll(FragmentManager.Started); } }
         internal void DoRestart() { if (!started) { OnRestart(); DoStart(); } }
         internal void DoResume()
         {

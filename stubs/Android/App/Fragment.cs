@@ -281,6 +281,7 @@ namespace Android.App
                         foreach (var old in active.Where(x => x.added && x.containerId == op.containerId && x != f).ToList())
                         {
                             op.removed.Add(old);
+                            menuChanged |= old.hasMenu;
                             RemoveFragment(old, !reverse && t.addToBackStack);
                         }
                         AddFragment(f, op.containerId, op.tag);
@@ -306,7 +307,7 @@ namespace Android.App
                         break;
                 }
                 if (reverse && op.kind == OpKind.Replace)
-                    foreach (var old in op.removed) AddFragment(old, old.containerId, old.Tag);
+                    foreach (var old in op.removed) { AddFragment(old, old.containerId, old.Tag); menuChanged |= old.hasMenu; }
                 if (reverse && op.kind == OpKind.Replace) op.removed.Clear();
                 menuChanged |= f.hasMenu;
             }

@@ -113,7 +113,12 @@ namespace Android.Content
             r.service.OnDestroy();
         }
 
-        internal static void Reset() => running.Clear();
+        // The process ends: its services go with it (OnDestroy lets them drop what outlives the host's tables).
+        internal static void Reset()
+        {
+            foreach (var r in running.Values.ToList()) r.service.OnDestroy();
+            running.Clear();
+        }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object

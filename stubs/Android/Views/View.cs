@@ -94,10 +94,14 @@ namespace Android.Views
         public bool LongClickable { get; set; }
         public bool RequestFocus() { SetFocus(true); return true; }
         public void ClearFocus() => SetFocus(false);
+        static View focused;
         void SetFocus(bool f)
         {
             if (IsFocused == f) return;
             IsFocused = f;
+            var previous = focused;
+            if (f) focused = this; else if (focused == this) focused = null;
+            if (f && previous != null && previous != this) previous.SetFocus(false);
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true, f));
             focusListener?.OnFocusChange(this, f);
         }

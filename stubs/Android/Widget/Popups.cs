@@ -91,6 +91,12 @@ namespace Android.Widget
         public void AnimateClose() => Close();
         public void Toggle() { if (IsOpened) Close(); else Open(); }
         public void AnimateToggle() => Toggle();
+        // With a handle and a content child, a tap on the handle opens or closes the drawer.
+        public override void AddView(View child, int index)
+        {
+            base.AddView(child, index);
+            if (ChildCount == 2) GetChildAt(0).Click += (s, e) => AnimateToggle();
+        }
     }
 }
 

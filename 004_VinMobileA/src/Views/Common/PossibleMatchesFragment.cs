@@ -138,7 +138,8 @@ namespace VinMobileA.Views.Common {
         }
 
         public void OnConflictsResolved(CustomerSave customer) {
-            Utils.PopFragment(this);
+            if (FragmentManager != null)
+                Utils.PopFragment(this);
             // The reconciled values are copied onto the chosen match before the host receives it.
             customer.ApplyTo(selectedCustomer);
             Callbacks.OnDuplicateResolved(selectedCustomer);

@@ -1,0 +1,272 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android.App;
+using Android.Views;
+using LorleTro.Common;
+using LorleTro.Models;
+using Xunit;
+
+namespace VinMobile.Tests
+{
+    /// <summary>The app on a server of its own: these jobs add, merge, visit and reactivate.</summary>
+    public class CustomerJobFixture : AppFixture
+    {
+        static readonly Lazy<string> Own = new Lazy<string>(() =>
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = DealerServer.Start(url);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.StopAsync().Wait();
+            return url;
+        });
+
+        public CustomerJobFixture()
+        {
+            WebRequest.DefaultWebProxy = new WebProxy(Own.Value) { BypassProxyOnLocal = true };
+        }
+    }
+
+    /// <summary>J26-J36, J47, J48: finding, adding, merging and working a customer from the dashboard.</summary>
+    [Collection("LibraryGlobals")]
+    public class CustomerJobTests : IClassFixture<CustomerJobFixture>
+    {
+        readonly CustomerJobFixture app;
+
+        public CustomerJobTests(CustomerJobFixture app) { this.app = app; }
+
+        string X(string command) { var r = app.Execute(command); System.IO.File.AppendAllText("/tmp/jobs-customers/t.log", "> " + command + "\n" + r); return r; }
+
+        // A new process: the app's search-menu switch starts on, as its static field does.
+        void Start(string user, string password)
+        {
+            typeof(VinMobileA.MainApp).Assembly.GetType("VinMobileA.App").GetField("ShowSearchActionMenu").SetValue(null, true);
+            app.Boot();
+            app.LogIn(user, password);
+        }
+
+        // Signs in and opens the Customers screen (drawer row 2).
+        string Customers(string user = "jsmith", string password = "Sales#2024")
+        {
+            Start(user, password);
+            X("menu home");
+            return X("pick lstmenu 2");
+        }
+
+        // The search runs 750 ms after typing stops.
+        string Search(string text) { X("type txtSearch " + text); System.Threading.Thread.Sleep(800); return X("wait"); }
+
+        string Dash(string lastName) { Customers(); Search(lastName); return X("pick lst 0"); }
+
+        // Rows built from one layout repeat their ids: taps the n-th.
+        string TapNth(string id, int n)
+        {
+            Device.Post(() => Screen.Tap(Screen.Walk(Device.RootView).Where(v => Screen.IdName(v) == id).ElementAt(n)));
+            return X("wait");
+        }
+
+        // The manual add form, filled with a name.
+        string NewCustomerForm(string first, string last, string user = "jsmith", string password = "Sales#2024")
+        {
+            Customers(user, password);
+            X("menu mnuAdd");
+            X("tap Manual Add");
+            X("type txtNameFirst " + first);
+            return X("type txtNameLast " + last);
+        }
+
+        [Fact]
+        public void J26_Search_ListsRows_OtherRepsGreyAndClosed()
+        {
+            Customers("lbrooks", "Sales#2026");
+            var s = Search("Ca");
+            Assert.Contains("#textCustomerNameAddCustomer \"Emily Carter\" disabled", s);
+            Assert.Contains("#textCustomerDetail1AddCustomer \"emily.carter@mail.example\" disabled", s);
+            Assert.Contains("#textCustomerNameAddCustomer \"Robert Hughes\"\n", s);
+            Assert.Contains("#textCustomerDetail3AddCustomer \"Lead Status: Active\"", s);
+            Assert.DoesNotContain("#customerDashboardName", X("pick lst 0"));
+            Assert.Contains("#customerDashboardName \"Robert Hughes\"", X("pick lst 1"));
+        }
+
+        [Fact]
+        public void J27_QuickSearch_CustomersAndVehicles_RowOpensDashboard()
+        {
+            Start("jsmith", "Sales#2024");
+            X("menu menu_search");
+            var s = Search("zz");
+            Assert.Contains("-- toast: No Customers Found.  Please change your search criteria and try again.", s);
+            s = Search("an");
+            Assert.Contains("#textCustomerName \"Robert Hughes\"", s);
+            Assert.Contains("#textCustomerDetail1 \"77 Elm St\"", s);
+            X("tap rbVehicleSearch");
+            s = Search("20");
+            Assert.Contains("#inventory_row_description \"2021 Ford F-150 XLT\"", s);
+            Assert.Contains("#inventory_row_description \"2024 Honda CR-V EX-L\"", s);
+            X("tap rbCustomerSearch");
+            Assert.Contains("#customerDashboardName \"Robert Hughes\"", X("pick lstSearch 0"));
+        }
+
+        [Fact]
+        public void J28_AddCustomer_FormThenLead_SavedAndDashboardOpens()
+        {
+            NewCustomerForm("Dana", "Whitfield");
+            X("type txtEmail dana@bad");
+            Assert.Contains("-- toast: Invalid Email Address: dana@bad is  invalid.", X("type txtCell 6085550177"));
+            X("type txtEmail dana@mail.example");
+            X("pick spinnerState 50");
+            var s = X("tap btnDone");
+            Assert.Contains("#tv \"Select Lead Source\"", s);
+            Assert.Contains("#tv \"Jake Smith\"", s);
+            Assert.Contains("[1] TextView \"AutoTrader\"", TapNth("item_button", 0));
+            X("pick lst 1");
+            Assert.Contains("\"Internet\"", TapNth("item_button", 1));
+            X("pick lst 0");
+            s = X("tap action_done");
+            Assert.Contains("-- toast: Customer added", s);
+            Assert.Contains("#customerDashboardName \"Dana Whitfield\"", s);
+            Assert.Contains("#customerDashboardTextContact \" (608) 555-0177\"", s);
+            var saved = Customer.Load("Whitfield", 1).Result.Single();
+            Assert.Equal(("dana@mail.example", "WI"), (saved.Email, saved.State));
+        }
+
+        [Fact]
+        public void J28_AddCustomer_RefusedWithoutPermission()
+        {
+            Customers("tnguyen", "Sales#2025");
+            var s = X("menu mnuAdd");
+            Assert.Contains("-- AlertDialog \"Error\"\n  You do not have permission to add customers.", s);
+            Assert.DoesNotContain("#txtNameFirst", X("button OK"));
+        }
+
+        [Fact]
+        public void J29_J31_PickAMatch_ResolveFieldByField_SavesTheCustomer()
+        {
+            NewCustomerForm("Priya", "Patel");
+            X("type txtCompany Patel Design");
+            X("type txtEmail priya@pateldesign.example");
+            var s = X("tap btnFindCustomers");
+            Assert.Contains("#Email1 \"priya@pateldesign.example\"", s);
+            Assert.Contains("#Email1 \"priya.patel@mail.example\"", s);
+            Assert.Contains("#SalesRep1 \"Jake Smith\"", s);
+            s = X("pick MatchList 0");
+            Assert.Contains("#Page \"1 of ", s);
+            while (s.Contains("ResolveNext")) s = X("menu ResolveNext");
+            // the new address as primary, the stored one as alternate
+            TapNth("optionPrimary", 0);
+            TapNth("optionAlternate", 2);
+            s = X("menu ResolveDone");
+            Assert.Contains("-- toast: Customer saved", s);
+            Assert.Contains("#customerDashboardName \"Priya Patel\"", s);
+            var c = Customer.Load(1003).Result;
+            Assert.Equal(("priya@pateldesign.example", "priya.patel@mail.example"), (c.Email, c.EmailAlt));
+        }
+
+        [Fact]
+        public void J29_CreateNewLead_GoesToTheLeadStep()
+        {
+            NewCustomerForm("Emily", "Carter");
+            var s = X("tap btnDone");
+            Assert.Contains("#SalesRep1 \"Jake Smith\"", s);
+            Assert.Contains("#tv \"Select Lead Source\"", X("tap CreateNewLead"));
+        }
+
+        [Fact]
+        public void J29_OwnershipRule_RefusesAnotherRepsCustomer()
+        {
+            NewCustomerForm("Emily", "Carter", "lbrooks", "Sales#2026");
+            Global.PreventMobileTakingOwnership = true;
+            X("tap btnDone");
+            var s = X("pick MatchList 0");
+            Assert.Contains("-- AlertDialog \"Cannot Complete Action\"\n  This customer is assigned to a different sales rep.", s);
+            Assert.DoesNotContain("#Page", s);
+        }
+
+        [Fact]
+        public void J30_LicenceScan_RefusedByTheScanner_ManualAddGoesOn()
+        {
+            Customers();
+            var s = X("menu mnuAdd");
+            Assert.Contains("[0] Scan Driver's License", s);
+            s = X("tap Scan Driver's License");
+            Assert.Contains("-- toast: The license scanner's license key is not valid.", s);
+            X("menu mnuAdd");
+            Assert.Contains("#txtNameFirst", X("tap Manual Add"));
+            Search("Carter");
+            X("pick lst 0");
+            Assert.Contains("-- toast: The license scanner's license key is not valid.", X("tap customerDashboardBtnScanDLID"));
+        }
+
+        [Fact]
+        public void J32_J35_J36_Dashboard_ContactsLeadAndTabs()
+        {
+            var s = Dash("Johnson");
+            Assert.Contains("#customerDashboard_leadStatusLabel \"Sold - Internet - ", s);
+            Assert.Contains("#customerDashboardTextContact \" (608) 555-4567\"", s);
+            Assert.Contains("#customerDashboardTextContact \" marcus.j@mail.example\"", s);
+            Assert.Contains("#customerDashboardTextPrefix \"32 Oak Ln", s);
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Start BeBack\"", s);
+            s = X("tap customerDashboardBtnSale");
+            Assert.Contains("#dealNumber \"D-88213\"", s);
+            Assert.Contains("#VIN \"7FARS4H71RE004411\"", s);
+            X("back");
+            s = X("tap customerDashboardBtnLead");
+            Assert.Contains("#textSource \"Dealer Website\"", s);
+            Assert.Contains("#textStatus \"Sold\"", s);
+            X("back");
+            Assert.Contains("#customerDashboardName \"Marcus Johnson\"", X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
+        }
+
+        [Fact]
+        public void J33_Call_TrackedThroughTheServer_OrDialledDirectly()
+        {
+            Dash("Carter");
+            var before = AutoLeadNotesAndHistory.Load(1001).Result.Count;
+            var s = TapNth("customerDashboardImagePhone", 0);
+            Assert.DoesNotContain("-> intent", s);
+            Assert.Equal(before + 1, AutoLeadNotesAndHistory.Load(1001).Result.Count);
+            Global.CallTrackingEnabled = false;
+            Assert.Contains("-> intent android.intent.action.CALL tel:6085551234", TapNth("customerDashboardImagePhone", 0));
+        }
+
+        [Fact]
+        public void J34_Edit_SavedAndShownBack()
+        {
+            Dash("Hughes");
+            var s = X("tap customerDashboardBtnEdit");
+            Assert.Contains("#txtStreet \"77 Elm St\"", s);
+            X("type txtCity Verona");
+            X("type txtEmailAlt rob@bad");
+            Assert.Contains("-- toast: Invalid Email Address: rob@bad is  invalid.", X("type txtZip 53593"));
+            X("type txtEmailAlt rob.hughes@mail.example");
+            s = X("tap btnDone");
+            Assert.Contains("-- toast: Customer saved", s);
+            Assert.Contains("#customerDashboardTextPrefix \"77 Elm St\r\\nVerona, WI 53593\"", s);
+            Assert.Equal("rob.hughes@mail.example", Customer.Load(1002).Result.EmailAlt);
+        }
+
+        [Fact]
+        public void J47_BeBackVisit_StartsOnce_RefusedForLostLead()
+        {
+            var s = Dash("Patel");
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Start BeBack\"", s);
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", X("tap customerDashboardBtnShowroom"));
+            Assert.Contains("-- toast: An open showroom visit already exists", X("tap customerDashboardBtnShowroom"));
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
+        }
+
+        [Fact]
+        public void J48_ReactivateLostLead()
+        {
+            var s = Dash("Olsen");
+            Assert.Contains("#customerDashboard_leadStatusLabel \"Lost - Phone - ", s);
+            Assert.Contains("-- toast: Cannot create visit for a Lost or Bad lead", X("tap customerDashboardBtnShowroom"));
+            s = X("tap customerDashboard_ReacivateBtn");
+            Assert.Contains("#customerDashboard_leadStatusLabel \"Active - Phone - ", s);
+            Assert.DoesNotContain("#customerDashboard_ReacivateBtn", s);
+            Assert.Equal("Active", CustomerDashboard.Load(1005).Result.Customer.LeadStatusTypeName);
+        }
+    }
+}
