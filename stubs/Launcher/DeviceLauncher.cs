@@ -17,6 +17,7 @@ namespace Launcher
     {
         static int intentsShown, errorsShown, httpInFlight;
         static DateTime lastAnswer;
+        static int settledOperations;
         static List<(System.Reflection.FieldInfo, object)> startState;
 
         static DeviceLauncher() { DiagnosticListener.AllListeners.Subscribe(new HttpWatch()); }
@@ -34,28 +35,36 @@ namespace Launcher
             public void OnError(Exception error) { }
         }
 
-        /// <summary>Runs the UI thread until nothing is queued, no HTTP request is in flight and the last answer is 300 ms old (its reading and parsing done), or the device's timeout passes.</summary>
+        /// <summary>
+        /// Runs the UI thread until nothing is queued, no HTTP request is in flight, the last answer is 300 ms old (read and parsed)
+        /// and no async handler started since the last idle is still going (one that waits 2 s with nothing happening awaits the user).
+        /// </summary>
         public static void RunUntilIdle()
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(Device.TimeoutMilliseconds);
+            bool stalled = false;
             while (true)
             {
                 Device.RunUntilIdle();
-                if (DateTime.UtcNow >= deadline) return;
-                if (Volatile.Read(ref httpInFlight) > 0) { SpinWait.SpinUntil(() => Volatile.Read(ref httpInFlight) == 0, Math.Max(0, (int)(deadline - DateTime.UtcNow).TotalMilliseconds)); continue; }
+                if (DateTime.UtcNow >= deadline) break;
+                if (Volatile.Read(ref httpInFlight) > 0) { SpinWait.SpinUntil(() => Volatile.Read(ref httpInFlight) == 0, Math.Max(0, (int)(deadline - DateTime.UtcNow).TotalMilliseconds)); stalled = false; continue; }
                 var wait = (int)(lastAnswer.AddMilliseconds(300) - DateTime.UtcNow).TotalMilliseconds;
-                if (wait <= 0) return;
-                Thread.Sleep(wait);
+                if (wait > 0) { Thread.Sleep(wait); continue; }
+                if (Device.PendingOperations <= settledOperations || stalled) break;
+                stalled = !SpinWait.SpinUntil(() => Device.PendingOperations <= settledOperations || Volatile.Read(ref httpInFlight) > 0, 2000);
             }
+            settledOperations = Device.PendingOperations;
         }
 
         /// <summary>A fresh start: data folder and preference seeds set, the JNI runtime started, the app's Application and launcher activity run until idle. Returns the screen.</summary>
         public static string Boot(string dataDir, IDictionary<string, string> prefs = null)
         {
             Device.Reset();
-            intentsShown = errorsShown = 0;
+            intentsShown = errorsShown = settledOperations = 0;
             foreach (var (f, v) in startState ??= StartState()) f.SetValue(null, v == null || v is string || v.GetType().IsPrimitive ? v : Activator.CreateInstance(f.FieldType));
             Device.DataDir = Path.GetFullPath(dataDir);
+            // The app's own files folder (SpecialFolder.Personal) is the data folder, as on a device.
+            System.Environment.SetEnvironmentVariable("HOME", Device.DataDir);
             Device.Prefs.Clear();
             foreach (var p in prefs ?? new Dictionary<string, string>()) Device.Prefs[p.Key] = p.Value;
             LorleTro.Common.Controller.ImageQueuePersistor.DatabasePath = Path.Combine(Device.DataDir, "imagequeue.db");
@@ -94,11 +103,11 @@ namespace Launcher
             };
             Device.Post(() => { try { act(); } catch (Exception e) { message = verb + " failed: " + e.Message; } });
             RunUntilIdle();
-            if (verb == "date" && message == null && Dialogs<DatePickerDialog>().FirstOrDefault() is DatePickerDialog dp)
+            if (verb == "date" && message == null)
             {
-                var d = DateTime.ParseExact(rest, "yyyy-MM-dd", null);
-                Device.Post(() => dp.Pick(d));
-                RunUntilIdle();
+                var dp = Dialogs<DatePickerDialog>().FirstOrDefault();
+                if (dp == null) message = "no date picker opened";
+                else { var d = DateTime.ParseExact(rest, "yyyy-MM-dd", null); Device.Post(() => dp.Pick(d)); RunUntilIdle(); }
             }
             return Render(message);
         }

@@ -1,15 +1,34 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Launcher;
+using Microsoft.AspNetCore.Builder;
 
 namespace VinMobile.Tests
 {
     /// <summary>
-    /// The server stand-in plus the app booted as the launcher does, in a fresh data folder, pointed
-    /// at the plain-http server choice; tests drive it with the launcher's commands.
+    /// A server stand-in of the test class's own (a fresh store from the seed, so classes don't see
+    /// each other's changes) plus the app booted as the launcher does, in a fresh data folder,
+    /// pointed at the plain-http server choice; tests drive it with the launcher's commands.
     /// </summary>
-    public class AppFixture : ServerFixture
+    public class AppFixture : ServerFixture, IDisposable
     {
+        readonly WebApplication server;
+
+        public AppFixture()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server = DealerServer.Start(Url);
+            WebRequest.DefaultWebProxy = new WebProxy(Url) { BypassProxyOnLocal = true };
+        }
+
+        public new string Url { get; private set; }
+
         public string Boot()
         {
             var dir = Path.Combine(Path.GetTempPath(), "vinmobile-test-" + Path.GetRandomFileName());
@@ -27,6 +46,11 @@ namespace VinMobile.Tests
             Execute("type user " + user);
             Execute("type pass " + password);
             return Execute("tap login");
+        }
+
+        public void Dispose()
+        {
+            server.StopAsync().Wait();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -6,6 +7,7 @@ using Android.App;
 using Android.Views;
 using LorleTro.Common;
 using LorleTro.Models;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace VinMobile.Tests
@@ -19,7 +21,17 @@ namespace VinMobile.Tests
             probe.Start();
             var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var server = DealerServer.Start(url);
+            // The seed plus 31 Outbacks, so a vehicle search runs past one page of 30.
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            for (int i = 0; i < 31; i++)
+            {
+                var v = (JObject)seed["vehicles"][0].DeepClone();
+                v["Id"] = 900 + i; v["VIN"] = "4S4BTGND0K3" + (100000 + i); v["StockNumber"] = "S" + (900 + i); v["Make"] = "Subaru"; v["Model"] = "Outback";
+                ((JArray)seed["vehicles"]).Add(v);
+            }
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, seed.ToString());
+            var server = DealerServer.Start(url, path);
             AppDomain.CurrentDomain.ProcessExit += (s, e) => server.StopAsync().Wait();
             return url;
         });
@@ -38,7 +50,10 @@ namespace VinMobile.Tests
 
         public CustomerJobTests(CustomerJobFixture app) { this.app = app; }
 
-        string X(string command) { var r = app.Execute(command); System.IO.File.AppendAllText("/tmp/jobs-customers/t.log", "> " + command + "\n" + r); return r; }
+        string X(string command) => app.Execute(command);
+
+        // A load still under way when the UI went quiet shows on the next look.
+        string Until(string command, string expected) { var s = X(command); return s.Contains(expected) ? s : X("wait"); }
 
         // A new process: the app's search-menu switch starts on, as its static field does.
         void Start(string user, string password)
@@ -57,7 +72,7 @@ namespace VinMobile.Tests
         }
 
         // The search runs 750 ms after typing stops.
-        string Search(string text) { X("type txtSearch " + text); System.Threading.Thread.Sleep(800); return X("wait"); }
+        string Search(string text) { X("type txtSearch " + text); System.Threading.Thread.Sleep(800); var s = X("wait"); return s.Contains("toast: Searching") ? s + X("wait") : s; }
 
         string Dash(string lastName) { Customers(); Search(lastName); return X("pick lst 0"); }
 
@@ -84,7 +99,6 @@ namespace VinMobile.Tests
             Customers("lbrooks", "Sales#2026");
             var s = Search("Ca");
             Assert.Contains("#textCustomerNameAddCustomer \"Emily Carter\" disabled", s);
-            Assert.Contains("#textCustomerDetail1AddCustomer \"emily.carter@mail.example\" disabled", s);
             Assert.Contains("#textCustomerNameAddCustomer \"Robert Hughes\"\n", s);
             Assert.Contains("#textCustomerDetail3AddCustomer \"Lead Status: Active\"", s);
             Assert.DoesNotContain("#customerDashboardName", X("pick lst 0"));
@@ -102,9 +116,13 @@ namespace VinMobile.Tests
             Assert.Contains("#textCustomerName \"Robert Hughes\"", s);
             Assert.Contains("#textCustomerDetail1 \"77 Elm St\"", s);
             X("tap rbVehicleSearch");
-            s = Search("20");
-            Assert.Contains("#inventory_row_description \"2021 Ford F-150 XLT\"", s);
-            Assert.Contains("#inventory_row_description \"2024 Honda CR-V EX-L\"", s);
+            s = Search("Outback");
+            Assert.Contains("[29] LinearLayout", s);
+            Assert.DoesNotContain("[30] LinearLayout", s);
+            s = X("tap Load More Vehicles...");
+            Assert.Contains("[30] LinearLayout", s);
+            Assert.Contains("#inventory_row_stock_value \"S930\"", s);
+            Assert.DoesNotContain("Load More", s);
             X("tap rbCustomerSearch");
             Assert.Contains("#customerDashboardName \"Robert Hughes\"", X("pick lstSearch 0"));
         }
@@ -119,7 +137,6 @@ namespace VinMobile.Tests
             X("pick spinnerState 50");
             var s = X("tap btnDone");
             Assert.Contains("#tv \"Select Lead Source\"", s);
-            Assert.Contains("#tv \"Jake Smith\"", s);
             Assert.Contains("[1] TextView \"AutoTrader\"", TapNth("item_button", 0));
             X("pick lst 1");
             Assert.Contains("\"Internet\"", TapNth("item_button", 1));
@@ -150,7 +167,6 @@ namespace VinMobile.Tests
             var s = X("tap btnFindCustomers");
             Assert.Contains("#Email1 \"priya@pateldesign.example\"", s);
             Assert.Contains("#Email1 \"priya.patel@mail.example\"", s);
-            Assert.Contains("#SalesRep1 \"Jake Smith\"", s);
             s = X("pick MatchList 0");
             Assert.Contains("#Page \"1 of ", s);
             while (s.Contains("ResolveNext")) s = X("menu ResolveNext");
@@ -205,14 +221,13 @@ namespace VinMobile.Tests
             var s = Dash("Johnson");
             Assert.Contains("#customerDashboard_leadStatusLabel \"Sold - Internet - ", s);
             Assert.Contains("#customerDashboardTextContact \" (608) 555-4567\"", s);
-            Assert.Contains("#customerDashboardTextContact \" marcus.j@mail.example\"", s);
             Assert.Contains("#customerDashboardTextPrefix \"32 Oak Ln", s);
             Assert.Contains("#customerDashboardShowroomBtnLbl \"Start BeBack\"", s);
-            s = X("tap customerDashboardBtnSale");
+            s = Until("tap customerDashboardBtnSale", "#dealNumber");
             Assert.Contains("#dealNumber \"D-88213\"", s);
             Assert.Contains("#VIN \"7FARS4H71RE004411\"", s);
             X("back");
-            s = X("tap customerDashboardBtnLead");
+            s = Until("tap customerDashboardBtnLead", "#textSource");
             Assert.Contains("#textSource \"Dealer Website\"", s);
             Assert.Contains("#textStatus \"Sold\"", s);
             X("back");

@@ -32,10 +32,8 @@ namespace VinMobile.Tests
         [Fact]
         public void WrongPassword_KeepsLoginWithServerMessage()
         {
-            var log = app.Boot();
-            log += app.Execute("type user jsmith"); log += app.Execute("type pass wrong");
-            var screen = app.Execute("tap login");
-            screen = log + screen;
+            app.Boot();
+            var screen = app.LogIn("jsmith", "wrong");
             Assert.Contains("-- Dialog \"Login\"", screen);
             Assert.True(screen.Contains("-- toast: The user name or password is incorrect."), screen);
             Assert.DoesNotContain("#txt_dealer_name", screen);

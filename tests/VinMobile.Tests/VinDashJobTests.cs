@@ -91,6 +91,10 @@ namespace VinMobile.Tests
             var s = X("tap dadv_followup_img");
             Has(s, "tabs: Alerts | New Leads | Replies | *Follow Ups | Overdue Tasks");
             Has(s, "#text_customerName \"Priya Patel\"");
+            X("tap text_customerName");
+            Has(X("pick lstTasks 0"), "-- AlertDialog \"Select Phone Number\"\n  [0] H: (608) 555-3456");
+            X("back");
+            X("back");
             s = Tab(4);
             Has(s, "#text_customerName \"Robert Hughes\"");
             X("back");

@@ -180,6 +180,7 @@ namespace Android.App
         public static void Reset()
         {
             lock (gate) { queue.Clear(); delayed.Clear(); }
+            pendingOperations = 0;
             Current = null; App = null; Application.Context = null;
             Shown.Clear(); SentIntents.Clear(); Errors.Clear();
             ActivityHost.Stack.Clear();
@@ -189,8 +190,14 @@ namespace Android.App
             Android.Content.BroadcastHost.Reset();
         }
 
+        static int pendingOperations;
+        /// <summary>async void methods started on the UI thread that have not finished yet (awaiting work or an answer).</summary>
+        public static int PendingOperations => Volatile.Read(ref pendingOperations);
+
         sealed class UiContext : SynchronizationContext
         {
+            public override void OperationStarted() => Interlocked.Increment(ref pendingOperations);
+            public override void OperationCompleted() => Interlocked.Decrement(ref pendingOperations);
             public override void Post(SendOrPostCallback d, object state) => Device.Post(() => d(state));
             public override void Send(SendOrPostCallback d, object state)
             {
