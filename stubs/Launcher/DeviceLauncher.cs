@@ -60,6 +60,7 @@ namespace Launcher
         public static string Boot(string dataDir, IDictionary<string, string> prefs = null)
         {
             Device.Reset();
+            Com.Elnonix.UAirship.Land();
             intentsShown = errorsShown = settledOperations = 0;
             foreach (var (f, v) in startState ??= StartState()) f.SetValue(null, v == null || v is string || v.GetType().IsPrimitive ? v : Activator.CreateInstance(f.FieldType));
             Device.DataDir = Path.GetFullPath(dataDir);
@@ -88,6 +89,7 @@ namespace Launcher
                 "screen" or "wait" => () => { },
                 "tap" => () => message = Tap(arg),
                 "type" => () => message = OnView(id, v => Screen.Type(v, rest ?? "")),
+                "pick" when id == "actionbar" => () => Device.Current.ActionBar.SetSelectedNavigationItem(int.Parse(rest)),
                 "pick" => () => message = OnView(id, v => Screen.Pick(v, int.Parse(rest))),
                 "longpick" => () => message = OnView(id, v => Screen.LongPick(v, int.Parse(rest))),
                 "check" => () => message = OnView(id, v => Screen.Check(v)),
@@ -127,7 +129,8 @@ namespace Launcher
             }
         }
 
-        // The library's session state (LorleTro.Common.Global) as a new process has it, read from a fresh load of the library.
+        // The library's session state (LorleTro.Common.Global) as a new process has it, read from a fresh load of the library;
+        // the app's own (VinMobileA.App) as it is before the app first runs (a second load of the app would be found by the host's lookups).
         static List<(System.Reflection.FieldInfo, object)> StartState()
         {
             const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
@@ -135,11 +138,15 @@ namespace Launcher
             var context = new System.Runtime.Loader.AssemblyLoadContext("fresh", true);
             var fresh = context.LoadFromAssemblyPath(global.Assembly.Location).GetType(global.FullName);
             var state = global.GetFields(all).Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, fresh.GetField(f.Name, all).GetValue(null))).ToList();
+            var app = typeof(VinMobileA.MainApp).Assembly.GetType("VinMobileA.App");
+            state.AddRange(app.GetFields(all).Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))));
             context.Unload();
             return state;
         }
 
-        static View Find(string idName) => Roots().Select(r => Screen.Find(r, idName)).FirstOrDefault(v => v != null);
+        // A view by id name; one without an id by its type name, as the screen lists it.
+        static View Find(string idName) => Roots().Select(r => Screen.Find(r, idName)).FirstOrDefault(v => v != null)
+            ?? Roots().SelectMany(Screen.Walk).FirstOrDefault(v => Screen.IdName(v) == null && v.GetType().Name == idName);
 
         static IEnumerable<T> Dialogs<T>() where T : Dialog => Device.Shown.OfType<T>().Where(d => d.IsShowing).Reverse();
 
@@ -151,11 +158,14 @@ namespace Launcher
             return null;
         }
 
-        // A view by id name, else a dialog's list item or button by its text, else a shown view with that text.
+        // A view by id name (`ID N`: the N-th shown with that id), else a dialog's list item or button by its text, else an action-bar tab, else a shown view with that text.
         static string Tap(string name)
         {
             if (name == null) return "tap what?";
             var v = Find(name);
+            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(\S+) (\d+)$");
+            if (v == null && nth.Success && Find(nth.Groups[1].Value) != null)
+                v = Roots().SelectMany(Screen.Walk).Where(x => Screen.IdName(x) == nth.Groups[1].Value).ElementAtOrDefault(int.Parse(nth.Groups[2].Value)) ?? throw new ArgumentException("no view " + name);
             if (v != null) return Screen.Tap(v) ? null : "nothing happens on " + name;
             foreach (var d in Dialogs<AlertDialog>())
             {
@@ -163,6 +173,8 @@ namespace Launcher
                 if (i >= 0) { d.PickItem(i); return null; }
                 if (d.Press(name)) return null;
             }
+            var tab = Device.Current?.ActionBar.Tabs.FirstOrDefault(t => t.Text == name);
+            if (tab != null) { tab.Select(); return null; }
             v = Roots().SelectMany(Screen.Walk).FirstOrDefault(x => x is TextView t && t.Text == name);
             if (v == null) return "no view named " + name;
             return Screen.Tap(v) ? null : "nothing happens on " + name;
@@ -230,6 +242,8 @@ namespace Launcher
                     if (bar.Title != null) sb.Append(" \"").Append(bar.Title).Append('"');
                     if (bar.Subtitle != null) sb.Append(" (").Append(bar.Subtitle).Append(')');
                     if (bar.TabCount > 0) sb.Append(" tabs: ").Append(string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
+                    if (bar.NavigationMode == ActionBarNavigationMode.List && bar.NavigationAdapter != null)
+                        sb.Append(" list: ").Append(string.Join(" | ", Enumerable.Range(0, bar.NavigationAdapter.Count).Select(i => (i == bar.SelectedNavigationIndex ? "*" : "") + bar.NavigationAdapter.GetItem(i))));
                     if (Device.Menu is MenuBuilder m && m.Items.Any(i => i.IsVisible))
                         sb.Append(" menu: ").Append(string.Join(", ", m.Items.Where(i => i.IsVisible).Select(i => ResourceNames.IdName(i.ItemId) ?? i.Title)));
                 }

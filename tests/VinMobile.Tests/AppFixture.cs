@@ -29,9 +29,10 @@ namespace VinMobile.Tests
 
         public new string Url { get; private set; }
 
-        public string Boot()
+        /// <summary>A new process, on a data folder of its own or the given one (kept between boots, as the device keeps it).</summary>
+        public string Boot(string dir = null)
         {
-            var dir = Path.Combine(Path.GetTempPath(), "vinmobile-test-" + Path.GetRandomFileName());
+            dir ??= Path.Combine(Path.GetTempPath(), "vinmobile-test-" + Path.GetRandomFileName());
             return DeviceLauncher.Boot(dir, new Dictionary<string, string> { { "ServerEnv", "http://wsvc.qa.example/" } });
         }
 

@@ -1,27 +1,17 @@
 using System;
 using System.Linq;
-using System.Net;
 using Android.App;
-using Android.Views;
 using Xunit;
 
 namespace VinMobile.Tests
 {
-    /// <summary>The app on a server of its own: the saves made here leave the shared server's data alone.</summary>
-    public class CustomerItemFixture : AppFixture
-    {
-        static readonly Lazy<string> Own = new Lazy<string>(() => DealerServer.Start("http://127.0.0.1:0").Urls.First());
-
-        public CustomerItemFixture() { WebRequest.DefaultWebProxy = new WebProxy(Own.Value) { BypassProxyOnLocal = true }; }
-    }
-
     /// <summary>J37-J46, J49-J54, J56, J58, J59: a customer's items, each reached from the customer dashboard.</summary>
     [Collection("LibraryGlobals")]
-    public class CustomerItemJobTests : IClassFixture<CustomerItemFixture>
+    public class CustomerItemJobTests : IClassFixture<AppFixture>
     {
-        readonly CustomerItemFixture app;
+        readonly AppFixture app;
 
-        public CustomerItemJobTests(CustomerItemFixture app) { this.app = app; }
+        public CustomerItemJobTests(AppFixture app) { this.app = app; }
 
         string X(string command) => app.Execute(command);
 
@@ -45,13 +35,6 @@ namespace VinMobile.Tests
             var s = X("type txtSearch " + text);
             for (int i = 0; i < 30 && !s.Contains("#textCustomerName"); i++) { System.Threading.Thread.Sleep(300); s = X("wait"); }
             return X("pick lstSearch 0");
-        }
-
-        // Taps the n-th shown view with this id (rows built from one layout repeat their ids).
-        string TapNth(string id, int n)
-        {
-            Device.Post(() => Screen.Tap(Screen.Walk(Device.RootView).Where(v => Screen.IdName(v) == id).ElementAt(n)));
-            return X("wait");
         }
 
         static string Jpeg()
@@ -148,9 +131,9 @@ namespace VinMobile.Tests
             Assert.Contains("#customerDashboard_ReacivateBtn \"Reactivate\"", Find("Olsen"));
             X("tap customerDashboardBtnReactivate");
             Quiet(X("tap action_done"));
-            TapNth("item_button", 0);
+            X("tap item_button 0");
             X("pick lst 1");
-            TapNth("item_button", 1);
+            X("tap item_button 1");
             X("pick lst 0");
             Has(X("tap action_done"), "-- toast: Lead added", "#customerDashboard_leadStatusLabel \"Active - Internet - ");
         }
@@ -173,9 +156,9 @@ namespace VinMobile.Tests
         {
             Dash(0);
             X("tap customerDashboardBtnNewTask");
-            TapNth("item_button", 0);
+            X("tap item_button 0");
             Assert.Contains("#tvBtnTitle \"Generic\"", X("pick listMain 0"));
-            var s = TapNth("item_button", 1);
+            var s = X("tap item_button 1");
             X("pick listMain " + (s.Substring(s.IndexOf("#listMain")).Split('\n').ToList().FindIndex(l => l.Contains("Lena Brooks")) - 1));
             X("date tvDate 2027-01-15");
             X("tap tvTime");
@@ -193,7 +176,7 @@ namespace VinMobile.Tests
             Dash(0);
             X("tap customerDashboardBtnNewAppt");
             Quiet(X("tap actionbar_done_button"));
-            TapNth("item_button", 0);
+            X("tap item_button 0");
             X("pick popup_list 1");
             X("date tvDate 2027-01-20");
             X("tap tvTime");
@@ -209,12 +192,12 @@ namespace VinMobile.Tests
             Dash(0);
             Assert.Contains("#android:Text2 \"Email Sent\"", X("tap customerDashboardBtnCallLog"));
             Quiet(X("tap ibDone"));
-            for (int i = 0; i < 3; i++) { TapNth("item_button", i); X("pick listViewPopup 0"); }
+            for (int i = 0; i < 3; i++) { X("tap item_button " + i); X("pick listViewPopup 0"); }
             X("type txtDescriptionTextBox Left a message about financing");
             X("pick pagerCallLog 1");
-            TapNth("item_button", 0);
+            X("tap item_button 0");
             X("pick listViewPopup 0");
-            TapNth("item_button", 1);
+            X("tap item_button 1");
             X("pick listViewPopup 1");
             X("date txtDate 2027-02-01");
             X("tap txtTime");
@@ -240,7 +223,7 @@ namespace VinMobile.Tests
         public void J56_EmailRow_ComposesFromTemplate_SentAndListed()
         {
             Dash(0);
-            Assert.Contains("== MainActivity \"Emily Carter\"", TapNth("customerDashboardImagePhone", 1));
+            Assert.Contains("== MainActivity \"Emily Carter\"", X("tap customerDashboardImagePhone 1"));
             Assert.Contains("! nothing happens on actionDone", X("tap actionDone"));
             Assert.Contains("\"Thank you for visiting\"", X("tap Templates"));
             Has(X("tap Thank you for visiting"), "#txtCommonEmail_Subject \"Thank you for visiting Lakeside Motors\"", "Hi Emily");

@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using Android.App;
-using Android.Views;
 using LorleTro.Common;
 using LorleTro.Models;
 using Newtonsoft.Json.Linq;
@@ -55,10 +53,8 @@ namespace VinMobile.Tests
         // A load still under way when the UI went quiet shows on the next look.
         string Until(string command, string expected) { var s = X(command); return s.Contains(expected) ? s : X("wait"); }
 
-        // A new process: the app's search-menu switch starts on, as its static field does.
         void Start(string user, string password)
         {
-            typeof(VinMobileA.MainApp).Assembly.GetType("VinMobileA.App").GetField("ShowSearchActionMenu").SetValue(null, true);
             app.Boot();
             app.LogIn(user, password);
         }
@@ -75,13 +71,6 @@ namespace VinMobile.Tests
         string Search(string text) { X("type txtSearch " + text); System.Threading.Thread.Sleep(800); var s = X("wait"); return s.Contains("toast: Searching") ? s + X("wait") : s; }
 
         string Dash(string lastName) { Customers(); Search(lastName); return X("pick lst 0"); }
-
-        // Rows built from one layout repeat their ids: taps the n-th.
-        string TapNth(string id, int n)
-        {
-            Device.Post(() => Screen.Tap(Screen.Walk(Device.RootView).Where(v => Screen.IdName(v) == id).ElementAt(n)));
-            return X("wait");
-        }
 
         // The manual add form, filled with a name.
         string NewCustomerForm(string first, string last, string user = "jsmith", string password = "Sales#2024")
@@ -137,9 +126,9 @@ namespace VinMobile.Tests
             X("pick spinnerState 50");
             var s = X("tap btnDone");
             Assert.Contains("#tv \"Select Lead Source\"", s);
-            Assert.Contains("[1] TextView \"AutoTrader\"", TapNth("item_button", 0));
+            Assert.Contains("[1] TextView \"AutoTrader\"", X("tap item_button 0"));
             X("pick lst 1");
-            Assert.Contains("\"Internet\"", TapNth("item_button", 1));
+            Assert.Contains("\"Internet\"", X("tap item_button 1"));
             X("pick lst 0");
             s = X("tap action_done");
             Assert.Contains("-- toast: Customer added", s);
@@ -171,8 +160,8 @@ namespace VinMobile.Tests
             Assert.Contains("#Page \"1 of ", s);
             while (s.Contains("ResolveNext")) s = X("menu ResolveNext");
             // the new address as primary, the stored one as alternate
-            TapNth("optionPrimary", 0);
-            TapNth("optionAlternate", 2);
+            X("tap optionPrimary 0");
+            X("tap optionAlternate 2");
             s = X("menu ResolveDone");
             Assert.Contains("-- toast: Customer saved", s);
             Assert.Contains("#customerDashboardName \"Priya Patel\"", s);
@@ -239,11 +228,11 @@ namespace VinMobile.Tests
         {
             Dash("Carter");
             var before = AutoLeadNotesAndHistory.Load(1001).Result.Count;
-            var s = TapNth("customerDashboardImagePhone", 0);
+            var s = X("tap customerDashboardImagePhone 0");
             Assert.DoesNotContain("-> intent", s);
             Assert.Equal(before + 1, AutoLeadNotesAndHistory.Load(1001).Result.Count);
             Global.CallTrackingEnabled = false;
-            Assert.Contains("-> intent android.intent.action.CALL tel:6085551234", TapNth("customerDashboardImagePhone", 0));
+            Assert.Contains("-> intent android.intent.action.CALL tel:6085551234", X("tap customerDashboardImagePhone 0"));
         }
 
         [Fact]

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.App;
-using Android.Views;
-using Launcher;
 using LorleTro.Models;
 using SkiaSharp;
 using Xunit;
@@ -20,32 +17,17 @@ namespace VinMobile.Tests
         public InventoryJobTests(AppFixture app)
         {
             this.app = app;
-            Device.QuietMilliseconds = 50;
         }
 
         // A fresh process (in a data folder kept between boots when given), signed in.
         string Start(string user = "jsmith", string password = "Sales#2024", string dir = null)
         {
-            var type = typeof(VinMobileA.MainApp).Assembly.GetType("VinMobileA.App");
-            foreach (var f in new[] { "InventoryType=A", "VinMake=All Makes", "VinModel=All Models", "VinMinPrice=no min", "VinMaxPrice=no max", "VinMinAge=no min", "VinMaxAge=no max" })
-                type.GetField(f.Split('=')[0]).SetValue(null, f.Split('=')[1]);
-            Com.Elnonix.UAirship.Land();
-            if (dir == null) app.Boot();
-            else DeviceLauncher.Boot(dir, new Dictionary<string, string> { { "ServerEnv", "http://wsvc.qa.example/" } });
+            app.Boot(dir);
             if (WaitFor(s => s.Contains("EditText #user") || s.Contains("#txt_dealer_name")).Contains("EditText #user")) app.LogIn(user, password);
             return WaitFor(s => s.Contains("#txt_dealer_name") && !s.Contains("-- HUD") && !s.Contains("EditText #user"));
         }
 
         string X(string command) => app.Execute(command);
-
-        string OnUi(Action action)
-        {
-            Device.Post(action);
-            return X("wait");
-        }
-
-        // The customer's address row (the last contact row on the dashboard).
-        static View Address() => Screen.Walk(Device.RootView).Last(v => Screen.IdName(v) == "customerDashboardTextPrefix");
 
         string Inventory(string user = "jsmith", string password = "Sales#2024", bool boot = true)
         {
@@ -139,7 +121,7 @@ namespace VinMobile.Tests
         {
             Inventory();
             Assert.Contains("== VinMobileCaptureActivity", X("tap button_scan_vin"));
-            Assert.Contains("== VinMobileCaptureActivity", X("scan NOTAVIN"));
+            Assert.Contains("! not a VIN: NOTAVIN\n== VinMobileCaptureActivity", X("scan NOTAVIN"));
             var s = X("scan I4T1G11AK8NU654321");
             Assert.Contains("== MainActivity \"2022 Toyota Camry SE\"", s);
             Assert.Contains("#InventoryDetailsStockNumber \"U2219\"", s);
@@ -159,7 +141,7 @@ namespace VinMobile.Tests
             s = X("pick grdPhotos 1");
             Assert.Contains("ImageViewTouchViewPager page=1/2", s);
             Assert.Contains("ImageViewTouch image=bitmap", s);
-            Assert.Contains("page=0/2", OnUi(() => Screen.Pick(Screen.Walk(Device.RootView).OfType<Android.Support.V4.View.ViewPager>().First(), 0)));
+            Assert.Contains("page=0/2", X("pick ImageViewTouchViewPager 0"));
         }
 
         [Fact]
@@ -183,13 +165,14 @@ namespace VinMobile.Tests
         public void J60_AddressOnTheMap_DirectionsIntent_UnknownAddressHasNoMarker()
         {
             Customer("Carter");
-            var s = OnUi(() => Screen.Tap(Address()));
+            const string map = "Map camera 43.0389,-89.4512 zoom 15; marker Emily Carter at 43.0389,-89.4512 (4418 Maple Ave, Madison, WI 53711, USA)";
+            var s = X("tap customerDashboardTextPrefix 2");
             Assert.Contains("== MapActivity", s);
-            Assert.Contains("Map camera 43.0389,-89.4512 zoom 15; marker Emily Carter at 43.0389,-89.4512 (4418 Maple Ave, Madison, WI 53711, USA)", s);
-            s = OnUi(() => Screen.Tap(Screen.Walk(Device.RootView).First(v => v is Android.Widget.TextView t && t.Text.StartsWith("Map camera"))));
+            Assert.Contains(map, s);
+            s = X("tap " + map);
             Assert.Contains("-> intent android.intent.action.VIEW http://maps.google.com/maps?daddr=43.0389,", s);
             Customer("Patel");
-            s = OnUi(() => Screen.Tap(Address()));
+            s = X("tap customerDashboardTextPrefix 3");
             Assert.Contains("Map camera - zoom 2", s);
             Assert.DoesNotContain("marker", s);
         }

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using Android.App;
-using Launcher;
 using LorleTro.Common;
 using LorleTro.Models;
 using Newtonsoft.Json.Linq;
@@ -21,20 +19,13 @@ namespace VinMobile.Tests
         public SessionJobTests(AppFixture app)
         {
             this.app = app;
-            Device.QuietMilliseconds = 200;
         }
 
-        // A new process on a data folder (kept between boots, as the device keeps it): the push SDK takes off afresh.
-        static string Boot(string dir = null)
-        {
-            Com.Elnonix.UAirship.Land();
-            return DeviceLauncher.Boot(dir ?? Path.Combine(Path.GetTempPath(), "vinmobile-session-" + Path.GetRandomFileName()),
-                new Dictionary<string, string> { { "ServerEnv", "http://wsvc.qa.example/" } });
-        }
+        string Boot(string dir = null) => app.Boot(dir);
 
         string Start(string user = "jsmith", string password = "Sales#2024", string dir = null)
         {
-            Boot(dir);
+            app.Boot(dir);
             return app.LogIn(user, password);
         }
 
@@ -79,6 +70,7 @@ namespace VinMobile.Tests
                 Has(s, "-- AlertDialog \"Update Required\"");
                 Has(s, "buttons: OK | Remind Me Later");
                 Assert.Contains("-> intent android.intent.action.VIEW http://apps.dealer-crm.example/android/", app.Execute("button OK"));
+                Has(app.Execute("back"), "-- AlertDialog \"Update Required\"");
 
                 Boot();
                 s = app.Execute("button Remind Me Later");

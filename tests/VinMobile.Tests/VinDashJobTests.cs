@@ -30,13 +30,7 @@ namespace VinMobile.Tests
         string Manager(int range = 4)
         {
             Start("mreyes", "Manager#2024");
-            return OnUi(() => Device.Current.ActionBar.SetSelectedNavigationItem(range));
-        }
-
-        string OnUi(Action action)
-        {
-            Device.Post(action);
-            return X("wait");
+            return X("pick actionbar " + range);
         }
 
         // A command, then waits while a HUD still shows a load in progress.
@@ -55,8 +49,6 @@ namespace VinMobile.Tests
         }
 
         static void Has(string screen, string text) => Assert.True(screen.Contains(text), "missing " + text + " in:\n" + screen);
-
-        string Tab(int index) => OnUi(() => Device.Current.ActionBar.GetTabAt(index).Select());
 
         [Fact]
         public void J9_SalespersonVinDash_CountsListsRefreshAndCustomer()
@@ -95,7 +87,7 @@ namespace VinMobile.Tests
             Has(X("pick lstTasks 0"), "-- AlertDialog \"Select Phone Number\"\n  [0] H: (608) 555-3456");
             X("back");
             X("back");
-            s = Tab(4);
+            s = X("tap Overdue Tasks");
             Has(s, "#text_customerName \"Robert Hughes\"");
             X("back");
             s = X("tap dadv_pastdue_img");
@@ -143,7 +135,7 @@ namespace VinMobile.Tests
             Has(s, "#au_txtSubject \"Numbers on the Camry SE\"");
             Has(s, "#au_txtVehicleID \"2022 Toyota Camry SE\"");
             X("back");
-            Has(Tab(2), "#serviceAdvisiorCell \"Dana Kim\"");
+            Has(X("tap Service"), "#serviceAdvisiorCell \"Dana Kim\"");
             s = X("tap customerNameCell");
             Has(s, "#comment \"Oil change and tire rotation\"");
             Has(X("tap customerName"), "#customerDashboardName \"Robert Hughes\"");
@@ -156,7 +148,7 @@ namespace VinMobile.Tests
             Has(s, "#dbdealer_lbl_total \"1 Total\"");
             Has(s, "#dbdealer_lbl_phone \"0 Phone\"");
             Assert.DoesNotContain("#dashboardDatesList", X("tap dbdealer_img_phone"));
-            s = OnUi(() => Device.Current.ActionBar.SetSelectedNavigationItem(4));
+            s = X("pick actionbar 4");
             Has(s, "#dbdealer_lbl_total \"4 Total\"");
             Has(s, "#dbdealer_lbl_visits \"3 Visits\"");
             s = X("tap dbdealer_img_followup");

@@ -177,6 +177,8 @@ namespace Android.App
             {
                 Device.SentIntents.Add(intent);
                 if (requestCode >= 0 && caller != null) ExternalRequests[intent] = (caller, fragment, requestCode);
+                // Another app comes to the front: the current activity is paused and stopped until back or the answer returns.
+                Device.Post(() => { Device.Current?.DoPause(); Device.Current?.DoStop(); });
                 return;
             }
             Device.Post(() => Launch(intent, caller, fragment, requestCode));

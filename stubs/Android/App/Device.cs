@@ -33,7 +33,7 @@ namespace Android.App
         public static string AppDir { get; set; } = AppContext.BaseDirectory;
         public static int QuietMilliseconds { get; set; } = 400;
         public static int TimeoutMilliseconds { get; set; } = 30000;
-        public static readonly SynchronizationContext Context = new UiContext();
+        public static SynchronizationContext Context { get; private set; } = new UiContext();
         /// <summary>Network state ConnectivityManager reports.</summary>
         public static bool Connected { get; set; } = true;
         public static bool Wifi { get; set; } = true;
@@ -56,9 +56,10 @@ namespace Android.App
             return a.OnMenuItemSelected(0, item);
         }
 
-        /// <summary>The back key: the topmost dialog is cancelled, else the current activity's OnBackPressed.</summary>
+        /// <summary>The back key: from another app back to the stopped current activity, else the topmost dialog is cancelled, else the current activity's OnBackPressed.</summary>
         public static void Back()
         {
+            if (Current != null && !Current.started && !Current.finished) { Current.DoRestart(); Current.DoResume(); return; }
             for (int i = Shown.Count - 1; i >= 0; i--)
                 if (Shown[i] is Dialog d) { d.OnBackPressed(); return; }
             Current?.OnBackPressed();
@@ -69,7 +70,7 @@ namespace Android.App
         {
             if (!ActivityHost.ExternalRequests.TryGetValue(sent, out var r)) return;
             ActivityHost.ExternalRequests.Remove(sent);
-            Post(() => r.activity.DoActivityResult(r.code, resultCode, data, r.fragment));
+            Post(() => { r.activity.DoRestart(); r.activity.DoActivityResult(r.code, resultCode, data, r.fragment); r.activity.DoResume(); });
         }
 
         /// <summary>A broadcast from the system (connectivity change, boot ...).</summary>
@@ -180,7 +181,7 @@ namespace Android.App
         public static void Reset()
         {
             lock (gate) { queue.Clear(); delayed.Clear(); }
-            pendingOperations = 0;
+            Context = new UiContext();
             Current = null; App = null; Application.Context = null;
             Shown.Clear(); SentIntents.Clear(); Errors.Clear();
             ActivityHost.Stack.Clear();
@@ -190,14 +191,15 @@ namespace Android.App
             Android.Content.BroadcastHost.Reset();
         }
 
-        static int pendingOperations;
-        /// <summary>async void methods started on the UI thread that have not finished yet (awaiting work or an answer).</summary>
-        public static int PendingOperations => Volatile.Read(ref pendingOperations);
+        /// <summary>async void methods started on the UI thread since the last reset that have not finished yet (awaiting work or an answer).</summary>
+        public static int PendingOperations => Volatile.Read(ref ((UiContext)Context).pending);
 
+        // One per start of the app, so work left from an earlier start does not count in this one's.
         sealed class UiContext : SynchronizationContext
         {
-            public override void OperationStarted() => Interlocked.Increment(ref pendingOperations);
-            public override void OperationCompleted() => Interlocked.Decrement(ref pendingOperations);
+            internal int pending;
+            public override void OperationStarted() => Interlocked.Increment(ref pending);
+            public override void OperationCompleted() => Interlocked.Decrement(ref pending);
             public override void Post(SendOrPostCallback d, object state) => Device.Post(() => d(state));
             public override void Send(SendOrPostCallback d, object state)
             {
