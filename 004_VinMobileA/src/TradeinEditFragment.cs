@@ -446,7 +446,7 @@ namespace VinMobileA
         private void HandleScanResult(string vin)
         {
             if (string.IsNullOrEmpty(vin)) return;
-            mediaPlayer?.Start();
+            if (mediaPlayer != null) mediaPlayer.Start();
             txtVIN.Text = vin;
             DoDecode(vin);
         }

@@ -21,17 +21,11 @@ namespace Acuant
     public class DriversLicenseCard : Card
     {
         public string NameFirst { get; set; }
-        public string NameMiddle { get; set; }
         public string NameLast { get; set; }
         public string Address { get; set; }
         public string City { get; set; }
         public string State { get; set; }
         public string Zip { get; set; }
-        public string LicenceId { get; set; }
-        public string DateOfBirth { get; set; }
-        public string ExpirationDate { get; set; }
-        public string IssueDate { get; set; }
-        public string Sex { get; set; }
         public Bitmap FaceImage { get; set; }
     }
 

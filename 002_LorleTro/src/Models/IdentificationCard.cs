@@ -7,24 +7,11 @@ using LorleTro.Common;
 namespace LorleTro.Models
 {
     /// <summary>
-    /// Driver's licence data read by the scanner, stored against a customer together with the
-    /// card and face photos.
+    /// A scanned driver's licence, stored against a customer together with the card and face photos.
     /// </summary>
     public class IdentificationCard
     {
         public int GlobalCustomerId { get; set; }
-        public string LicenseNumber { get; set; }
-        public string FirstName { get; set; }
-        public string MiddleName { get; set; }
-        public string LastName { get; set; }
-        public string Address { get; set; }
-        public string City { get; set; }
-        public string State { get; set; }
-        public string PostalCode { get; set; }
-        public string DateOfBirth { get; set; }
-        public string ExpirationDate { get; set; }
-        public string IssueDate { get; set; }
-        public string Sex { get; set; }
 
         public static async Task<bool> UpdateLicense(int globalCustomerId, IdentificationCard card)
         {

@@ -66,21 +66,7 @@ namespace VinMobileA.Modern
 						FrontImage = front.ToBytes(),
 						BackImage = back.ImageData != null ? back.ImageData.ToBytes() : null,
 						FaceImage = card.FaceImage != null ? card.FaceImage.ToBytes() : null,
-						License = new IdentificationCard
-						{
-							LicenseNumber = card.LicenceId,
-							FirstName = card.NameFirst,
-							MiddleName = card.NameMiddle,
-							LastName = card.NameLast,
-							Address = card.Address,
-							City = card.City,
-							State = card.State,
-							PostalCode = card.Zip,
-							DateOfBirth = card.DateOfBirth,
-							ExpirationDate = card.ExpirationDate,
-							IssueDate = card.IssueDate,
-							Sex = card.Sex
-						}
+						License = new IdentificationCard()
 					});
 				}
 			}

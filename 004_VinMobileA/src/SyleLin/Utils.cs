@@ -240,7 +240,10 @@ namespace VinMobileA
 			return true;
 		}
 
-		public static string FormatPhone(string phone) => LorleTro.Common.Utils.FormatPhone(phone);
+		public static string FormatPhone(string phone)
+		{
+			return LorleTro.Common.Utils.FormatPhone(phone);
+		}
 
 		public static string CreateEmailReplyHeader(string from, DateTime messageDate)
 		{
