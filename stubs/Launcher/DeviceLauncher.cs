@@ -64,13 +64,14 @@ namespace Launcher
             intentsShown = errorsShown = settledOperations = 0;
             foreach (var (f, v) in startState ??= StartState()) f.SetValue(null, v == null || v is string || v.GetType().IsPrimitive ? v : Activator.CreateInstance(f.FieldType));
             Device.DataDir = Path.GetFullPath(dataDir);
-            // The app's own files folder (SpecialFolder.Personal) is the data folder, as on a device.
+            // The app's own files folder (SpecialFolder.Personal/MyDocuments, $HOME/Documents on .NET) lies in the data folder, as on a device.
             System.Environment.SetEnvironmentVariable("HOME", Device.DataDir);
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
             Device.Prefs.Clear();
             foreach (var p in prefs ?? new Dictionary<string, string>()) Device.Prefs[p.Key] = p.Value;
-            LorleTro.Common.Controller.ImageQueuePersistor.DatabasePath = Path.Combine(Device.DataDir, "imagequeue.db");
             var app = typeof(VinMobileA.MainApp).Assembly;
             foreach (var name in app.GetReferencedAssemblies()) System.Reflection.Assembly.Load(name);
+            Android.Runtime.ResourceIdManager.UpdateIdValues();
             Android.Runtime.JNIEnv.Init();
             Device.Launch(Device.FindApplication(app), Device.FindMainLauncher(app));
             RunUntilIdle();
@@ -84,6 +85,8 @@ namespace Launcher
             string verb = parts.Length > 0 ? parts[0] : "", id = parts.Length > 1 ? parts[1] : null, rest = parts.Length > 2 ? parts[2] : null;
             string arg = parts.Length > 1 ? command.Trim().Substring(verb.Length).Trim() : null;
             string message = null;
+            Com.Elnonix.Push.PushMessage pushed = null;
+            int posted = -1;
             Action act = verb switch
             {
                 "screen" or "wait" => () => { },
@@ -98,9 +101,10 @@ namespace Launcher
                 "button" => () => message = Dialogs<AlertDialog>().Any(d => d.Press(arg)) ? null : "no dialog button \"" + arg + "\"",
                 "back" => Device.Back,
                 "date" => () => message = Date(id, rest),
-                "push" => () => Push(arg),
+                "push" => () => { pushed = Push(arg); posted = Com.Elnonix.Push.BaseIntentReceiver.Deliver(Device.App, pushed); },
                 "scan" => () => message = VinScanner.CaptureActivity.Deliver(arg) ? null : Device.Current is VinScanner.CaptureActivity ? "not a VIN: " + arg : "no scanner open",
                 "photo" => () => message = Photo(arg),
+                "network" => () => message = Network(id),
                 _ => () => message = "unknown command: " + verb,
             };
             Device.Post(() => { try { act(); } catch (Exception e) { message = verb + " failed: " + e.Message; } });
@@ -110,6 +114,14 @@ namespace Launcher
                 var dp = Dialogs<DatePickerDialog>().FirstOrDefault();
                 if (dp == null) message = "no date picker opened";
                 else { var d = DateTime.ParseExact(rest, "yyyy-MM-dd", null); Device.Post(() => dp.Pick(d)); RunUntilIdle(); }
+            }
+            // The posted notification is seen first; then the user opens it.
+            if (verb == "push" && posted >= 0)
+            {
+                var seen = Render(message);
+                Device.Post(() => Com.Elnonix.Push.BaseIntentReceiver.Open(Device.App, pushed, posted));
+                RunUntilIdle();
+                return seen + Render(null);
             }
             return Render(message);
         }
@@ -173,7 +185,7 @@ namespace Launcher
                 if (i >= 0) { d.PickItem(i); return null; }
                 if (d.Press(name)) return null;
             }
-            var tab = Device.Current?.ActionBar.Tabs.FirstOrDefault(t => t.Text == name);
+            var tab = Device.Current?.ActionBar.NavigationMode == ActionBarNavigationMode.Tabs ? Device.Current.ActionBar.Tabs.FirstOrDefault(t => t.Text == name) : null;
             if (tab != null) { tab.Select(); return null; }
             v = Roots().SelectMany(Screen.Walk).FirstOrDefault(x => x is TextView t && t.Text == name);
             if (v == null) return "no view named " + name;
@@ -197,15 +209,28 @@ namespace Launcher
             return OnView(idName, v => Screen.Tap(v));
         }
 
-        static void Push(string pairs)
+        // The push's payload: KEY=VALUE pairs, a value running on over the words without '=' that follow it.
+        static Com.Elnonix.Push.PushMessage Push(string pairs)
         {
             var bundle = new Bundle();
+            string key = null;
             foreach (var kv in (pairs ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)))
             {
-                var key = kv[0] == "alert" ? Com.Elnonix.Push.PushMessage.ExtraAlert : kv[0] == "title" ? Com.Elnonix.Push.PushMessage.ExtraTitle : kv[0];
+                if (kv.Length == 1 && key != null) { bundle.PutString(key, bundle.GetString(key) + " " + kv[0]); continue; }
+                key = kv[0] == "alert" ? Com.Elnonix.Push.PushMessage.ExtraAlert : kv[0] == "title" ? Com.Elnonix.Push.PushMessage.ExtraTitle : kv[0];
                 bundle.PutString(key, kv.Length > 1 ? kv[1] : "");
             }
-            Com.Elnonix.Push.BaseIntentReceiver.Deliver(Device.App, new Com.Elnonix.Push.PushMessage(bundle), true);
+            return new Com.Elnonix.Push.PushMessage(bundle);
+        }
+
+        // The device's connection changes (wifi, mobile or none) and the system announces it with the connectivity broadcast.
+        static string Network(string kind)
+        {
+            if (kind != "wifi" && kind != "mobile" && kind != "none") return "network wifi, mobile or none";
+            Device.Connected = kind != "none";
+            Device.Wifi = kind == "wifi";
+            Device.SendBroadcast(new Android.Content.Intent(Android.Net.ConnectivityManager.ConnectivityAction));
+            return null;
         }
 
         // The camera or gallery returns the file: to MediaPicker, and to the last capture or pick intent sent out.
@@ -241,7 +266,7 @@ namespace Launcher
                 {
                     if (bar.Title != null) sb.Append(" \"").Append(bar.Title).Append('"');
                     if (bar.Subtitle != null) sb.Append(" (").Append(bar.Subtitle).Append(')');
-                    if (bar.TabCount > 0) sb.Append(" tabs: ").Append(string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
+                    if (bar.NavigationMode == ActionBarNavigationMode.Tabs && bar.TabCount > 0) sb.Append(" tabs: ").Append(string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
                     if (bar.NavigationMode == ActionBarNavigationMode.List && bar.NavigationAdapter != null)
                         sb.Append(" list: ").Append(string.Join(" | ", Enumerable.Range(0, bar.NavigationAdapter.Count).Select(i => (i == bar.SelectedNavigationIndex ? "*" : "") + bar.NavigationAdapter.GetItem(i))));
                     if (Device.Menu is MenuBuilder m && m.Items.Any(i => i.IsVisible))

@@ -79,6 +79,7 @@ namespace VinMobile.Tests
             var s = X("button Ok");
             Assert.Contains("-- toast: Deleting Trade-in", s);
             Assert.DoesNotContain("Trade-in 3", s);
+            Assert.DoesNotContain("tabs:", X("back"));
         }
 
         [Fact]

@@ -200,14 +200,13 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J69_WifiOnly_QueueWaitsForWifi_AndSurvivesARestart()
+        public void J69_WifiOnly_UploadWaitsOnMobileData_StartsWhenWifiReturns()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "vinmobile-inv-" + Path.GetRandomFileName());
-            Start(dir: dir);
+            Start();
             X("menu menu_settings");
             X("pick android:List 16");
             X("back");
-            Device.Wifi = false;
+            X("network mobile");
             try
             {
                 CrV(boot: false);
@@ -215,14 +214,12 @@ namespace VinMobile.Tests
                 X("tap InventoryDetailsButtonUpload");
                 X("photo " + Photo());
                 Assert.Contains("#HeaderViewButtonA image=ic_uploaded_waiting", X("tap Take Photo"));
-                Start(dir: dir);
                 Assert.Equal(before, ServerPhotos());
-                Device.Wifi = true;
-                Device.SendBroadcast(new Android.Content.Intent(Android.Net.ConnectivityManager.ConnectivityAction));
+                X("network wifi");
                 WaitFor(_ => ServerPhotos() == before + 1);
                 Assert.Equal(before + 1, ServerPhotos());
             }
-            finally { Device.Wifi = true; }
+            finally { X("network wifi"); }
         }
 
         [Fact]

@@ -129,8 +129,10 @@ namespace VinMobile.Tests
         [Fact]
         public void ImageQueuePersistor_RoundTripsJobsAndUploads()
         {
-            var old = ImageQueuePersistor.DatabasePath;
-            ImageQueuePersistor.DatabasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            var old = Environment.GetEnvironmentVariable("HOME");
+            var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             try
             {
                 var db = new ImageQueuePersistor();
@@ -162,8 +164,8 @@ namespace VinMobile.Tests
             }
             finally
             {
-                File.Delete(ImageQueuePersistor.DatabasePath);
-                ImageQueuePersistor.DatabasePath = old;
+                Directory.Delete(home, true);
+                Environment.SetEnvironmentVariable("HOME", old);
             }
         }
 

@@ -153,21 +153,17 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J6_PushRegistered_TokenSentAtLogin_NotificationUsesCustomLayout()
+        public void J6_PushRegistered_TokenSentAtLogin_PostedNotificationShownThenOpened()
         {
             Boot();
             Assert.False(string.IsNullOrEmpty(Global.DeviceToken));
             Assert.Equal(Com.Elnonix.UAirship.Shared().PushManager.ChannelId, Global.DeviceToken);
             app.LogIn();
             Assert.Equal(3, Notification.Load(Global.DeviceToken).Result.Count);
-            var b = new Android.OS.Bundle();
-            b.PutString(Com.Elnonix.Push.PushMessage.ExtraTitle, "Lead");
-            b.PutString(Com.Elnonix.Push.PushMessage.ExtraAlert, "New internet lead: Emily Carter");
-            Device.Post(() => Com.Elnonix.Push.BaseIntentReceiver.Deliver(Device.App, new Com.Elnonix.Push.PushMessage(b), false));
-            var s = app.Execute("wait");
-            Has(s, "-- notification");
-            Has(s, "#notificationText \"New internet lead: Emily Carter\"");
-            Has(s, "#notificationIcon image=icon");
+            var s = app.Execute("push id=2 rtid=2 rid=9007 title=Lead alert=New internet lead: Emily Carter");
+            Has(s, "-- notification\n  ImageView #notificationIcon image=icon\n  TextView #notificationTitle \"Lead\"\n  TextView #notificationText \"New internet lead: Emily Carter\"");
+            Assert.True(s.IndexOf("-- notification") < s.IndexOf("\"SMS Message Received\""));
+            Assert.DoesNotContain("-- notification", app.Execute("screen"));
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the push SDK's binding library: UAirship, its config, PushManager, notification factories,
-// PushMessage and BaseIntentReceiver. Push messages come from the launcher's `push` command (BaseIntentReceiver.Deliver).
+// PushMessage and BaseIntentReceiver. Push messages come from the launcher's `push` command (BaseIntentReceiver.Deliver, then Open).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -161,6 +161,7 @@ namespace Com.Elnonix.Push
         public const string ExtraNotificationId = "com.elnonix.push.NOTIFICATION_ID";
         public const string ExtraChannelId = "com.elnonix.push.EXTRA_CHANNEL_ID";
         static int lastNotificationId = 1000;
+        static readonly Dictionary<int, Java.Lang.Object> posted = new Dictionary<int, Java.Lang.Object>();
 
         protected BaseIntentReceiver() { }
 
@@ -193,23 +194,25 @@ namespace Com.Elnonix.Push
         protected abstract bool OnNotificationActionOpened(Context context, PushMessage message, int notificationId, string buttonId, bool isForeground);
 
         // A push arrives: with user notifications on it is posted (shown through the NotificationFactory) and the
-        // app's receiver hears of it; when opened, the notification goes and the receiver is told. Returns the
-        // notification id.
-        public static int Deliver(Context context, PushMessage message, bool opened)
+        // app's receiver hears of it. Returns the notification id (-1: not posted).
+        public static int Deliver(Context context, PushMessage message)
         {
             context ??= Application.Context;
             var push = UAirship.IsFlying ? UAirship.Shared().PushManager : null;
             var shown = push != null && push.PushEnabled && push.UserNotificationsEnabled;
             var id = shown ? ++lastNotificationId : -1;
             var notification = shown ? push.NotificationFactory?.CreateNotification(message, id) : null;
-            if (notification != null) Device.Shown.Add(notification);
+            if (notification != null) { Device.Shown.Add(notification); posted[id] = notification; }
             Send(context, new Intent(ActionPushReceived).PutExtra(ExtraPushMessage, message.PushBundle).PutExtra(ExtraNotificationId, id));
-            if (opened && shown)
-            {
-                if (notification != null) Device.Post(() => Device.Shown.Remove(notification));
-                Send(context, new Intent(ActionNotificationOpened).PutExtra(ExtraPushMessage, message.PushBundle).PutExtra(ExtraNotificationId, id));
-            }
             return id;
+        }
+
+        // The user opens a posted notification: it goes and the app's receiver is told.
+        public static void Open(Context context, PushMessage message, int notificationId)
+        {
+            context ??= Application.Context;
+            if (posted.Remove(notificationId, out var notification)) Device.Shown.Remove(notification);
+            Send(context, new Intent(ActionNotificationOpened).PutExtra(ExtraPushMessage, message.PushBundle).PutExtra(ExtraNotificationId, notificationId));
         }
 
         // Sends the intent to the app's declared receivers ([BroadcastReceiver] subclasses of this class) on the UI thread.

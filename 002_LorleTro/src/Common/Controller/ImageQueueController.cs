@@ -111,8 +111,6 @@ namespace LorleTro.Common.Controller
 			};
 
 			queue.Enqueue (newJob);
-			// Stored at once, so a job still waiting (no Wi-Fi yet) survives a restart.
-			db.SaveImageQueueJob (newJob);
 			InvokeEvent (JobEnqueue, newJob);
 
 			// If a run is already active, it still reaches the new Pending job because the loop
@@ -206,7 +204,7 @@ namespace LorleTro.Common.Controller
 					job.Status = ImageQueueStatus.Pending;
 				}
 
-				if (job.Status != ImageQueueStatus.Completed && !queue.Any (q => q.Id == job.Id)) {
+				if (job.Status != ImageQueueStatus.Completed) {
 					queue.Enqueue (job);
 					InvokeEvent (JobEnqueue, job);
 				}

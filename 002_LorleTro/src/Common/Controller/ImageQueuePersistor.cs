@@ -21,14 +21,14 @@ namespace LorleTro.Common.Controller
         private static int _refCount = 0;
         private static SqliteConnection _conn = null;
         private static object _sync = new object();
-        public static string DatabasePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "imagequeue.db");
         private SqliteConnection OpenConn()
         {
             // Reference count lets nested helpers like DoAddJob and DoReadJob reuse the connection
             // opened by the public method; only the first open creates it and checks the schema.
             if (_refCount++ == 0)
             {
-                _conn = new SqliteConnection(string.Format("URI=file:{0}", DatabasePath));
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "imagequeue.db");
+                _conn = new SqliteConnection(string.Format("URI=file:{0}", path));
                 _conn.Open();
 
                 CreateOrUpdateDatabase(_conn);

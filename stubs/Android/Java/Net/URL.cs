@@ -1,4 +1,4 @@
-// Stand-in for the Android SDK (Mono.Android): java.net.URL and URLConnection over .NET's HTTP client (honours the process proxy).
+// Stand-in for the Android SDK (Mono.Android): java.net.URL and URLConnection over .NET's WebRequest: http (honours the process proxy) and file URLs.
 using System;
 using System.IO;
 using System.Net;
@@ -24,10 +24,10 @@ namespace Java.Net
     [Register("java/net/URLConnection")]
     public class URLConnection : Java.Lang.Object
     {
-        readonly HttpWebRequest request;
+        readonly WebRequest request;
         WebResponse response;
 
-        internal URLConnection(Uri uri) { request = (HttpWebRequest)WebRequest.Create(uri); }
+        internal URLConnection(Uri uri) { request = WebRequest.Create(uri); }
 
         public void SetRequestProperty(string field, string newValue) => request.Headers[field] = newValue;
 
