@@ -47,6 +47,26 @@ public partial class Service
         return Catalog(r).SelectMany(c => c[list] ?? new JArray()).Select(x => (string)x).Distinct().OrderBy(x => x).Select(x => new JObject { [name] = x });
     }
 
+    /// <summary>A 17-character VIN whose position 9 is its check digit: the transliterated characters times the position weights, modulo 11 (10 is X).</summary>
+    static bool CheckDigitHolds(string vin)
+    {
+        if (!Regex.IsMatch(vin, "^[A-HJ-NPR-Z0-9]{17}$")) return false;
+        int[] weights = { 8, 7, 6, 5, 4, 3, 2, 10, 0, 9, 8, 7, 6, 5, 4, 3, 2 };
+        var sum = 0;
+        for (int i = 0; i < 17; i++) sum += weights[i] * (char.IsDigit(vin[i]) ? vin[i] - '0' : "12345678-12345-7-923456789"[vin[i] - 'A'] - '0');
+        return vin[8] == (sum % 11 == 10 ? 'X' : (char)('0' + sum % 11));
+    }
+
+    /// <summary>The model year position 10 names: its 30-year cycle from 1980 (A), at the latest turn not past next year; 0 for no year code.</summary>
+    static int ModelYear(char code)
+    {
+        var i = "ABCDEFGHJKLMNPRSTVWXY123456789".IndexOf(code);
+        if (i < 0) return 0;
+        var year = 1980 + i;
+        while (year + 30 <= DateTime.Today.Year + 1) year += 30;
+        return year;
+    }
+
     void MapInventory(WebApplication app, string b)
     {
         Map(app, "GET", b + "makes", r => T("catalog").Select(c => Str(c, "Make")).Distinct().OrderBy(x => x).Select(x => new JObject { ["Name"] = x }));
@@ -63,19 +83,16 @@ public partial class Service
         Map(app, "GET", b + "vindecode/vincode", r =>
         {
             var vin = (r.Q("vin") ?? "").Trim().ToUpperInvariant();
-            var known = T("vehicles").Concat(T("trades")).FirstOrDefault(x => string.Equals(Str(x, "VIN"), vin, StringComparison.OrdinalIgnoreCase));
-            if (vin.Length != 17 || known == null) return Fail("The VIN could not be decoded.", "404");
-            var year = Str(known, "Year") ?? Str(known, "YearName");
-            var cat = T("catalog").FirstOrDefault(c => Str(c, "Year") == year && Str(c, "Make") == Str(known, "Make") && Str(c, "Model") == Str(known, "Model"));
-            var trim = Str(known, "Trim") ?? Str(known, "ModelTrim");
+            if (!CheckDigitHolds(vin)) return Fail("The VIN could not be decoded.", "404");
+            var make = Str(db["manufacturers"], vin.Substring(0, 3));
+            var cat = db["vinCatalog"][vin.Substring(0, 8)];
+            var year = ModelYear(vin[9]);
+            if (make == null || cat == null || year == 0) return Fail("The VIN could not be decoded.", "404");
             return new JObject
             {
-                ["SquishVIN"] = vin.Substring(0, 8) + vin.Substring(9, 2), ["Year"] = int.Parse(year), ["Make"] = known["Make"], ["Model"] = known["Model"],
-                ["Model_List"] = known["Model"], ["ModelSeries"] = known["Model"], ["Trim"] = trim,
-                ["DriveType"] = cat?["DriveTypes"] ?? new JArray(), ["Doors"] = int.TryParse((string)cat?["Doors"]?.FirstOrDefault(), out var d) ? d : 4,
-                ["Engine_Description"] = Str(known, "Engine") ?? Str(known, "EngineName"), ["Transmission_Description"] = Str(known, "Transmission") ?? Str(known, "TransmissionName"),
-                ["Extended_Trims"] = new JArray((cat?["Trims"] ?? new JArray()).Select(t => new JObject { ["Trim"] = t, ["Description"] = Join(year, Str(known, "Make"), Str(known, "Model"), (string)t), ["Model"] = known["Model"] })),
-                ["Vehicle_Type"] = "Passenger", ["BodyStyle"] = Str(known, "BodyStyle") ?? (string)cat?["BodyTypes"]?.FirstOrDefault(), ["Fuel_Type"] = "Gasoline", ["Decode_Source"] = 1,
+                ["SquishVIN"] = vin.Substring(0, 8) + vin.Substring(9, 2), ["Year"] = year, ["Make"] = make, ["Model"] = cat["Model"],
+                ["Model_List"] = cat["Model"], ["ModelSeries"] = cat["Model"], ["Trim"] = cat["Trim"], ["DriveType"] = new JArray(cat["DriveType"]), ["Doors"] = cat["Doors"],
+                ["Engine_Description"] = cat["Engine"], ["BodyStyle"] = cat["BodyStyle"], ["Fuel_Type"] = cat["Fuel"], ["Decode_Source"] = 1,
             };
         });
 
@@ -89,7 +106,7 @@ public partial class Service
             var type = (r.Q("type") ?? "A").ToUpperInvariant();
             list = list.Where(v => type == "N" ? !Bool(v, "PreOwned") : type == "U" ? Bool(v, "PreOwned") : type == "C" ? Bool(v, "Certified") : true);
             foreach (var k in new[] { "make", "model", "trim" }) { var q = r.Q(k); if (Any(q)) list = list.Where(v => string.Equals(Str(v, char.ToUpper(k[0]) + k.Substring(1)), q, StringComparison.OrdinalIgnoreCase)); }
-            var views = list.Select(v => VehicleView(v, false)).Where(v => Within((double)v["InternetPrice"], r.Q("minPrice"), r.Q("maxPrice"))
+            var views = list.Select(v => VehicleView(v, false)).Where(v => Within((double)v["LotPrice"], r.Q("minPrice"), r.Q("maxPrice"))
                 && Within((int)v["Age"], r.Q("minAge"), r.Q("maxAge")) && Within((int)v["PhotoCount"], r.Q("minPhotos"), r.Q("maxPhotos")));
             var limit = r.QI("limit") > 0 ? r.QI("limit") : 30;
             return views.OrderBy(v => Str(v, "Title")).Skip((Math.Max(r.QI("page"), 1) - 1) * limit).Take(limit);
@@ -265,22 +282,20 @@ public partial class Service
         Map(app, "GET", "AP/{name}", r => Bytes(Blob("photos/" + r.R("name"))), true);
         Map(app, "GET", "maps/api/geocode/json", r =>
         {
-            var query = Words(r.Q("address"));
-            var place = T("customers").Concat(T("dealers")).FirstOrDefault(p => p["Lat"] != null && Words(Str(p, "Address")).Length > 0
-                && Words(Str(p, "Address")).All(query.Contains) && (Words(Str(p, "City")).All(query.Contains) || query.Contains(Str(p, "PostalCode"))));
-            if (place == null) return Json(new JObject { ["results"] = new JArray(), ["status"] = "ZERO_RESULTS" });
+            var address = r.Q("address") ?? "";
+            var zip = Regex.Matches(address, @"\b\d{5}\b").Select(m => m.Value).LastOrDefault(z => db["postalCodes"][z] != null);
+            if (zip == null) return Json(new JObject { ["results"] = new JArray(), ["status"] = "ZERO_RESULTS" });
+            var place = db["postalCodes"][zip];
+            var lines = address.Split('\n');
             return Json(new JObject
             {
                 ["results"] = new JArray(new JObject
                 {
-                    ["formatted_address"] = Str(place, "Address") + ", " + Str(place, "City") + ", " + Str(place, "State") + " " + Str(place, "PostalCode") + ", USA",
-                    ["geometry"] = new JObject { ["location"] = new JObject { ["lat"] = place["Lat"], ["lng"] = place["Lng"] }, ["location_type"] = "ROOFTOP" },
-                    ["types"] = new JArray("street_address"),
+                    ["formatted_address"] = (lines.Length > 1 ? lines[0].Trim() + ", " : "") + Str(place, "City") + ", " + Str(place, "State") + " " + zip + ", USA",
+                    ["geometry"] = new JObject { ["location"] = new JObject { ["lat"] = place["Lat"], ["lng"] = place["Lng"] }, ["location_type"] = "APPROXIMATE" },
                 }),
                 ["status"] = "OK",
             });
         }, true);
     }
-
-    static string[] Words(string s) { return Regex.Split((s ?? "").ToLowerInvariant(), @"[^a-z0-9]+").Where(w => w.Length > 0).ToArray(); }
 }

@@ -149,6 +149,7 @@ public partial class Service
         o["Vehicle"] = VehicleText(lead);
         o["LeadSourceName"] = Lookup("leadsources", lead["LeadSourceID"]);
         o["LeadStatusName"] = Str(Status(lead), "Name");
+        o["SalesPersonFullName"] = UserName(Int(lead, "SalesPersonUserID"));
         return o;
     }
 

@@ -50,7 +50,7 @@ namespace VinMobile.Tests
         {
             Assert.DoesNotContain("customerDashboardBtnVehicleInfo", Dash(0));
             Find("Johnson");
-            Assert.Contains("#InventoryDetailsVin \"7FARS4H71RE004411\"", X("tap customerDashboardBtnVehicleInfo"));
+            Assert.Contains("#InventoryDetailsVin \"7FARS4H7XRE004411\"", X("tap customerDashboardBtnVehicleInfo"));
         }
 
         [Fact]
@@ -62,10 +62,11 @@ namespace VinMobile.Tests
             Assert.Contains("-- toast: Trade successfully pushed", X("pick lvPopupItems 0"));
             X("pick vp 1");
             X("tap imageView1");
-            X("type txtVin 1FTFW1E52MFA6789X");
+            // a made-up VIN of a catalogued F-150: one mistyped digit breaks its check digit
+            X("type txtVin 1FTFW1E50MFB27680");
             Assert.Contains("-- toast: Unable to decode VIN. Please check VIN & try again.", X("tap btnDecode"));
-            X("type txtVin 1FTFW1E52MFA67890");
-            Assert.Contains("#lblModel \"F-150\"", X("tap btnDecode"));
+            X("type txtVin 1FTFW1E50MFB24680");
+            Has(X("tap btnDecode"), "#lblYear \"2021\"", "#lblMake \"Ford\"", "#lblModel \"F-150\"", "#lblTrim \"XLT\"", "#lblEngine \"2.7L V6 EcoBoost\"", "#lblDoors \"4\"");
             X("type txtMileage 42000");
             Assert.Contains("tabs: Trade-in 1 | *Trade-in 2 | Trade-in 3", X("tap doneContainer"));
             X("pick vp 1");

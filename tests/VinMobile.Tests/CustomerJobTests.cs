@@ -117,12 +117,15 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J28_AddCustomer_FormThenLead_SavedAndDashboardOpens()
+        public void J28_AddCustomer_FormThenLead_SavedDashboardOpensAndTheMapPlacesIt()
         {
             NewCustomerForm("Dana", "Whitfield");
             X("type txtEmail dana@bad");
             Assert.Contains("-- toast: Invalid Email Address: dana@bad is  invalid.", X("type txtCell 6085550177"));
             X("type txtEmail dana@mail.example");
+            X("type txtStreet 12 Lake St");
+            X("type txtCity Madison");
+            X("type txtZip 53703");
             X("pick spinnerState 50");
             var s = X("tap btnDone");
             Assert.Contains("#tv \"Select Lead Source\"", s);
@@ -134,6 +137,7 @@ namespace VinMobile.Tests
             Assert.Contains("-- toast: Customer added", s);
             Assert.Contains("#customerDashboardName \"Dana Whitfield\"", s);
             Assert.Contains("#customerDashboardTextContact \" (608) 555-0177\"", s);
+            Assert.Contains("marker Dana Whitfield at 43.0766,-89.3712 (12 Lake St, Madison, WI 53703, USA)", X("tap customerDashboardTextPrefix 2"));
             var saved = Customer.Load("Whitfield", 1).Result.Single();
             Assert.Equal(("dana@mail.example", "WI"), (saved.Email, saved.State));
         }
@@ -214,7 +218,7 @@ namespace VinMobile.Tests
             Assert.Contains("#customerDashboardShowroomBtnLbl \"Start BeBack\"", s);
             s = Until("tap customerDashboardBtnSale", "#dealNumber");
             Assert.Contains("#dealNumber \"D-88213\"", s);
-            Assert.Contains("#VIN \"7FARS4H71RE004411\"", s);
+            Assert.Contains("#VIN \"7FARS4H7XRE004411\"", s);
             X("back");
             s = Until("tap customerDashboardBtnLead", "#textSource");
             Assert.Contains("#textSource \"Dealer Website\"", s);

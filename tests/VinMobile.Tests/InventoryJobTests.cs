@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Android.App;
 using LorleTro.Models;
 using SkiaSharp;
@@ -92,6 +93,12 @@ namespace VinMobile.Tests
             Assert.Contains("#InventoryDetailsImage image=bitmap", s);
             X("back");
             X("back");
+            X("pick radio_inventory_type 0");
+            X("pick spinner_priceMax 5");
+            var prices = Regex.Matches(X("tap button_search"), @"#inventory_row_price_value ""\$([\d,]+)""").Select(m => int.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
+            Assert.NotEmpty(prices);
+            Assert.All(prices, p => Assert.InRange(p, 0, 30000));
+            X("back");
             X("pick spinner_photoMin 4");
             Assert.Contains("-- toast: No Vehicles Found: Please change your search criteria and try again", X("tap button_search"));
         }
@@ -122,7 +129,7 @@ namespace VinMobile.Tests
             Inventory();
             Assert.Contains("== VinMobileCaptureActivity", X("tap button_scan_vin"));
             Assert.Contains("! not a VIN: NOTAVIN\n== VinMobileCaptureActivity", X("scan NOTAVIN"));
-            var s = X("scan I4T1G11AK8NU654321");
+            var s = X("scan I4T1G11AK4NU654321");
             Assert.Contains("== MainActivity \"2022 Toyota Camry SE\"", s);
             Assert.Contains("#InventoryDetailsStockNumber \"U2219\"", s);
             X("tap button_scan_vin");
@@ -252,7 +259,7 @@ namespace VinMobile.Tests
                 Vehicle.Load(page, type, "All Makes", "All Models", "", minPrice, "no max", "no min", maxAge, null, null).Result.Select(v => v.Title).ToArray();
             Assert.Equal(new[] { "2021 Ford F-150 XLT" }, Titles("C", "no min", "no max"));
             Assert.Equal(new[] { "2023 Honda Accord EX", "2024 Honda CR-V EX-L" }, Titles("N", "no min", "no max"));
-            Assert.Equal(new[] { "2021 Ford F-150 XLT", "2024 Honda CR-V EX-L" }, Titles("A", "$30,000", "no max"));
+            Assert.Equal(new[] { "2021 Ford F-150 XLT", "2023 Honda Accord EX", "2024 Honda CR-V EX-L" }, Titles("A", "$30,000", "no max"));
             Assert.Equal(new[] { "2022 Toyota Camry SE", "2024 Honda CR-V EX-L" }, Titles("A", "no min", "15"));
             Assert.Equal("U2107", Vehicle.LoadByVin(1, "MFA67890").Result.Single().StockNumber);
             Assert.Empty(Vehicle.LoadByVin(1, "2HGFC2F59JH000001").Result);

@@ -211,7 +211,7 @@ namespace VinMobile.Tests
             Assert.DoesNotContain("actionEmailReply", s);
             X("back");
             X("back");
-            X("tap dbdealer_img_inemail");
+            Has(X("tap dbdealer_img_inemail"), "#dashb_customerLeadDetailFrom \"From: Jake Smith\"");
             s = X("tap dashb_customerLeadDetailMessage");
             Has(s, "#textFromEmail \"emily.carter@mail.example\"");
             Has(s, "Accord EX (stock L2301) still available");
