@@ -158,7 +158,7 @@ namespace Launcher
             return null;
         }
 
-        // A view by id name (`ID N`: the N-th shown with that id), else a dialog's list item or button by its text, else an action-bar tab, else a shown view with that text.
+        // A view by id name (`ID N`: the N-th shown with that id), else a dialog's list item or button by its text, else a shown action-bar tab, else a shown view with that text.
         static string Tap(string name)
         {
             if (name == null) return "tap what?";
@@ -173,7 +173,7 @@ namespace Launcher
                 if (i >= 0) { d.PickItem(i); return null; }
                 if (d.Press(name)) return null;
             }
-            var tab = Device.Current?.ActionBar.Tabs.FirstOrDefault(t => t.Text == name);
+            var tab = Device.Current?.ActionBar.NavigationMode == ActionBarNavigationMode.Tabs ? Device.Current.ActionBar.Tabs.FirstOrDefault(t => t.Text == name) : null;
             if (tab != null) { tab.Select(); return null; }
             v = Roots().SelectMany(Screen.Walk).FirstOrDefault(x => x is TextView t && t.Text == name);
             if (v == null) return "no view named " + name;
@@ -241,7 +241,7 @@ namespace Launcher
                 {
                     if (bar.Title != null) sb.Append(" \"").Append(bar.Title).Append('"');
                     if (bar.Subtitle != null) sb.Append(" (").Append(bar.Subtitle).Append(')');
-                    if (bar.TabCount > 0) sb.Append(" tabs: ").Append(string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
+                    if (bar.NavigationMode == ActionBarNavigationMode.Tabs && bar.TabCount > 0) sb.Append(" tabs: ").Append(string.Join(" | ", bar.Tabs.Select(t => (t == bar.SelectedTab ? "*" : "") + t.Text)));
                     if (bar.NavigationMode == ActionBarNavigationMode.List && bar.NavigationAdapter != null)
                         sb.Append(" list: ").Append(string.Join(" | ", Enumerable.Range(0, bar.NavigationAdapter.Count).Select(i => (i == bar.SelectedNavigationIndex ? "*" : "") + bar.NavigationAdapter.GetItem(i))));
                     if (Device.Menu is MenuBuilder m && m.Items.Any(i => i.IsVisible))

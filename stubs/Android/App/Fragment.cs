@@ -96,6 +96,8 @@ namespace Android.App
                         OnActivityCreated(null);
                         AfterActivityCreated();
                         childManager?.MoveAll(FragmentManager.ActivityCreated);
+                        if (View != null && savedViewState != null) RestoreViewState(View);
+                        savedViewState = null;
                         break;
                     case FragmentManager.ActivityCreated:
                         state = FragmentManager.Started;
@@ -166,8 +168,30 @@ namespace Android.App
         internal virtual void AfterDestroyView() { }
         internal virtual View PerformCreateView(LayoutInflater inflater, ViewGroup container) => OnCreateView(inflater, container, null);
 
+        // As Android does, the views with ids keep their typed text and checked state while the
+        // fragment's view is gone (on the back stack), and get them back after OnActivityCreated.
+        Dictionary<int, object> savedViewState;
+
+        void SaveViewState(View v)
+        {
+            if (v.Id != -1 && v is EditText e) savedViewState[v.Id] = e.Text;
+            else if (v.Id != -1 && v is CompoundButton c) savedViewState[v.Id] = c.Checked;
+            if (v is ViewGroup g && !(v is AdapterView)) for (int i = 0; i < g.ChildCount; i++) SaveViewState(g.GetChildAt(i));
+        }
+
+        void RestoreViewState(View v)
+        {
+            if (savedViewState.TryGetValue(v.Id, out var value))
+            {
+                if (v is EditText e && value is string text) e.Text = text;
+                else if (v is CompoundButton c && value is bool isChecked) c.Checked = isChecked;
+            }
+            if (v is ViewGroup g && !(v is AdapterView)) for (int i = 0; i < g.ChildCount; i++) RestoreViewState(g.GetChildAt(i));
+        }
+
         void DestroyView()
         {
+            if (View != null && savedViewState == null) { savedViewState = new Dictionary<int, object>(); SaveViewState(View); }
             OnDestroyView();
             if (View != null && View.Parent is ViewGroup parent) parent.RemoveView(View);
             View = null;
