@@ -406,7 +406,6 @@ namespace VinMobileA
 			public const int ivReply = 0x7f09013a;
 			public const int ivReplyToText = 0x7f09013b;
 			public const int key = 0x7f09013c;
-			public const int layoutPhoneContent = 0x7f09013d;
 			public const int layoutRightButton = 0x7f09013e;
 			public const int layoutTradeInAdd = 0x7f09013f;
 			public const int lblBodyStyle = 0x7f090140;

@@ -63,6 +63,8 @@ namespace VinMobile.Tests
             X("pick vp 1");
             X("tap imageView1");
             X("type txtVin 1FTFW1E52MFA6789X");
+            X("tap btnLookupYearValue");
+            Assert.Contains("#txtVin \"1FTFW1E52MFA6789X\"", X("pick listView 0"));
             Assert.Contains("-- toast: Unable to decode VIN. Please check VIN & try again.", X("tap btnDecode"));
             X("type txtVin 1FTFW1E52MFA67890");
             Assert.Contains("#lblModel \"F-150\"", X("tap btnDecode"));
@@ -117,8 +119,8 @@ namespace VinMobile.Tests
             Device.Post(() =>
             {
                 var fm = Device.Current.FragmentManager;
-                var dash = (VinMobileA.CustomerDashboardFragment)fm.FindFragmentById(VinMobileA.Resource.Id.layoutPhoneContent);
-                fm.BeginTransaction().Replace(VinMobileA.Resource.Id.layoutPhoneContent, new VinMobileA.CustomerDashboardTimelineFragment { Customer = dash.Customer }).AddToBackStack(null).Commit();
+                var dash = (VinMobileA.CustomerDashboardFragment)fm.FindFragmentById(VinMobileA.Resource.Id.content_layout);
+                fm.BeginTransaction().Replace(VinMobileA.Resource.Id.content_layout, new VinMobileA.CustomerDashboardTimelineFragment { Customer = dash.Customer }).AddToBackStack(null).Commit();
             });
             var s = X("wait");
             Has(s, "== MainActivity \"Activity - Emily Carter\"", "#textDescription \"Test drive Accord EX (A)\\nEmily Carter\\n6085551234", "#lblTitle \"Note\"");

@@ -197,11 +197,12 @@ namespace VinMobile.Tests
             Assert.Contains("[0] Scan Driver's License", s);
             s = X("tap Scan Driver's License");
             Assert.Contains("-- toast: The license scanner's license key is not valid.", s);
-            X("menu mnuAdd");
-            Assert.Contains("#txtNameFirst", X("tap Manual Add"));
             Search("Carter");
             X("pick lst 0");
             Assert.Contains("-- toast: The license scanner's license key is not valid.", X("tap customerDashboardBtnScanDLID"));
+            X("back");
+            X("menu mnuAdd");
+            Assert.Contains("#txtNameFirst", X("tap Manual Add"));
         }
 
         [Fact]

@@ -125,6 +125,7 @@ namespace VinMobile.Tests
             var s = X("scan I4T1G11AK8NU654321");
             Assert.Contains("== MainActivity \"2022 Toyota Camry SE\"", s);
             Assert.Contains("#InventoryDetailsStockNumber \"U2219\"", s);
+            X("back");
             X("tap button_scan_vin");
             Assert.Contains("Vehicle not found in inventory", X("scan 2HGFC2F59JH000001"));
         }

@@ -89,7 +89,7 @@ namespace VinMobile.Tests
             X("back");
             s = X("tap Overdue Tasks");
             Has(s, "#text_customerName \"Robert Hughes\"");
-            X("back");
+            Assert.DoesNotContain("tabs:", X("back"));
             s = X("tap dadv_pastdue_img");
             Has(s, "*Past Due");
             Has(s, "#text_appointmentSubject \"Review trade appraisal\"");
@@ -178,7 +178,7 @@ namespace VinMobile.Tests
             Has(s, "\"Emily Carter\"");
             Has(s, "\"Marcus Johnson\"");
             Assert.DoesNotContain("LeadsFullName \"Robert Hughes\"", s);
-            X("back");
+            Has(X("back"), "== MainActivity \"VinDash\" list: Today | Yesterday | Week to Day | Last 7 Days | *Month to Date");
             s = X("tap dbdealer_img_total");
             Has(s, "[6] TextView \"");
             s = X("tap Robert Hughes");

@@ -278,7 +278,7 @@ namespace VinMobileA
 		}
 
 		/// <summary>
-		/// Always replaces layoutPhoneContent. Pass addToBackStack false when Back should not
+		/// Always replaces content_layout. Pass addToBackStack false when Back should not
 		/// return to the current screen.
 		/// </summary>
 		public static void PushFragment(FragmentManager fm, Fragment f, bool addToBackStack = true, bool popCurrent = false)
@@ -286,7 +286,7 @@ namespace VinMobileA
 			if (popCurrent) fm.PopBackStack();
 			var trans = fm.BeginTransaction();
 			trans.SetCustomAnimations(Resource.Animation.fragment_slide_right_enter, Resource.Animation.fragment_slide_left_exit);
-			trans.Replace(Resource.Id.layoutPhoneContent, f);
+			trans.Replace(Resource.Id.content_layout, f);
 			if (addToBackStack)
 			{
 				trans.AddToBackStack(null);
@@ -525,7 +525,7 @@ namespace VinMobileA
 			var nmf = new NotificationsMainFragment();
 			var trans = fm.BeginTransaction();
 			trans.SetCustomAnimations(Resource.Animation.fragment_slide_right_enter, Resource.Animation.fragment_slide_left_exit);
-			trans.Replace(Resource.Id.layoutPhoneContent, nmf);
+			trans.Replace(Resource.Id.content_layout, nmf);
 			trans.AddToBackStack(null);
 			trans.CommitAllowingStateLoss();
 			// Only phones push a detail screen; other devices stay on the list.
@@ -575,7 +575,7 @@ namespace VinMobileA
 
 				trans = fm.BeginTransaction();
 				trans.SetCustomAnimations(Resource.Animation.fragment_slide_right_enter, Resource.Animation.fragment_slide_left_exit);
-				trans.Replace(Resource.Id.layoutPhoneContent, f);
+				trans.Replace(Resource.Id.content_layout, f);
 				trans.AddToBackStack(null);
 				trans.CommitAllowingStateLoss();
 			}
@@ -728,7 +728,7 @@ namespace VinMobileA
 				App.BackStackClearInProgress = false;
 				var transaction = fm.BeginTransaction();
 				transaction.SetCustomAnimations(Resource.Animation.fragment_slide_right_enter, Resource.Animation.fragment_slide_left_exit);
-				transaction.Replace(Resource.Id.layoutPhoneContent, vinDash);
+				transaction.Replace(Resource.Id.content_layout, vinDash);
 				// Not added to the back stack, so the dashboard becomes the root screen.
 				transaction.Commit();
 			}
