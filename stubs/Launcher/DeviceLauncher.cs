@@ -170,7 +170,7 @@ namespace Launcher
             return null;
         }
 
-        // A view by id name (`ID N`: the N-th shown with that id), else a dialog's list item or button by its text, else an action-bar tab, else a shown view with that text.
+        // A view by id name (`ID N`: the N-th shown with that id), else a dialog's list item or button by its text, else a shown action-bar tab, else a shown view with that text.
         static string Tap(string name)
         {
             if (name == null) return "tap what?";

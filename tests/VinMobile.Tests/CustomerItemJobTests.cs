@@ -64,6 +64,8 @@ namespace VinMobile.Tests
             X("tap imageView1");
             // a made-up VIN of a catalogued F-150: one mistyped digit breaks its check digit
             X("type txtVin 1FTFW1E50MFB27680");
+            X("tap btnLookupYearValue");
+            Assert.Contains("#txtVin \"1FTFW1E50MFB27680\"", X("pick listView 0"));
             Assert.Contains("-- toast: Unable to decode VIN. Please check VIN & try again.", X("tap btnDecode"));
             X("type txtVin 1FTFW1E50MFB24680");
             Has(X("tap btnDecode"), "#lblYear \"2021\"", "#lblMake \"Ford\"", "#lblModel \"F-150\"", "#lblTrim \"XLT\"", "#lblEngine \"2.7L V6 EcoBoost\"", "#lblDoors \"4\"");
@@ -119,8 +121,8 @@ namespace VinMobile.Tests
             Device.Post(() =>
             {
                 var fm = Device.Current.FragmentManager;
-                var dash = (VinMobileA.CustomerDashboardFragment)fm.FindFragmentById(VinMobileA.Resource.Id.layoutPhoneContent);
-                fm.BeginTransaction().Replace(VinMobileA.Resource.Id.layoutPhoneContent, new VinMobileA.CustomerDashboardTimelineFragment { Customer = dash.Customer }).AddToBackStack(null).Commit();
+                var dash = (VinMobileA.CustomerDashboardFragment)fm.FindFragmentById(VinMobileA.Resource.Id.content_layout);
+                fm.BeginTransaction().Replace(VinMobileA.Resource.Id.content_layout, new VinMobileA.CustomerDashboardTimelineFragment { Customer = dash.Customer }).AddToBackStack(null).Commit();
             });
             var s = X("wait");
             Has(s, "== MainActivity \"Activity - Emily Carter\"", "#textDescription \"Test drive Accord EX (A)\\nEmily Carter\\n6085551234", "#lblTitle \"Note\"");
