@@ -14,17 +14,18 @@ public partial class Service
     readonly JObject db;
     static readonly string[] RuntimeTables = { "devices", "views", "attachments", "calls", "idcards" };
 
-    /// <summary>Seed dates written "@D HH:mm" mean D days from today, local time; they are stored as UTC.</summary>
+    /// <summary>Seed dates written "@D HH:mm" mean D days from today, local time ("@0 later": between now and midnight); they are stored as UTC.</summary>
     public Service(string seedPath)
     {
         db = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(seedPath), Plain);
         foreach (var v in db.Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.String).ToList())
         {
-            var m = Regex.Match((string)v, @"^@(-?\d+)(?: (\d\d):(\d\d))?$");
+            var m = Regex.Match((string)v, @"^@(-?\d+)(?: (\d\d):(\d\d)| (later))?$");
             if (m.Success)
             {
                 var local = DateTime.Today.AddDays(int.Parse(m.Groups[1].Value));
                 if (m.Groups[2].Success) local = local.AddHours(int.Parse(m.Groups[2].Value)).AddMinutes(int.Parse(m.Groups[3].Value));
+                if (m.Groups[4].Success) local = DateTime.Now.AddTicks((local.AddDays(1) - DateTime.Now).Ticks / 2);
                 v.Value = Iso(local.ToUniversalTime());
             }
         }
