@@ -8,7 +8,6 @@ namespace Acuant
 {
     public enum TaskState
     {
-        None,
         Running,
         Finished,
         Failed

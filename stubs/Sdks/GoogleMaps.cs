@@ -112,7 +112,6 @@ namespace Android.Gms.Maps
         public int MapType { get; private set; }
         public LatLng CameraTarget { get; private set; }
         public float Zoom { get; private set; }
-        public IList<Marker> Markers { get { return markers.AsReadOnly(); } }
 
         internal event Action Changed;
 
@@ -178,7 +177,6 @@ namespace Android.Gms.Common
     public static class ConnectionResult
     {
         public const int Success = 0;
-        public const int ServiceMissing = 1;
         public const int ServiceVersionUpdateRequired = 2;
     }
 

@@ -17,7 +17,6 @@ namespace Xamarin.Media
     {
         public MediaFile(string path) { Path = path; }
         public string Path { get; private set; }
-        public Stream GetStream() { return File.OpenRead(Path); }
         public void Dispose() { }
     }
 

@@ -14,7 +14,6 @@ namespace XHUD
 
     public static class HUD
     {
-        static readonly Handler handler = new Handler(Looper.MainLooper);
         static Overlay current;
 
         public static Activity MyActivity { get; set; }

@@ -13,7 +13,6 @@ namespace VinScanner
     public class Scanner : Java.Lang.Object
     {
         public static Context Context { get; private set; }
-        public static bool IsInitialized => Context != null;
 
         public static void Initialize(Context context) { Context = context?.ApplicationContext ?? context; }
     }
@@ -29,10 +28,7 @@ namespace VinScanner
     [Register("com/norravo/vinscanner/scanner/CaptureActivity", DoNotGenerateAcw = true)]
     public class CaptureActivity : CaptureActivityHost
     {
-        public const string ExtraServer = "com.vautoo.scanner.CAPTURE_ACTIVITY_SERVER";
         public const string ExtraVin = "com.vautoo.scanner.CAPTURE_ACTIVITY_VIN";
-
-        public string Server => Intent?.GetStringExtra(ExtraServer);
 
         public new virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -62,8 +58,6 @@ namespace VinScanner
 
         public class Id
         {
-            public static int barcode_scan = 2131296335;
-            public static int red_line = 2131296678;
             static Id() { ResourceIdManager.UpdateIdValues(); }
         }
 

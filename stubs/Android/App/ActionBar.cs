@@ -7,7 +7,7 @@ using Android.Widget;
 namespace Android.App
 {
     [Flags]
-    public enum ActionBarDisplayOptions { UseLogo = 1, ShowHome = 2, HomeAsUp = 4, ShowTitle = 8, ShowCustom = 16 }
+    public enum ActionBarDisplayOptions { ShowHome = 2, HomeAsUp = 4, ShowTitle = 8, ShowCustom = 16 }
 
     public enum ActionBarNavigationMode { Standard = 0, List = 1, Tabs = 2 }
 
@@ -31,7 +31,6 @@ namespace Android.App
         public IOnNavigationListener NavigationListener { get; private set; }
         public IList<Tab> Tabs => tabs.AsReadOnly();
         public int TabCount => tabs.Count;
-        public int NavigationItemCount => mode == ActionBarNavigationMode.Tabs ? tabs.Count : mode == ActionBarNavigationMode.List && NavigationAdapter != null ? NavigationAdapter.Count : 0;
         public Tab SelectedTab { get; private set; }
         public int SelectedNavigationIndex => mode == ActionBarNavigationMode.Tabs ? SelectedTab?.Position ?? -1 : mode == ActionBarNavigationMode.List ? selectedNavigationIndex : -1;
 
@@ -49,21 +48,15 @@ namespace Android.App
                     SetSelectedNavigationItem(Math.Max(0, selectedNavigationIndex));
             }
         }
-
-        public void SetTitle(int resId) => Title = activity.GetString(resId);
         public void SetIcon(int resId) => Icon = resId;
         public void SetHomeButtonEnabled(bool enabled) => HomeButtonEnabled = enabled;
         public void Show() => IsShowing = true;
         public void Hide() => IsShowing = false;
-
-        public void SetDisplayOptions(ActionBarDisplayOptions options) => DisplayOptions = options;
         public void SetDisplayOptions(ActionBarDisplayOptions options, ActionBarDisplayOptions mask) => DisplayOptions = (DisplayOptions & ~mask) | (options & mask);
         void Flag(ActionBarDisplayOptions flag, bool on) => DisplayOptions = on ? DisplayOptions | flag : DisplayOptions & ~flag;
         public void SetDisplayShowTitleEnabled(bool showTitle) => Flag(ActionBarDisplayOptions.ShowTitle, showTitle);
         public void SetDisplayShowHomeEnabled(bool showHome) => Flag(ActionBarDisplayOptions.ShowHome, showHome);
         public void SetDisplayShowCustomEnabled(bool showCustom) => Flag(ActionBarDisplayOptions.ShowCustom, showCustom);
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => Flag(ActionBarDisplayOptions.HomeAsUp, showHomeAsUp);
-        public void SetDisplayUseLogoEnabled(bool useLogo) => Flag(ActionBarDisplayOptions.UseLogo, useLogo);
 
         public void SetCustomView(int resId) => SetCustomView(LayoutInflater.From(activity).Inflate(resId, null));
         public void SetCustomView(View view) => SetCustomView(view, new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent));
@@ -95,17 +88,11 @@ namespace Android.App
 
         // Tabs
         public Tab NewTab() => new Tab(this);
-        public void AddTab(Tab tab) => AddTab(tab, tabs.Count == 0);
         public void AddTab(Tab tab, bool setSelected) => AddTab(tab, tabs.Count, setSelected);
         public void AddTab(Tab tab, int position, bool setSelected)
         {
             tabs.Insert(position, tab);
             if (setSelected) SelectTab(tab);
-        }
-        public void RemoveTab(Tab tab)
-        {
-            tabs.Remove(tab);
-            if (SelectedTab == tab) SelectTab(tabs.Count > 0 ? tabs[0] : null);
         }
         public void RemoveAllTabs()
         {
@@ -161,15 +148,10 @@ namespace Android.App
             internal Tab(ActionBar bar) { this.bar = bar; }
             public string Text { get; set; }
             public Java.Lang.Object Tag { get; set; }
-            public int Icon { get; private set; }
-            public View CustomView { get; private set; }
             public ITabListener Listener { get; private set; }
             public int Position => bar.tabs.IndexOf(this);
             public Tab SetText(string text) { Text = text; return this; }
-            public Tab SetText(int resId) { Text = bar.activity.GetString(resId); return this; }
             public Tab SetTag(Java.Lang.Object obj) { Tag = obj; return this; }
-            public Tab SetIcon(int resId) { Icon = resId; return this; }
-            public Tab SetCustomView(View view) { CustomView = view; return this; }
             public Tab SetTabListener(ITabListener listener) { Listener = listener; return this; }
             public void Select() => bar.SelectTab(this);
         }

@@ -10,7 +10,7 @@ using Android.Widget;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1}
 
     public class Activity : ContextThemeWrapper
     {
@@ -26,7 +26,6 @@ namespace Android.App
         bool menuPending;
         FragmentManager fragmentManager;
         ActionBar actionBar;
-        string title;
         Window window;
 
         public Activity()
@@ -36,18 +35,12 @@ namespace Android.App
         public Activity(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this() { }
 
         public virtual Intent Intent { get => intent; set => intent = value; }
-        public Application Application => Device.App;
-        public bool IsFinishing => finished;
-        public bool IsDestroyed => destroyed;
         public virtual FragmentManager FragmentManager => fragmentManager ??= new FragmentManager(this);
         public virtual ActionBar ActionBar => actionBar ??= new ActionBar(this);
         public virtual LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
         public virtual IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
-        public virtual View CurrentFocus => null;
         public virtual Window Window { get { if (window == null) { window = new Window(this); window.SetContentView(content); } return window; } }
-        public string Title { get => title ?? ActionBar.Title; set { title = value; ActionBar.Title = value; } }
-        public void SetTitle(int titleId) => Title = GetString(titleId);
         /// <summary>The content view's root (android:id/content).</summary>
         public View ContentView => content;
 
@@ -60,11 +53,9 @@ namespace Android.App
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
-        protected virtual void OnSaveInstanceState(Bundle outState) { }
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
-        public virtual void OnAttachedToWindow() { }
         public virtual void OnAttachFragment(Fragment fragment) { }
 
         internal void DoCreate(Bundle state)
@@ -101,12 +92,6 @@ namespace Android.App
             content.RemoveAllViews();
             LayoutInflater.Inflate(layoutResID, content, true);
         }
-        public virtual void SetContentView(View view)
-        {
-            content.RemoveAllViews();
-            content.AddView(view);
-        }
-        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) { SetContentView(view); view.LayoutParameters = @params; }
         public virtual View FindViewById(int id) => content.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
 
@@ -117,9 +102,6 @@ namespace Android.App
 
         public virtual void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public override void StartActivity(Intent intent) => ActivityHost.Start(intent, this, null, -1);
-        public virtual void StartActivityForResult(Type type, int requestCode) => StartActivityForResult(new Intent(this, type), requestCode);
-        public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityHost.Start(intent, this, null, requestCode);
-        public virtual void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
         public void SetResult(Result resultCode) { this.resultCode = resultCode; resultData = null; }
         public void SetResult(Result resultCode, Intent data) { this.resultCode = resultCode; resultData = data; }
@@ -162,7 +144,6 @@ namespace Android.App
     {
         public ContextThemeWrapper() { }
         public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { }
-        public virtual void SetTheme(int resid) { }
     }
 
     /// <summary>The host's activity stack.</summary>

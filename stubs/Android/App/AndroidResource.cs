@@ -6,12 +6,11 @@ namespace Android
     {
         public sealed class Id
         {
-            public const int Home = 16908332, List = 16908298, Content = 16908290, Empty = 16908292, Text1 = 16908308, Text2 = 16908309;
+            public const int Home = 16908332, List = 16908298, Content = 16908290, Text1 = 16908308, Text2 = 16908309;
         }
         public sealed class Layout
         {
-            public const int SimpleListItem1 = 17367043, SimpleListItem2 = 17367044, SimpleListItemChecked = 17367045, SimpleListItemSingleChoice = 17367055,
-                SimpleListItemMultipleChoice = 17367056, SimpleSpinnerItem = 17367048, SimpleSpinnerDropDownItem = 17367049, SimpleDropDownItem1Line = 17367050, TestListItem = 17367052;
+            public const int SimpleListItem1 = 17367043, SimpleListItem2 = 17367044, SimpleListItemSingleChoice = 17367055, SimpleSpinnerItem = 17367048, SimpleSpinnerDropDownItem = 17367049;
         }
         public sealed class Color
         {

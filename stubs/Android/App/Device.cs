@@ -37,7 +37,6 @@ namespace Android.App
         /// <summary>Network state ConnectivityManager reports.</summary>
         public static bool Connected { get; set; } = true;
         public static bool Wifi { get; set; } = true;
-        public static string PhoneNumber { get; set; } = "5555550100";
         public static Android.Locations.Location Location { get; set; }
         /// <summary>PackageManager.HasSystemFeature answers from this set.</summary>
         public static HashSet<string> Features { get; } = new HashSet<string> { Android.Content.PM.PackageManager.FeatureCamera, Android.Content.PM.PackageManager.FeatureCameraFront, Android.Content.PM.PackageManager.FeatureTelephony };
@@ -99,10 +98,6 @@ namespace Android.App
         public static void PostDelayed(Action action, long delayMillis, object token = null)
         {
             lock (gate) { delayed.Add((DateTime.UtcNow.AddMilliseconds(delayMillis), action, token)); Monitor.PulseAll(gate); }
-        }
-        internal static void RemoveCallbacks(object token, Action action)
-        {
-            lock (gate) delayed.RemoveAll(d => d.token == token && (action == null || d.action == action));
         }
         public static bool IsUiThread => Thread.CurrentThread.ManagedThreadId == UiThreadId;
 

@@ -29,7 +29,6 @@ namespace Android.App
         /// <summary>The dialog's content view (null when it has none).</summary>
         public View ContentView { get; private set; }
         public Activity OwnerActivity { get; set; }
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public event EventHandler DismissEvent;
         public event EventHandler CancelEvent;
@@ -41,11 +40,7 @@ namespace Android.App
         protected virtual void OnStop() { }
 
         public virtual void SetTitle(string title) => Title = title;
-        public virtual void SetTitle(int titleId) => Title = Context.GetString(titleId);
-        public virtual void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
         public virtual void SetContentView(View view) { ContentView = view; Window.SetContentView(view); }
-        public virtual View FindViewById(int id) => ContentView?.FindViewById(id);
-        public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
         public void SetCancelable(bool flag) => cancelable = flag;
         public void SetCanceledOnTouchOutside(bool cancel) { }
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
@@ -131,14 +126,6 @@ namespace Android.App
 
         public void SetMessage(string message) => Message = message;
         public void SetView(View view) => SetContentView(view);
-        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => buttons[-whichButton] = (text, handler, null);
-        public Button GetButton(int whichButton)
-        {
-            if (!buttons.TryGetValue(-whichButton, out var b)) return null;
-            var button = new Button(Context) { Text = b.text };
-            button.Click += (s, e) => Click(whichButton);
-            return button;
-        }
 
         /// <summary>Taps the button whose text is given (case-insensitive); false when there is none.</summary>
         public bool Press(string text)
@@ -172,7 +159,6 @@ namespace Android.App
         {
             readonly Context context;
             string title, message;
-            int icon;
             View view;
             bool cancelable = true;
             string[] items;
@@ -187,18 +173,11 @@ namespace Android.App
 
             public Builder(Context context) { this.context = context; }
             public Builder(Context context, int theme) : this(context) { }
-            public Context Context => context;
 
             public Builder SetTitle(string title) { this.title = title; return this; }
-            public Builder SetTitle(int titleId) { title = context.GetString(titleId); return this; }
             public Builder SetMessage(string message) { this.message = message; return this; }
-            public Builder SetMessage(int messageId) { message = context.GetString(messageId); return this; }
-            public Builder SetIcon(int iconId) { icon = iconId; return this; }
-            public Builder SetView(View view) { this.view = view; return this; }
-            public Builder SetView(int layoutResId) { view = LayoutInflater.From(context).Inflate(layoutResId, null); return this; }
             public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
             public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { dismissListener = listener; return this; }
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { cancelListener = listener; return this; }
 
             Builder Button(int which, string text, EventHandler<DialogClickEventArgs> handler, IDialogInterfaceOnClickListener listener)
             {
@@ -207,22 +186,11 @@ namespace Android.App
                 return this;
             }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Positive, text, handler, null);
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(context.GetString(textId), handler);
             public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Positive, text, null, listener);
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Negative, text, handler, null);
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(context.GetString(textId), handler);
-            public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Negative, text, null, listener);
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Neutral, text, handler, null);
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(context.GetString(textId), handler);
-            public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Neutral, text, null, listener);
 
             public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { this.items = items; itemHandler = handler; singleChoice = false; return this; }
-            public Builder SetItems(int itemsId, EventHandler<DialogClickEventArgs> handler) => SetItems(context.Resources.GetStringArray(itemsId), handler);
-            public Builder SetItems(string[] items, IDialogInterfaceOnClickListener listener) { this.items = items; itemListener = listener; singleChoice = false; return this; }
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) { this.items = items; this.checkedItem = checkedItem; itemHandler = handler; singleChoice = true; return this; }
-            public Builder SetSingleChoiceItems(IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler) { this.adapter = adapter; this.checkedItem = checkedItem; itemHandler = handler; singleChoice = true; return this; }
-            public Builder SetAdapter(IListAdapter adapter, EventHandler<DialogClickEventArgs> handler) { this.adapter = adapter; itemHandler = handler; singleChoice = false; return this; }
-            public Builder SetAdapter(IListAdapter adapter, IDialogInterfaceOnClickListener listener) { this.adapter = adapter; itemListener = listener; singleChoice = false; return this; }
 
             public AlertDialog Create()
             {
@@ -248,21 +216,14 @@ namespace Android.App
         }
     }
 
-    public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
-
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
         public ProgressDialog(Context context, int theme) : base(context, theme) { }
 
         public bool Indeterminate { get; set; } = true;
-        public int Max { get; set; } = 100;
-        public int Progress { get; set; }
-        public void SetProgressStyle(ProgressDialogStyle style) { }
-        public void SetMessage(int messageId) => SetMessage(Context.GetString(messageId));
 
         public static ProgressDialog Show(Context context, string title, string message) => Show(context, title, message, false, false);
-        public static ProgressDialog Show(Context context, string title, string message, bool indeterminate) => Show(context, title, message, indeterminate, false);
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
         {
             var d = new ProgressDialog(context);
@@ -327,9 +288,6 @@ namespace Android.App
         public int Minute { get; private set; }
         public bool Is24HourView { get; }
         public void UpdateTime(int hourOfDay, int minuteOfHour) { HourOfDay = hourOfDay; Minute = minuteOfHour; }
-
-        /// <summary>Sets the picker to the time and taps Set.</summary>
-        public void Pick(int hourOfDay, int minute) { UpdateTime(hourOfDay, minute); Click((int)DialogButtonType.Positive); }
 
         internal override void Click(int which)
         {

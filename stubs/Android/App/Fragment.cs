@@ -24,27 +24,14 @@ namespace Android.App
         public Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
         public Activity Activity { get; internal set; }
-        public Context Context => Activity;
         public Bundle Arguments { get; set; }
         public string Tag { get; internal set; }
-        public int Id => containerId;
         public View View { get; private set; }
         public bool IsAdded => added && Activity != null;
-        public bool IsHidden => hidden;
-        public bool IsVisible => IsAdded && !hidden && View != null;
-        public bool IsRemoving => removing;
-        public bool IsResumed => state == FragmentManager.Resumed;
-        public bool IsDetached => !added && Activity == null;
-        public bool HasOptionsMenu => hasMenu;
-        public bool RetainInstance { get; set; }
-        public bool UserVisibleHint { get; set; } = true;
         public FragmentManager FragmentManager => manager;
-        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(Activity, this);
-        public Fragment ParentFragment => manager?.parent;
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Resources Resources => (Activity ?? Application.Context)?.Resources ?? Resources.System;
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
 
         public void SetTargetFragment(Fragment fragment, int requestCode) { TargetFragment = fragment; TargetRequestCode = requestCode; }
         public void SetHasOptionsMenu(bool hasMenu)
@@ -53,8 +40,6 @@ namespace Android.App
             this.hasMenu = hasMenu;
             if (IsAdded && !hidden) Activity.InvalidateOptionsMenu();
         }
-        public string GetString(int resId) => Resources.GetString(resId);
-        public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public void StartActivity(Intent intent) => ActivityHost.Start(intent, Activity, null, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => ActivityHost.Start(intent, Activity, this, requestCode);
 
@@ -73,7 +58,6 @@ namespace Android.App
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnHiddenChanged(bool hidden) { }
         public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
-        public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -220,13 +204,8 @@ namespace Android.App
         public event EventHandler BackStackChanged;
         public interface IOnBackStackChangedListener { void OnBackStackChanged(); }
         readonly List<IOnBackStackChangedListener> listeners = new List<IOnBackStackChangedListener>();
-        public void AddOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Add(listener);
-        public void RemoveOnBackStackChangedListener(IOnBackStackChangedListener listener) => listeners.Remove(listener);
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-        public int BackStackEntryCount => backStack.Count;
-        public FragmentTransaction GetBackStackEntryAt(int index) => backStack[index];
-        public IList<Fragment> Fragments => active.Where(f => f.added).ToList();
 
         public Fragment FindFragmentByTag(string tag) =>
             active.LastOrDefault(f => f.added && f.Tag == tag) ?? active.LastOrDefault(f => f.Tag == tag);
@@ -380,7 +359,6 @@ namespace Android.App
 
         public void PopBackStack() => Schedule(() => PopState(null, PopBackStackFlags.None));
         public void PopBackStack(string name, PopBackStackFlags flags) => Schedule(() => PopState(name, flags));
-        public void PopBackStack(int id, PopBackStackFlags flags) => Schedule(() => PopState(id, flags));
         public bool PopBackStackImmediate() => PopBackStackImmediate(null, PopBackStackFlags.None);
 
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
@@ -402,20 +380,6 @@ namespace Android.App
                 if ((flags & PopBackStackFlags.Inclusive) != 0) while (stop > 0 && backStack[stop - 1].Name == name) stop--;
                 else stop++;
             }
-            return PopTo(stop);
-        }
-
-        public bool PopBackStackImmediate(int id, PopBackStackFlags flags)
-        {
-            ExecutePendingTransactions();
-            return PopState(id, flags);
-        }
-
-        bool PopState(int id, PopBackStackFlags flags)
-        {
-            int stop = backStack.FindIndex(t => t.Index == id);
-            if (stop < 0) return false;
-            if ((flags & PopBackStackFlags.Inclusive) == 0) stop++;
             return PopTo(stop);
         }
 
@@ -470,8 +434,6 @@ namespace Android.App
     public class FragmentTransaction : Java.Lang.Object
     {
         internal sealed class OpRec { public OpKind kind; public Fragment fragment; public int containerId; public string tag; public readonly List<Fragment> removed = new List<Fragment>(); }
-
-        public const int TransitNone = 0, TransitFragmentOpen = 4097, TransitFragmentClose = 8194, TransitFragmentFade = 4099;
         readonly FragmentManager manager;
         internal readonly List<OpRec> ops = new List<OpRec>();
         internal bool addToBackStack, committed;
@@ -479,7 +441,6 @@ namespace Android.App
 
         public string Name { get; private set; }
         public int Index { get; internal set; } = -1;
-        public int Id => Index;
         public bool IsEmpty => ops.Count == 0;
 
         FragmentTransaction Op(OpKind kind, Fragment f, int containerId = 0, string tag = null)
@@ -492,17 +453,9 @@ namespace Android.App
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op(OpKind.Add, fragment, containerViewId);
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Add, fragment, containerViewId, tag);
         public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Op(OpKind.Replace, fragment, containerViewId);
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Op(OpKind.Replace, fragment, containerViewId, tag);
         public FragmentTransaction Remove(Fragment fragment) => Op(OpKind.Remove, fragment);
-        public FragmentTransaction Show(Fragment fragment) => Op(OpKind.Show, fragment);
-        public FragmentTransaction Hide(Fragment fragment) => Op(OpKind.Hide, fragment);
-        public FragmentTransaction Attach(Fragment fragment) => Op(OpKind.Attach, fragment);
-        public FragmentTransaction Detach(Fragment fragment) => Op(OpKind.Detach, fragment);
         public FragmentTransaction AddToBackStack(string name) { addToBackStack = true; Name = name; return this; }
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
-        public FragmentTransaction SetBreadCrumbTitle(string text) => this;
         public int Commit() => manager.Enqueue(this, false);
         public int CommitAllowingStateLoss() => manager.Enqueue(this, true);
     }

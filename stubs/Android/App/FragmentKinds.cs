@@ -7,7 +7,6 @@ using Android.Widget;
 
 namespace Android.App
 {
-    public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, NoInput = 3 }
 
     public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
     {
@@ -18,17 +17,8 @@ namespace Android.App
 
         public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
-        public bool IsCancelable { get => Cancelable; set { Cancelable = value; Dialog?.SetCancelable(value); } }
         public bool ShowsDialog { get; set; } = true;
         public int Theme { get; private set; }
-
-        public void SetStyle(DialogFragmentStyle style, int theme) => Theme = theme;
-
-        public void Show(FragmentManager manager, string tag)
-        {
-            dismissed = false; shownByMe = true;
-            manager.BeginTransaction().Add(this, tag).Commit();
-        }
 
         public int Show(FragmentTransaction transaction, string tag)
         {
@@ -37,7 +27,6 @@ namespace Android.App
         }
 
         public virtual void Dismiss() => DismissInternal(false);
-        public virtual void DismissAllowingStateLoss() => DismissInternal(true);
 
         void DismissInternal(bool allowStateLoss)
         {
@@ -93,36 +82,5 @@ namespace Android.App
             Dialog.Dismiss();
             Dialog = null;
         }
-    }
-
-    public class ListFragment : Fragment
-    {
-        ListView list;
-        IListAdapter adapter;
-
-        public ListFragment() { }
-
-        public ListView ListView => list;
-        public IListAdapter ListAdapter { get => adapter; set { adapter = value; if (list != null) list.Adapter = value; } }
-        public int SelectedItemPosition => list?.SelectedItemPosition ?? -1;
-        public long SelectedItemId => list?.SelectedItemId ?? -1;
-        public void SetSelection(int position) => list?.SetSelection(position);
-        public void SetListShown(bool shown) { }
-        public void SetEmptyText(string text) { }
-
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-            => new ListView(Activity) { Id = Android.Resource.Id.List };
-
-        public virtual void OnListItemClick(ListView l, View v, int position, long id) { }
-
-        internal override void AfterCreateView(View view)
-        {
-            list = view as ListView ?? view?.FindViewById(Android.Resource.Id.List) as ListView
-                ?? throw new InvalidOperationException("Your content must have a ListView whose id attribute is 'android.R.id.list'");
-            list.ItemClick += (s, e) => OnListItemClick(list, e.View, e.Position, e.Id);
-            if (adapter != null) list.Adapter = adapter;
-        }
-
-        internal override void AfterDestroyView() { list = null; }
     }
 }

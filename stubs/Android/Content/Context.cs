@@ -8,10 +8,10 @@ using Android.OS;
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0, WorldReadable = 1, WorldWriteable = 2, Append = 32768, MultiProcess = 4 }
+    public enum FileCreationMode { Private = 0}
 
     [Flags]
-    public enum Bind { None = 0, AutoCreate = 1, DebugUnbind = 2, NotForeground = 4, AboveClient = 8, AllowOomManagement = 16, WaivePriority = 32, Important = 64 }
+    public enum Bind { AutoCreate = 1}
 
     public abstract class Context : Java.Lang.Object
     {
@@ -33,7 +33,6 @@ namespace Android.Content
         public virtual PackageManager PackageManager => PackageManager.Instance;
 
         public virtual string GetString(int resId) => Resources.GetString(resId);
-        public virtual string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);
 
         /// <summary>The system's services, one each per process.</summary>
@@ -60,16 +59,8 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => ActivityHost.Start(intent, Device.Current, null, -1);
 
         public virtual ComponentName StartService(Intent service) => ServiceHost.Start(this, service);
-        public virtual bool StopService(Intent service) => ServiceHost.Stop(service);
         public virtual bool BindService(Intent service, IServiceConnection conn, Bind flags) => ServiceHost.BindService(this, service, conn, flags);
         public virtual void UnbindService(IServiceConnection conn) => ServiceHost.Unbind(conn);
-
-        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { BroadcastHost.Register(this, receiver, filter); return null; }
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => BroadcastHost.Unregister(receiver);
-        public virtual void SendBroadcast(Intent intent) => BroadcastHost.Send(this, intent);
-
-        public virtual Java.IO.File FilesDir => AppFolder("files");
-        public virtual Java.IO.File CacheDir => AppFolder("cache");
         public virtual Java.IO.File ExternalCacheDir => AppFolder("external-cache");
 
         static Java.IO.File AppFolder(string name)
@@ -86,8 +77,6 @@ namespace Android.Content
         public ContextWrapper() { }
         public ContextWrapper(Context @base) { baseContext = @base; }
         public ContextWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public virtual Context BaseContext => baseContext ?? this;
-        protected virtual void AttachBaseContext(Context @base) { baseContext = @base; }
     }
 
     public class ComponentName : Java.Lang.Object
@@ -96,7 +85,6 @@ namespace Android.Content
         public ComponentName(Context pkg, Type cls) : this(ManifestInfo.PackageName, cls.FullName) { }
         public string PackageName { get; }
         public string ClassName { get; }
-        public string ShortClassName => ClassName;
         public override string ToString() => "ComponentInfo{" + PackageName + "/" + ClassName + "}";
     }
 

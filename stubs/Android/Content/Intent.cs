@@ -9,19 +9,12 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionCall = "android.intent.action.CALL";
-        public const string ActionDial = "android.intent.action.DIAL";
-        public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionPick = "android.intent.action.PICK";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraStream = "android.intent.extra.STREAM";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
 
         Bundle extras;
         public Intent() { }
@@ -43,11 +36,8 @@ namespace Android.Content
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Bundle Extras => extras == null ? null : new Bundle(extras);
         Bundle E => extras ??= new Bundle();
-
-        public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetClass(Context packageContext, Type type) { Component = type; return this; }
         /// <summary>The component's class, found by its managed or Java name among the loaded types.</summary>
         public Intent SetComponent(ComponentName component)
@@ -74,36 +64,23 @@ namespace Android.Content
             }
             return null;
         }
-
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
         public Intent PutExtra(string name, string value) { E.Map[name] = value; return this; }
         public Intent PutExtra(string name, int value) { E.Map[name] = value; return this; }
-        public Intent PutExtra(string name, long value) { E.Map[name] = value; return this; }
-        public Intent PutExtra(string name, bool value) { E.Map[name] = value; return this; }
-        public Intent PutExtra(string name, double value) { E.Map[name] = value; return this; }
         public Intent PutExtra(string name, string[] value) { E.Map[name] = value; return this; }
         public Intent PutExtra(string name, Bundle value) { E.Map[name] = value; return this; }
         public Intent PutExtra(string name, IParcelable value) { E.Map[name] = value; return this; }
-        public Intent PutExtras(Bundle extras) { E.PutAll(extras); return this; }
-        public Intent RemoveExtra(string name) { extras?.Remove(name); return this; }
 
         public string GetStringExtra(string name) => extras?.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
-        public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
-        public double GetDoubleExtra(string name, double defaultValue) => extras == null ? defaultValue : extras.GetDouble(name, defaultValue);
         public string[] GetStringArrayExtra(string name) => extras?.GetStringArray(name);
         public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
         public Java.Lang.Object GetParcelableExtra(string name) => extras?.GetParcelable(name);
-
-        public static Intent CreateChooser(Intent target, string title) => target;
         public override string ToString() => "Intent { " + (Action ?? Component?.Name) + " }";
     }
 
     [Flags]
     public enum ActivityFlags
     {
-        NewTask = 0x10000000, ClearTop = 0x04000000, SingleTop = 0x20000000, NoHistory = 0x40000000,
-        ClearTask = 0x00008000, ReorderToFront = 0x00020000, NoAnimation = 0x00010000, BroughtToFront = 0x00400000,
+        NewTask = 0x10000000, ClearTop = 0x04000000, SingleTop = 0x20000000, NoHistory = 0x40000000, ReorderToFront = 0x00020000, BroughtToFront = 0x00400000,
     }
 }

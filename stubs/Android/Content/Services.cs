@@ -8,28 +8,21 @@ using Android.OS;
 
 namespace Android.App
 {
-    public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
+    public enum StartCommandResult { Sticky = 1}
 
     [Flags]
-    public enum StartCommandFlags { None = 0, Redelivery = 1, Retry = 2 }
+    public enum StartCommandFlags { None = 0}
 
     public abstract class Service : ContextWrapper
     {
         internal int lastStartId;
-        internal bool startedByCall;
         protected Service() { }
         protected Service(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
-
-        public Application Application => Device.App;
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Content.Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract IBinder OnBind(Content.Intent intent);
         public virtual bool OnUnbind(Content.Intent intent) => false;
-        public virtual void OnRebind(Content.Intent intent) { }
         public virtual void OnDestroy() { }
-        public void StopSelf() => ServiceHost.StopInstance(this);
-        public void StopSelf(int startId) { if (startId == lastStartId) StopSelf(); }
-        public bool StopSelfResult(int startId) { if (startId != lastStartId) return false; StopSelf(); return true; }
     }
 }
 
@@ -58,20 +51,6 @@ namespace Android.Content
             int id = ++r.service.lastStartId;
             r.service.OnStartCommand(intent, StartCommandFlags.None, id);
             return new ComponentName(from, type);
-        }
-
-        public static bool Stop(Intent intent)
-        {
-            if (intent.Component == null || !running.TryGetValue(intent.Component, out var r)) return false;
-            r.started = false;
-            DestroyIfUnused(intent.Component, r);
-            return true;
-        }
-
-        public static void StopInstance(Service s)
-        {
-            var type = s.GetType();
-            if (running.TryGetValue(type, out var r) && r.service == s) { r.started = false; DestroyIfUnused(type, r); }
         }
 
         public static bool BindService(Context from, Intent intent, IServiceConnection conn, Bind flags)
@@ -126,33 +105,20 @@ namespace Android.Content
         protected BroadcastReceiver() { }
         protected BroadcastReceiver(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
         public abstract void OnReceive(Context context, Intent intent);
-        public bool IsInitialStickyBroadcast => false;
     }
 
     public class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();
-        readonly List<string> categories = new List<string>();
         public IntentFilter() { }
         public IntentFilter(string action) { actions.Add(action); }
-        public void AddAction(string action) => actions.Add(action);
-        public void AddCategory(string category) => categories.Add(category);
-        public int CountActions() => actions.Count;
-        public string GetAction(int index) => actions[index];
         public bool HasAction(string action) => actions.Contains(action);
-        public int Priority { get; set; }
     }
 
     /// <summary>Delivers broadcasts to receivers registered at run time and to those the app declares with [BroadcastReceiver] and [IntentFilter].</summary>
     internal static class BroadcastHost
     {
         static readonly List<(Context context, BroadcastReceiver receiver, IntentFilter filter)> registered = new List<(Context, BroadcastReceiver, IntentFilter)>();
-
-        public static void Register(Context context, BroadcastReceiver receiver, IntentFilter filter) => registered.Add((context, receiver, filter));
-        public static void Unregister(BroadcastReceiver receiver)
-        {
-            if (registered.RemoveAll(r => r.receiver == receiver) == 0) throw new ArgumentException("Receiver not registered: " + receiver);
-        }
 
         public static void Send(Context from, Intent intent)
         {

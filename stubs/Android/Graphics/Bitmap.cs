@@ -10,14 +10,12 @@ namespace Android.Graphics
         public sealed class Config
         {
             public static readonly Config Argb8888 = new Config();
-            public static readonly Config Rgb565 = new Config();
         }
 
         public sealed class CompressFormat
         {
             public static readonly CompressFormat Jpeg = new CompressFormat(SKEncodedImageFormat.Jpeg);
             public static readonly CompressFormat Png = new CompressFormat(SKEncodedImageFormat.Png);
-            public static readonly CompressFormat Webp = new CompressFormat(SKEncodedImageFormat.Webp);
             internal readonly SKEncodedImageFormat Format;
             CompressFormat(SKEncodedImageFormat f) { Format = f; }
         }
@@ -28,7 +26,6 @@ namespace Android.Graphics
 
         public int Width { get { return Live.Width; } }
         public int Height { get { return Live.Height; } }
-        public bool IsRecycled { get { return Sk == null; } }
 
         SKBitmap Live
         {
@@ -63,12 +60,6 @@ namespace Android.Graphics
             return result;
         }
 
-        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
-        {
-            var sampling = filter ? new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.None) : SKSamplingOptions.Default;
-            return new Bitmap(src.Live.Resize(new SKImageInfo(dstWidth, dstHeight, SKColorType.Rgba8888, SKAlphaType.Premul), sampling));
-        }
-
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             using (var data = SKImage.FromBitmap(Live).Encode(format.Format, quality))
@@ -98,30 +89,16 @@ namespace Android.Graphics
         {
             public bool InJustDecodeBounds { get; set; }
             public int InSampleSize { get; set; }
-            public Bitmap.Config InPreferredConfig { get; set; }
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
             public string OutMimeType { get; set; }
         }
-
-        public static Bitmap DecodeFile(string pathName) { return DecodeFile(pathName, null); }
 
         public static Bitmap DecodeFile(string pathName, Options opts)
         {
             if (!File.Exists(pathName)) return null;
             return Decode(File.ReadAllBytes(pathName), opts);
         }
-
-        public static Bitmap DecodeStream(Stream stream) { return DecodeStream(stream, null, null); }
-
-        public static Bitmap DecodeStream(Stream stream, Rect outPadding, Options opts)
-        {
-            var ms = new MemoryStream();
-            stream.CopyTo(ms);
-            return Decode(ms.ToArray(), opts);
-        }
-
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) { return DecodeByteArray(data, offset, length, null); }
 
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
         {

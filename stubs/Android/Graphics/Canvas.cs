@@ -14,8 +14,6 @@ namespace Android.Graphics
         public void Restore() { sk.Restore(); }
         public void Translate(float dx, float dy) { sk.Translate(dx, dy); }
         public void Rotate(float degrees) { sk.RotateDegrees(degrees); }
-        public void Scale(float sx, float sy) { sk.Scale(sx, sy); }
-        public void DrawColor(Color color) { sk.Clear(new SKColor((uint)color.ToArgb())); }
 
         public void DrawBitmap(Bitmap bitmap, Rect src, Rect dst, Paint paint)
         {
@@ -30,15 +28,6 @@ namespace Android.Graphics
                 sk.DrawImage(image, left, top, Paint.Sampling(paint));
         }
 
-        public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint)
-        {
-            sk.Save();
-            var m = matrix.Sk;
-            sk.Concat(in m);
-            DrawBitmap(bitmap, 0, 0, paint);
-            sk.Restore();
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing) sk.Dispose();
@@ -49,9 +38,7 @@ namespace Android.Graphics
     [Flags]
     public enum PaintFlags
     {
-        AntiAlias = 1,
         FilterBitmap = 2,
-        UnderlineText = 8,
         StrikeThruText = 16,
     }
 
@@ -62,8 +49,6 @@ namespace Android.Graphics
 
         public PaintFlags Flags { get; set; }
         public float TextSize { get; set; }
-
-        public float MeasureText(string text) { return MeasureText(text, 0, text == null ? 0 : text.Length); }
 
         public float MeasureText(string text, int start, int end)
         {
@@ -87,16 +72,14 @@ namespace Android.Graphics
 
         public void Reset() { Sk = SKMatrix.Identity; }
         public void Set(Matrix src) { Sk = src == null ? SKMatrix.Identity : src.Sk; }
-        public bool IsIdentity { get { return Sk.IsIdentity; } }
 
         public bool PostRotate(float degrees) { Sk = Sk.PostConcat(SKMatrix.CreateRotationDegrees(degrees)); return true; }
-        public bool PostRotate(float degrees, float px, float py) { Sk = Sk.PostConcat(SKMatrix.CreateRotationDegrees(degrees, px, py)); return true; }
         public bool PostScale(float sx, float sy) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy)); return true; }
         public bool PostScale(float sx, float sy, float px, float py) { Sk = Sk.PostConcat(SKMatrix.CreateScale(sx, sy, px, py)); return true; }
         public bool PostTranslate(float dx, float dy) { Sk = Sk.PostConcat(SKMatrix.CreateTranslation(dx, dy)); return true; }
         public bool PostConcat(Matrix other) { Sk = Sk.PostConcat(other.Sk); return true; }
 
-        public const int MscaleX = 0, MskewX = 1, MtransX = 2, MskewY = 3, MscaleY = 4, MtransY = 5;
+        public const int MscaleX = 0;
 
         public void GetValues(float[] values)
         {
@@ -123,10 +106,6 @@ namespace Android.Graphics
         public int Bottom { get; set; }
 
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public int Width() { return Right - Left; }
-        public int Height() { return Bottom - Top; }
-        public int CenterX() { return (Left + Right) >> 1; }
-        public int CenterY() { return (Top + Bottom) >> 1; }
     }
 
     public class Point : Java.Lang.Object
@@ -151,7 +130,5 @@ namespace Android.Graphics
         public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public float Width() { return Right - Left; }
         public float Height() { return Bottom - Top; }
-        public float CenterX() { return (Left + Right) / 2; }
-        public float CenterY() { return (Top + Bottom) / 2; }
     }
 }

@@ -9,11 +9,6 @@ namespace Android.Graphics
         public Color(int r, int g, int b) : this(255, r, g, b) { }
         public Color(int a, int r, int g, int b) { argb = (uint)(((a & 255) << 24) | ((r & 255) << 16) | ((g & 255) << 8) | (b & 255)); }
 
-        public byte A { get { return (byte)(argb >> 24); } }
-        public byte R { get { return (byte)(argb >> 16); } }
-        public byte G { get { return (byte)(argb >> 8); } }
-        public byte B { get { return (byte)argb; } }
-
         public int ToArgb() { return unchecked((int)argb); }
 
         public static Color Rgb(int r, int g, int b) { return new Color(r, g, b); }
@@ -24,9 +19,6 @@ namespace Android.Graphics
         public static Color Black { get { return new Color(0, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color LightGray { get { return new Color(211, 211, 211); } }
-        public static Color Gray { get { return new Color(128, 128, 128); } }
-        public static Color Red { get { return new Color(255, 0, 0); } }
-        public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
 
         public override string ToString() { return string.Format("#{0:X8}", argb); }
     }
@@ -35,8 +27,6 @@ namespace Android.Graphics
     {
         Normal = 0,
         Bold = 1,
-        Italic = 2,
-        BoldItalic = 3,
     }
 
     public class Typeface : Java.Lang.Object
@@ -44,9 +34,6 @@ namespace Android.Graphics
         Typeface(TypefaceStyle style) { Style = style; }
 
         public TypefaceStyle Style { get; private set; }
-        public bool IsBold { get { return (Style & TypefaceStyle.Bold) != 0; } }
-
-        public static readonly Typeface Default = new Typeface(TypefaceStyle.Normal);
         public static readonly Typeface DefaultBold = new Typeface(TypefaceStyle.Bold);
     }
 }

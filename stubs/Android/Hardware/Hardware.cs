@@ -8,7 +8,6 @@ namespace Android.Hardware.Camera2
 {
     public class CameraManager : Java.Lang.Object
     {
-        public string[] GetCameraIdList() => new[] { "0", "1" };
     }
 }
 

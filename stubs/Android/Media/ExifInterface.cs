@@ -7,14 +7,9 @@ namespace Android.Media
 {
     public enum Orientation
     {
-        Undefined = 0,
         Normal = 1,
-        FlipHorizontal = 2,
         Rotate180 = 3,
-        FlipVertical = 4,
-        Transpose = 5,
         Rotate90 = 6,
-        Transverse = 7,
         Rotate270 = 8,
     }
 
@@ -34,12 +29,6 @@ namespace Android.Media
         }
 
         public ExifInterface(System.IO.Stream stream) { Read(stream); }
-
-        public string GetAttribute(string tag)
-        {
-            int v;
-            return values.TryGetValue(tag, out v) ? v.ToString() : null;
-        }
 
         public int GetAttributeInt(string tag, int defaultValue)
         {

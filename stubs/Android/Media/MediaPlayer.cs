@@ -4,7 +4,7 @@ using System;
 
 namespace Android.Media
 {
-    public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+    public enum Stream { Music = 3}
 
     public class MediaPlayer : Java.Lang.Object
     {

@@ -4,23 +4,19 @@ using Android.App;
 
 namespace Android.Net
 {
-    public enum ConnectivityType { Mobile = 0, Wifi = 1, MobileMms = 2, MobileSupl = 3, MobileDun = 4, MobileHipri = 5, Wimax = 6, Bluetooth = 7, Dummy = 8, Ethernet = 9 }
+    public enum ConnectivityType { Mobile = 0, Wifi = 1, MobileMms = 2, MobileSupl = 3, MobileDun = 4, MobileHipri = 5, Wimax = 6, Bluetooth = 7}
 
     public class ConnectivityManager : Java.Lang.Object
     {
         public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
         public NetworkInfo ActiveNetworkInfo => Device.Connected ? new NetworkInfo(Device.Wifi ? ConnectivityType.Wifi : ConnectivityType.Mobile) : null;
-        public NetworkInfo GetNetworkInfo(ConnectivityType networkType) => new NetworkInfo(networkType);
     }
 
     public class NetworkInfo : Java.Lang.Object
     {
         internal NetworkInfo(ConnectivityType type) { Type = type; }
         public ConnectivityType Type { get; }
-        public string TypeName => Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE";
         public bool IsConnected => Device.Connected && (Type == ConnectivityType.Wifi) == Device.Wifi;
-        public bool IsConnectedOrConnecting => IsConnected;
-        public bool IsAvailable => true;
     }
 
     public class Uri : Java.Lang.Object, Android.OS.IParcelable
@@ -34,10 +30,6 @@ namespace Android.Net
         System.Uri Sys => System.Uri.TryCreate(text, UriKind.Absolute, out var u) ? u : null;
         public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
         public string Path => Scheme == "file" ? text.Substring(7) : Sys?.AbsolutePath;
-        public string Host => Sys?.Host;
-        public string Query => Sys?.Query.TrimStart('?');
-        public string LastPathSegment => Path?.TrimEnd('/').Split('/')[^1];
-        public string SchemeSpecificPart => Scheme == null ? text : text.Substring(Scheme.Length + 1);
         public override string ToString() => text;
         public override bool Equals(object obj) => obj is Uri u && u.text == text;
         public override int GetHashCode() => text.GetHashCode();

@@ -79,11 +79,7 @@ namespace Android.Preferences
     {
         internal readonly List<Preference> children = new List<Preference>();
         public PreferenceGroup(Context context) : base(context) { }
-        public int PreferenceCount => children.Count;
-        public Preference GetPreference(int index) => children[index];
         public bool AddPreference(Preference preference) { children.Add(preference); return true; }
-        public bool RemovePreference(Preference preference) => children.Remove(preference);
-        public void RemoveAll() => children.Clear();
         public Preference FindPreference(string key)
         {
             foreach (var c in children)

@@ -29,8 +29,6 @@ namespace Android.Runtime
             reg?.GetMethod("RegisterPackages", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(null, null);
         }
 
-        public static IntPtr Handle => IntPtr.Zero;
-
         // ---- classes and references
         public static IntPtr FindClass(string classname) => JavaSide.NewRef(JavaSide.Class(classname.Replace('.', '/')));
 
@@ -40,15 +38,11 @@ namespace Android.Runtime
             return cachedJniClassHandle;
         }
 
-        public static IntPtr FindClass(Type type) => FindClass(type.GetCustomAttribute<RegisterAttribute>(false)?.Name ?? type.FullName.Replace('.', '/'));
-
         public static IntPtr GetObjectClass(IntPtr jobject) => JavaSide.NewRef(JavaSide.ClassOf(JavaSide.Target(jobject)));
 
         public static string GetClassNameFromInstance(IntPtr jobject) => JavaSide.ClassOf(JavaSide.Target(jobject))?.ToString();
 
         public static bool IsInstanceOf(IntPtr jobject, IntPtr jclass) => JavaSide.IsInstance(JavaSide.Target(jobject), (JClass)JavaSide.Target(jclass));
-
-        public static bool IsSameObject(IntPtr a, IntPtr b) => ReferenceEquals(JavaSide.Target(a), JavaSide.Target(b));
 
         public static IntPtr NewGlobalRef(IntPtr jobject) => jobject == IntPtr.Zero ? IntPtr.Zero : JavaSide.NewRef(JavaSide.Target(jobject));
         public static IntPtr NewLocalRef(IntPtr jobject) => NewGlobalRef(jobject);
@@ -60,7 +54,6 @@ namespace Android.Runtime
         }
 
         public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null || value.Handle == IntPtr.Zero ? IntPtr.Zero : NewLocalRef(value.Handle);
-        public static IntPtr ToJniHandle(IJavaObject value) => value?.Handle ?? IntPtr.Zero;
 
         // ---- strings and arrays
         public static IntPtr NewString(string text) => JavaSide.NewRef(text);
@@ -71,8 +64,6 @@ namespace Android.Runtime
             DeleteRef(value, transfer);
             return o?.ToString();
         }
-
-        public static IntPtr NewArray<T>(T[] array) => JavaSide.NewRef(array?.Select(x => JavaSide.ToJava(x)).ToArray());
 
         public static T[] GetArray<T>(IntPtr array_ptr)
         {
@@ -87,10 +78,6 @@ namespace Android.Runtime
             }
             return r;
         }
-
-        public static int GetArrayLength(IntPtr array_ptr) => ((Array)JavaSide.Target(array_ptr)).Length;
-
-        public static IntPtr GetObjectArrayElement(IntPtr array_ptr, int index) => JavaSide.NewRef(((Array)JavaSide.Target(array_ptr)).GetValue(index));
 
         // ---- members
         public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => JavaSide.Member(kls, name, signature, "m:");
@@ -157,19 +144,11 @@ namespace Android.Runtime
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Call(jobject, jmethod, parms, false);
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Prim<bool>(Call(jobject, jmethod, parms, false));
         public static int CallIntMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Prim<int>(Call(jobject, jmethod, parms, false));
-        public static long CallLongMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Prim<long>(Call(jobject, jmethod, parms, false));
-        public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Prim<float>(Call(jobject, jmethod, parms, false));
-        public static double CallDoubleMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => Prim<double>(Call(jobject, jmethod, parms, false));
         public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) => JavaSide.NewRef(Call(jobject, jmethod, parms, false));
 
         public static void CallNonvirtualVoidMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) => Call(jobject, jmethod, parms, true);
         public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) => Prim<bool>(Call(jobject, jmethod, parms, true));
-        public static int CallNonvirtualIntMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) => Prim<int>(Call(jobject, jmethod, parms, true));
         public static IntPtr CallNonvirtualObjectMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) => JavaSide.NewRef(Call(jobject, jmethod, parms, true));
-
-        public static void CallStaticVoidMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) => CallStatic(jclass, jmethod, parms);
-        public static bool CallStaticBooleanMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) => Prim<bool>(CallStatic(jclass, jmethod, parms));
-        public static int CallStaticIntMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) => Prim<int>(CallStatic(jclass, jmethod, parms));
         public static IntPtr CallStaticObjectMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) => JavaSide.NewRef(CallStatic(jclass, jmethod, parms));
 
         // ---- fields
@@ -186,8 +165,6 @@ namespace Android.Runtime
         }
 
         public static int GetIntField(IntPtr jobject, IntPtr jfieldID) => Prim<int>(Field(JavaSide.Target(jobject), jfieldID, false));
-        public static bool GetBooleanField(IntPtr jobject, IntPtr jfieldID) => Prim<bool>(Field(JavaSide.Target(jobject), jfieldID, false));
-        public static IntPtr GetObjectField(IntPtr jobject, IntPtr jfieldID) => JavaSide.NewRef(Field(JavaSide.Target(jobject), jfieldID, false));
         public static int GetStaticIntField(IntPtr jclass, IntPtr jfieldID) => Prim<int>(Field(null, jfieldID, true));
         public static IntPtr GetStaticObjectField(IntPtr jclass, IntPtr jfieldID) => JavaSide.NewRef(Field(null, jfieldID, true));
     }

@@ -5,7 +5,6 @@ namespace Android.Runtime
 {
     public struct JValue
     {
-        public static readonly JValue Zero = default;
 
         internal readonly long j;
         internal readonly double d;

@@ -305,14 +305,6 @@ namespace Android.Runtime
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Throw(e.InnerException); }
         }
 
-        // Creates a Java object of the named class with the constructor of the given signature.
-        public static object New(string className, string sig, params object[] args)
-        {
-            var o = Allocate(Class(className));
-            Construct(o, sig, args);
-            return o;
-        }
-
         // ---- calls
         // Calls a Java method on a Java object, as Java code would: a managed override is reached through its handler.
         public static object Call(object target, string name, string sig, params object[] args) => Invoke(target, name, sig, args, false);

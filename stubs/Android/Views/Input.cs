@@ -4,7 +4,7 @@ using Android.Content;
 
 namespace Android.Views
 {
-    [Flags] public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, Mask = 255, PointerIndexMask = 65280 }
+    [Flags] public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Mask = 255}
 
     public class MotionEvent : Java.Lang.Object
     {
@@ -14,19 +14,14 @@ namespace Android.Views
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
         public int PointerCount => 1;
-        public float RawX => x;
-        public float RawY => y;
         public float GetX() => x;
         public float GetY() => y;
-        public float GetX(int pointerIndex) => x;
-        public float GetY(int pointerIndex) => y;
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) =>
             new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y };
-        public void Recycle() { }
     }
 
-    public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Del = 67, Menu = 82, Search = 84 }
-    public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
+    public enum Keycode { Back = 4}
+    public enum KeyEventActions { Up = 1}
 
     public class KeyEvent : Java.Lang.Object
     {
@@ -36,24 +31,18 @@ namespace Android.Views
     }
 
     public enum StatusBarVisibility { Visible = 0, Hidden = 1 }
-    [Flags] public enum SystemUiFlags { Visible = 0, LowProfile = 1, HideNavigation = 2, Fullscreen = 4 }
-    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
-    [Flags] public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
-    public enum FocusSearchDirection { Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130 }
+    public enum LayerType { Software = 1}
+    [Flags] public enum SoftInput { StateVisible = 4, AdjustResize = 16, AdjustPan = 32}
 
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1, Center = 17,
-        FillVertical = 112, FillHorizontal = 7, Fill = 119, Start = 8388611, End = 8388613
-    }
+        NoGravity = 0, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1    }
 
     public class ViewConfiguration : Java.Lang.Object
     {
         public static ViewConfiguration Get(Context context) => new ViewConfiguration();
         public int ScaledTouchSlop => 8;
-        public int ScaledMinimumFlingVelocity => 50;
-        public int ScaledMaximumFlingVelocity => 8000;
     }
 
     public class GestureDetector : Java.Lang.Object

@@ -34,7 +34,7 @@ namespace Android.Views
         void SetShowAsAction(ShowAsAction actionEnum);
     }
 
-    [Flags] public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+    [Flags] public enum ShowAsAction { }
 
     // The menu an activity or fragment fills; the launcher reads its items and "menu ID" selects one.
     public class MenuBuilder : Java.Lang.Object, IMenu

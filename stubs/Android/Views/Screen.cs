@@ -120,16 +120,6 @@ namespace Android.Views
             return false;
         }
 
-        public static bool LongTap(View v)
-        {
-            for (var x = v; x != null; x = x.Parent as View)
-            {
-                if (x.HasLongClickHandlers) return x.PerformLongClick();
-                if (x.Parent is AdapterView av) return av.PerformItemLongClick(av.GetPositionForView(x));
-            }
-            return false;
-        }
-
         // Typing into a field: it takes focus and its text becomes the given text (TextChanged and AfterTextChanged raised).
         public static void Type(View v, string text)
         {
@@ -137,9 +127,6 @@ namespace Android.Views
             t.RequestFocus();
             t.Text = text;
         }
-
-        // The keyboard's action key (Done by default) in a field.
-        public static bool Submit(View v, ImeAction action = ImeAction.Done) => ((TextView)v).OnEditorAction(action);
 
         // Picking an entry: a list's row, a spinner's choice, a pager's page or a radio group's button.
         public static bool Pick(View v, int position)

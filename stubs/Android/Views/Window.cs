@@ -10,11 +10,7 @@ namespace Android.Views
         public Window(Context context) { Context = context; }
         public Context Context { get; private set; }
         public SoftInput SoftInputMode { get; private set; }
-        public WindowManagerFlags Flags { get; private set; }
         public void SetSoftInputMode(SoftInput mode) { SoftInputMode = mode; }
-        public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }
-        public void ClearFlags(WindowManagerFlags flags) { Flags &= ~flags; }
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { Flags = (Flags & ~mask) | (flags & mask); }
 
         // The root of the window's views; the activity or dialog puts its content view in it.
         FrameLayout decor;
@@ -25,9 +21,6 @@ namespace Android.Views
             d.RemoveAllViews();
             if (view != null) d.AddView(view);
         }
-        public View FindViewById(int id) => DecorView.FindViewById(id);
         class FrameLayout : ViewGroup { public FrameLayout(Context c) : base(c) { } }
     }
-
-    [Flags] public enum WindowManagerFlags { KeepScreenOn = 128, Fullscreen = 1024, Secure = 8192, DismissKeyguard = 4194304, ShowWhenLocked = 524288, TurnScreenOn = 2097152 }
 }

@@ -10,21 +10,14 @@ using Android.Views;
 
 namespace Android.Webkit
 {
-    public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
+    public enum CacheModes { Default = -1, NoCache = 2}
 
     public class WebSettings : Java.Lang.Object
     {
-        public enum RenderPriority { Normal = 0, High = 1, Low = 2 }
+        public enum RenderPriority { High = 1}
         public bool JavaScriptEnabled { get; set; }
         public CacheModes CacheMode { get; set; } = CacheModes.Default;
-        public bool BuiltInZoomControls { get; set; }
-        public bool DisplayZoomControls { get; set; } = true;
-        public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
-        public bool DomStorageEnabled { get; set; }
-        public string DefaultTextEncodingName { get; set; } = "UTF-8";
         public void SetRenderPriority(RenderPriority priority) { }
-        public void SetSupportZoom(bool support) { }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
@@ -39,8 +32,6 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    public class WebChromeClient : Java.Lang.Object { }
-
     public class WebView : ViewGroup
     {
         public WebView(Context context) : base(context) { }
@@ -54,11 +45,8 @@ namespace Android.Webkit
         // What the page shows: its HTML as plain text.
         public string PlainText => Html == null ? null : Android.Text.Html.FromHtml(Html).ToString();
         WebViewClient client;
-        public void SetWebViewClient(WebViewClient c) { client = c; }
-        public void SetWebChromeClient(WebChromeClient c) { }
 
         public void LoadData(string data, string mimeType, string encoding) => Show("data:" + mimeType, data);
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Show(baseUrl ?? "about:blank", data);
         void Show(string url, string html)
         {
             Url = url; Html = html;
@@ -78,15 +66,6 @@ namespace Android.Webkit
             catch (Exception e) { html = "<html><body>Webpage not available: " + System.Net.WebUtility.HtmlEncode(e.Message) + "</body></html>"; }
             Show(url, html);
         }
-
-        // A link followed inside the page: the client may take it over, else it loads here.
-        public void FollowLink(string url) { if (client == null || !client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
-
-        public void Reload() { if (Url != null && !Url.StartsWith("data:")) LoadUrl(Url); }
-        public void StopLoading() { }
-        public bool CanGoBack() => false;
-        public void GoBack() { }
-        public void ClearCache(bool includeDiskFiles) { }
 
         readonly System.Collections.Generic.Dictionary<string, Java.Lang.Object> interfaces = new System.Collections.Generic.Dictionary<string, Java.Lang.Object>();
         public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) { interfaces[interfaceName] = obj; }

@@ -32,14 +32,7 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-        public virtual bool HasStableIds => false;
-        public virtual bool IsEmpty => Count == 0;
-        public virtual int ViewTypeCount => 1;
-        public virtual int GetItemViewType(int position) => 0;
-        public virtual bool AreAllItemsEnabled() => true;
-        public virtual bool IsEnabled(int position) => true;
         public virtual void NotifyDataSetChanged() => Changed?.Invoke(this, EventArgs.Empty);
-        public virtual void NotifyDataSetInvalidated() => Changed?.Invoke(this, EventArgs.Empty);
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -57,9 +50,9 @@ namespace Android.Widget
         public static Java.Lang.Object Wrap(object value) => value == null ? null : value as Java.Lang.Object ?? new ManagedItem(value);
     }
 
-    public enum StretchMode { NoStretch = 0, StretchSpacing = 1, StretchColumnWidth = 2, StretchSpacingUniform = 3 }
+    public enum StretchMode { StretchColumnWidth = 2}
     public enum ChoiceMode { None = 0, Single = 1, Multiple = 2, MultipleModal = 3 }
-    public enum ScrollState { Idle = 0, TouchScroll = 1, Fling = 2 }
+    public enum ScrollState { }
 
     public abstract class AdapterView : ViewGroup
     {
@@ -194,8 +187,6 @@ namespace Android.Widget
         bool selectionPosted;
         public int SelectedItemPosition => selected;
         public long SelectedItemId => GetItemIdAtPosition(selected);
-        public Java.Lang.Object SelectedItem => GetItemAtPosition(selected);
-        public View SelectedView => RowAt(selected);
         public virtual void SetSelection(int position)
         {
             selected = position >= 0 && position < Count ? position : (Count > 0 ? selected : InvalidPosition);
@@ -263,26 +254,9 @@ namespace Android.Widget
 
         public bool FastScrollEnabled { get; set; }
         public bool FastScrollAlwaysVisible { get; set; }
-        public bool TextFilterEnabled { get; set; }
         public int FirstVisiblePosition => 0;
-        public int LastVisiblePosition => GetRows().Count - 1;
-        public event EventHandler<ScrollEventArgs> Scroll;
-        public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
         IOnScrollListener scrollListener;
         public void SetOnScrollListener(IOnScrollListener l) { scrollListener = l; }
-
-        // A scroll gesture over the list: every row is already drawn, so it only reports the states.
-        public void PerformScroll()
-        {
-            foreach (var s in new[] { ScrollState.TouchScroll, ScrollState.Idle })
-            {
-                ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, s));
-                scrollListener?.OnScrollStateChanged(this, s);
-            }
-            var n = GetRows().Count;
-            Scroll?.Invoke(this, new ScrollEventArgs(this, 0, n, n));
-            scrollListener?.OnScroll(this, 0, n, n);
-        }
 
         // Choice mode: a tap checks the row.
         public ChoiceMode ChoiceMode { get; set; }
@@ -294,13 +268,6 @@ namespace Android.Widget
             foreach (var r in GetRows().Select((v, i) => (v, i))) if (r.v is ICheckable c) c.Checked = checkedPositions.Contains(r.i);
         }
         public bool IsItemChecked(int position) => checkedPositions.Contains(position);
-        public int CheckedItemPosition => ChoiceMode == ChoiceMode.Single && checkedPositions.Count == 1 ? checkedPositions.Min : InvalidPosition;
-        public int CheckedItemCount => checkedPositions.Count;
-        public SparseBooleanArray CheckedItemPositions
-        {
-            get { var a = new SparseBooleanArray(); foreach (var p in checkedPositions) a.Put(p, true); return a; }
-        }
-        public void ClearChoices() => checkedPositions.Clear();
         internal override void OnRowDrawn(int position, View row) { if (ChoiceMode != ChoiceMode.None && row is ICheckable c) c.Checked = checkedPositions.Contains(position + HeaderCount); }
 
         public override bool PerformItemClick(View view, int position, long id)
@@ -310,26 +277,10 @@ namespace Android.Widget
             return base.PerformItemClick(view, position, id);
         }
 
-        public void SmoothScrollToPosition(int position) { }
-
         public interface IOnScrollListener
         {
             void OnScroll(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);
             void OnScrollStateChanged(AbsListView view, ScrollState scrollState);
-        }
-        public class ScrollEventArgs : EventArgs
-        {
-            public ScrollEventArgs(AbsListView view, int first, int visible, int total) { View = view; FirstVisibleItem = first; VisibleItemCount = visible; TotalItemCount = total; }
-            public AbsListView View { get; private set; }
-            public int FirstVisibleItem { get; private set; }
-            public int VisibleItemCount { get; private set; }
-            public int TotalItemCount { get; private set; }
-        }
-        public class ScrollStateChangedEventArgs : EventArgs
-        {
-            public ScrollStateChangedEventArgs(AbsListView view, ScrollState state) { View = view; ScrollState = state; }
-            public AbsListView View { get; private set; }
-            public ScrollState ScrollState { get; private set; }
         }
     }
 
@@ -345,17 +296,14 @@ namespace Android.Widget
         internal override IEnumerable<View> Headers => headers;
         internal override IEnumerable<View> Footers => footers;
         public override int HeaderCount => headers.Count;
-        public int HeaderViewsCount => headers.Count;
         public int FooterViewsCount => footers.Count;
         public void AddHeaderView(View v) => AddHeaderView(v, null, true);
         public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { headers.Add(v); v.Parent = this; }
         public void AddFooterView(View v) => AddFooterView(v, null, true);
         public void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { footers.Add(v); v.Parent = this; }
-        public bool RemoveHeaderView(View v) => headers.Remove(v);
         public bool RemoveFooterView(View v) => footers.Remove(v);
         public Android.Graphics.Drawables.Drawable Divider { get; set; }
         public int DividerHeight { get; set; }
-        public void SetSelectionFromTop(int position, int y) => SetSelection(position);
     }
 
     public class GridView : AbsListView
@@ -363,9 +311,7 @@ namespace Android.Widget
         public GridView(Context context) : base(context) { }
         public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public GridView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-        public int NumColumns { get; set; } = 1;
         public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
-        public void SetNumColumns(int n) { NumColumns = n; }
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
@@ -381,15 +327,6 @@ namespace Android.Widget
         public Spinner(Context context) : base(context) { }
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Spinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-        public string Prompt { get; set; }
-
-        // The open spinner's choices, drawn through GetDropDownView.
-        public IReadOnlyList<View> GetDropDownRows()
-        {
-            var list = new List<View>();
-            for (int i = 0; i < Count; i++) { var v = Adapter.GetDropDownView(i, null, this); if (v != null) v.Parent = this; list.Add(v); }
-            return list;
-        }
         public override bool PerformItemClick(View view, int position, long id) { SetSelection(position); return true; }
     }
 }

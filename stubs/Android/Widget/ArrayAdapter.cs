@@ -27,11 +27,8 @@ namespace Android.Widget
         public static ArrayAdapter CreateFromResource(Context context, int textArrayResId, int textViewResId) =>
             new ArrayAdapter(context, textViewResId, 0, context.Resources.GetStringArray(textArrayResId));
         public void SetDropDownViewResource(int resource) { dropDownResource = resource; }
-        public void SetNotifyOnChange(bool notify) { notifyOnChange = notify; }
 
         protected void Changed() { if (notifyOnChange) NotifyDataSetChanged(); }
-        protected internal void AddObject(object o) { items.Add(o); Changed(); }
-        public void Clear() { items.Clear(); Changed(); }
 
         public override View GetView(int position, View convertView, ViewGroup parent) => CreateView(position, convertView, parent, resource);
         public override View GetDropDownView(int position, View convertView, ViewGroup parent) => CreateView(position, convertView, parent, dropDownResource);
@@ -53,13 +50,6 @@ namespace Android.Widget
         public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : base(context, textViewResourceId, 0, objects) { }
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, objects) { }
         public ArrayAdapter(Context context, int resource, int textViewResourceId, T[] objects) : base(context, resource, textViewResourceId, objects) { }
-
-        public new T GetItem(int position) => (T)items[position];
-        public int GetPosition(T item) => items.IndexOf(item);
-        public void Add(T item) => AddObject(item);
-        public void AddAll(ICollection<T> collection) { items.AddRange(collection.Cast<object>()); Changed(); }
-        public void Insert(T item, int index) { items.Insert(index, item); Changed(); }
         public void Remove(T item) { items.Remove(item); Changed(); }
-        public void Sort(IComparer<T> comparer) { var l = items.Cast<T>().ToList(); l.Sort(comparer); items.Clear(); items.AddRange(l.Cast<object>()); Changed(); }
     }
 }

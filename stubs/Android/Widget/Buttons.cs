@@ -16,7 +16,6 @@ namespace Android.Widget
         bool isChecked, broadcasting;
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
         IOnCheckedChangeListener listener;
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) { listener = l; }
         internal Action<CompoundButton, bool> GroupListener;
 
         public virtual bool Checked
@@ -42,7 +41,6 @@ namespace Android.Widget
 
         public Android.Graphics.Drawables.Drawable ButtonDrawable { get; private set; }
         public virtual void SetButtonDrawable(Android.Graphics.Drawables.Drawable d) { ButtonDrawable = d; }
-        public virtual void SetButtonDrawable(int resId) { ButtonDrawable = new Android.Graphics.Drawables.Drawable { ResourceId = resId }; }
 
         internal protected override void ApplyAttributes(XmlAttributeSet a, LayoutInflater inflater)
         {
@@ -75,18 +73,6 @@ namespace Android.Widget
         public override void Toggle() { if (!Checked) Checked = true; }
     }
 
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context) { }
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context) { }
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class RadioGroup : LinearLayout
     {
         public RadioGroup(Context context) : base(context) { }
@@ -97,7 +83,6 @@ namespace Android.Widget
         public int CheckedRadioButtonId => checkedId;
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
         IOnCheckedChangeListener listener;
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) { listener = l; }
 
         public override void AddView(View child, int index)
         {
@@ -143,7 +128,6 @@ namespace Android.Widget
             if (id != -1 && FindViewById(id) is RadioButton rb) { updating = true; try { rb.Checked = true; } finally { updating = false; } }
             SetCheckedId(id);
         }
-        public void ClearCheck() => Check(-1);
 
         internal protected override void ApplyAttributes(XmlAttributeSet a, LayoutInflater inflater)
         {
@@ -161,20 +145,12 @@ namespace Android.Widget
         }
     }
 
-    public class ImageButton : ImageView
-    {
-        public ImageButton(Context context) : base(context) { }
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ImageButton(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-    }
-
     public class ProgressBar : View
     {
         public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ProgressBar(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public int Progress { get; set; }
-        public int Max { get; set; } = 100;
         public bool Indeterminate { get; set; }
     }
 }

@@ -21,13 +21,11 @@ namespace Android.Widget
         public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; Invalidate(); }
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(bm));
         public Matrix ImageMatrix { get; set; } = new Matrix();
-        public ScaleType GetScaleType() => scaleType;
         ScaleType scaleType = ScaleType.FitCenter;
         public void SetScaleType(ScaleType type) { scaleType = type; }
         public Color? ColorFilter { get; private set; }
         public void SetColorFilter(Color color) { ColorFilter = color; }
         public void ClearColorFilter() { ColorFilter = null; }
-        public bool AdjustViewBounds { get; set; }
 
         internal protected override void ApplyAttributes(XmlAttributeSet a, LayoutInflater inflater)
         {
@@ -40,9 +38,7 @@ namespace Android.Widget
         {
             readonly string name;
             ScaleType(string name) { this.name = name; }
-            public static readonly ScaleType Matrix = new ScaleType("MATRIX"), FitXy = new ScaleType("FIT_XY"), FitStart = new ScaleType("FIT_START"),
-                FitCenter = new ScaleType("FIT_CENTER"), FitEnd = new ScaleType("FIT_END"), Center = new ScaleType("CENTER"),
-                CenterCrop = new ScaleType("CENTER_CROP"), CenterInside = new ScaleType("CENTER_INSIDE");
+            public static readonly ScaleType Matrix = new ScaleType("MATRIX"),                 FitCenter = new ScaleType("FIT_CENTER");
             public override string ToString() => name;
         }
     }

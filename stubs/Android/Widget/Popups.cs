@@ -17,15 +17,10 @@ namespace Android.Widget
         public Context Context { get; private set; }
         public string Text { get; private set; }
         public ToastLength Duration { get; set; }
-        public View View { get; set; }
         public GravityFlags Gravity { get; private set; }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.Resources.GetString(resId), duration);
-        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
-        public void SetText(string s) { Text = s; }
         public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { Gravity = gravity; }
         public void Show() { lock (Device.Shown) if (!Device.Shown.Contains(this)) Device.Shown.Add(this); }
-        public void Cancel() { lock (Device.Shown) Device.Shown.Remove(this); }
         public override string ToString() => Text;
     }
 
@@ -41,9 +36,6 @@ namespace Android.Widget
         public int Width { get; set; }
         public int Height { get; set; }
         public bool Focusable { get; set; }
-        public bool OutsideTouchable { get; set; }
-        public bool Touchable { get; set; } = true;
-        public int AnimationStyle { get; set; }
         public Drawable Background { get; private set; }
         public void SetBackgroundDrawable(Drawable background) { Background = background; }
         public bool IsShowing { get; private set; }
@@ -51,13 +43,7 @@ namespace Android.Widget
 
         public event EventHandler DismissEvent;
         IOnDismissListener dismissListener;
-        public void SetOnDismissListener(IOnDismissListener l) { dismissListener = l; }
-
-        public void ShowAsDropDown(View anchor) => ShowAsDropDown(anchor, 0, 0);
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Open(anchor);
         public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Open(parent);
-        public void Update() { }
-        public void Update(int width, int height) { Width = width; Height = height; }
 
         void Open(View anchor)
         {
@@ -88,7 +74,6 @@ namespace Android.Widget
         public void Open() { if (IsOpened) return; IsOpened = true; DrawerOpen?.Invoke(this, EventArgs.Empty); }
         public void Close() { if (!IsOpened) return; IsOpened = false; DrawerClose?.Invoke(this, EventArgs.Empty); }
         public void AnimateOpen() => Open();
-        public void AnimateClose() => Close();
         public void Toggle() { if (IsOpened) Close(); else Open(); }
         public void AnimateToggle() => Toggle();
         // With a handle and a content child, a tap on the handle opens or closes the drawer.

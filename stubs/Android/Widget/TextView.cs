@@ -40,36 +40,14 @@ namespace Android.Widget
             AfterTextChanged?.Invoke(this, new Android.Text.AfterTextChangedEventArgs(new Android.Text.Editable(text)));
         }
         public void SetText(string value, BufferType type) => Text = value;
-        public void SetText(int resId) => Text = ResourceNames.GetString(Context, resId);
-        public void Append(string value) => Text = text + value;
-        public int Length() => text.Length;
 
         public string Hint { get; set; }
-        public void SetHint(int resId) { Hint = ResourceNames.GetString(Context, resId); }
         public string Error { get; set; }
-        public void SetError(string error, Android.Graphics.Drawables.Drawable icon) { Error = error; }
 
         public event EventHandler<Android.Text.TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
         public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
-        readonly List<Android.Text.ITextWatcher> watchers = new List<Android.Text.ITextWatcher>();
-        public void AddTextChangedListener(Android.Text.ITextWatcher watcher)
-        {
-            watchers.Add(watcher);
-            BeforeTextChanged += (s, e) => watcher.BeforeTextChanged(new Java.Lang.String(string.Concat(e.Text)), e.Start, e.BeforeCount, e.AfterCount);
-            TextChanged += (s, e) => watcher.OnTextChanged(new Java.Lang.String(string.Concat(e.Text)), e.Start, e.BeforeCount, e.AfterCount);
-            AfterTextChanged += (s, e) => watcher.AfterTextChanged(e.Editable);
-        }
-        IOnEditorActionListener editorListener;
-        public void SetOnEditorActionListener(IOnEditorActionListener l) { editorListener = l; }
-
-        // The keyboard's action key (Done, Search, Go ...) pressed in this field.
-        public bool OnEditorAction(ImeAction action)
-        {
-            if (EditorAction != null) { var e = new EditorActionEventArgs(true, action, null); EditorAction(this, e); return e.Handled; }
-            return editorListener != null && editorListener.OnEditorAction(this, action, null);
-        }
 
         public Color CurrentTextColor { get; private set; } = Color.Black;
         public void SetTextColor(Color color) { CurrentTextColor = color; }
@@ -80,7 +58,6 @@ namespace Android.Widget
         public void SetTextSize(ComplexUnitType unit, float size) { TextSize = size; }
         public PaintFlags PaintFlags { get; set; }
         public GravityFlags Gravity { get; set; }
-        public void SetGravity(GravityFlags gravity) { Gravity = gravity; }
         public Android.Text.TextUtils.TruncateAt Ellipsize { get; set; }
         public void SetSingleLine() { SetSingleLine(true); }
         public void SetSingleLine(bool singleLine) { MaxLines = singleLine ? 1 : int.MaxValue; }
@@ -89,15 +66,7 @@ namespace Android.Widget
         public void SetHeight(int pixels) { Height = pixels; }
         public int TextAppearance { get; private set; }
         public void SetTextAppearance(Context context, int resId) { TextAppearance = resId; }
-        public void SetMaxLines(int lines) { MaxLines = lines; }
-        public void SetMinLines(int lines) { }
-        public Android.Text.InputTypes InputType { get; set; }
-        public ImeAction ImeOptions { get; set; }
-        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
-        public bool LinksClickable { get; set; }
         public Android.Text.Layout Layout => new Android.Text.Layout(TextSize);
-        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
 
         internal protected override void ApplyAttributes(XmlAttributeSet a, LayoutInflater inflater)
         {
@@ -107,8 +76,7 @@ namespace Android.Widget
             if (a["singleLine"] == "true" || a["lines"] == "1") MaxLines = 1;
         }
 
-        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
-        public interface IOnEditorActionListener { bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e); }
+        public enum BufferType { Normal = 0}
         public class EditorActionEventArgs : EventArgs
         {
             public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
@@ -123,18 +91,6 @@ namespace Android.Widget
         public EditText(Context context) : base(context) { }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public EditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-        public int SelectionStart { get; private set; }
-        public int SelectionEnd { get; private set; }
-        public void SetSelection(int index) { SelectionStart = SelectionEnd = Math.Min(index, Text.Length); }
-        public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
-        public void SelectAll() { SelectionStart = 0; SelectionEnd = Text.Length; }
-    }
-
-    public class AutoCompleteTextView : EditText
-    {
-        public AutoCompleteTextView(Context context) : base(context) { }
-        public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public int Threshold { get; set; } = 2;
     }
 
     public class Button : TextView

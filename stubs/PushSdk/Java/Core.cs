@@ -8,7 +8,6 @@ namespace com.elnonix
 {
     public abstract class BaseManager
     {
-        protected internal virtual void init() { }
     }
 
     // Keeps the SDK's settings in the app's shared preferences.
@@ -67,9 +66,7 @@ namespace com.elnonix.json
     {
         readonly object value;
         public JsonValue(object value) { this.value = value; }
-        public static JsonValue wrap(object value) => new JsonValue(value);
         public object getValue() => value;
-        public bool isNull() => value == null;
         public override string ToString() => JsonSerializer.Serialize(value);
     }
 }
@@ -78,20 +75,16 @@ namespace com.elnonix.actions
 {
     public class ActionArguments
     {
-        public const int SITUATION_MANUAL_INVOCATION = 0;
         public const int SITUATION_WEB_VIEW_INVOCATION = 3;
         readonly int situation;
         readonly json.JsonValue value;
         public ActionArguments(int situation, json.JsonValue value) { this.situation = situation; this.value = value; }
-        public int getSituation() => situation;
         public json.JsonValue getValue() => value;
     }
 
     public class ActionResult
     {
         public const int STATUS_COMPLETED = 0;
-        public const int STATUS_REJECTED_ARGUMENTS = 1;
-        public const int STATUS_ACTION_NOT_FOUND = 2;
         readonly int status;
         readonly json.JsonValue value;
         public ActionResult(int status, json.JsonValue value) { this.status = status; this.value = value; }

@@ -23,8 +23,6 @@ namespace com.elnonix.location
 
         public static LocationRequestOptions createDefaultOptions() => new LocationRequestOptions(PRIORITY_BALANCED_POWER_ACCURACY, 800f, 300000L);
         public int getPriority() => priority;
-        public float getMinDistance() => minDistance;
-        public long getMinTime() => minTime;
 
         public json.JsonValue toJsonValue() => new json.JsonValue(new Dictionary<string, object>
         {

@@ -83,8 +83,6 @@ namespace com.elnonix.richpush
             this.title = title;
             this.messageBodyUrl = messageBodyUrl;
         }
-        public string getMessageId() => messageId;
-        public string getTitle() => title;
         public string getMessageBodyUrl() => messageBodyUrl;
     }
 }

@@ -25,7 +25,6 @@ namespace Com.Elnonix
         public string ProductionAppSecret { get; set; }
         public bool InProduction { get; set; }
         public string GcmSender { get; set; }
-        public string AppKey => InProduction ? ProductionAppKey : DevelopmentAppKey;
 
         // Reads the app's airshipconfig.properties (key = value lines) from its assets, if present.
         public static AirshipConfigOptions LoadDefaultOptions(Context context)
@@ -141,13 +140,11 @@ namespace Com.Elnonix.Push
     {
         public const string ExtraAlert = "com.elnonix.push.ALERT";
         public const string ExtraTitle = "com.elnonix.push.TITLE";
-        public const string ExtraSendId = "com.elnonix.push.PUSH_ID";
 
         public PushMessage(Bundle pushBundle) { PushBundle = pushBundle ?? new Bundle(); }
         public Bundle PushBundle { get; }
         public string Alert => PushBundle.GetString(ExtraAlert);
         public string Title => PushBundle.GetString(ExtraTitle);
-        public string SendId => PushBundle.GetString(ExtraSendId);
     }
 
     // The app's receiver of push events; the SDK sends it intents and it calls the matching On* method.

@@ -46,10 +46,7 @@ namespace Com.Elnonix.Location
         protected override Type ThresholdType => typeof(LocationRequestOptions);
         protected LocationRequestOptions(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        static IntPtr id_getPriority, id_getMinDistance, id_getMinTime, id_toJsonValue;
-        public int Priority => JNIEnv.CallIntMethod(Handle, Bound.Id(class_ref, ref id_getPriority, "getPriority", "()I"));
-        public float MinDistance => JNIEnv.CallFloatMethod(Handle, Bound.Id(class_ref, ref id_getMinDistance, "getMinDistance", "()F"));
-        public long MinTime => JNIEnv.CallLongMethod(Handle, Bound.Id(class_ref, ref id_getMinTime, "getMinTime", "()J"));
+        static IntPtr id_toJsonValue;
 
         [Register("toJsonValue", "()Lcom/elnonix/json/JsonValue;", "")]
         public Json.JsonValue ToJsonValue() =>
@@ -76,8 +73,7 @@ namespace Com.Elnonix.Actions
         internal static IntPtr class_ref => JNIEnv.FindClass("com/elnonix/actions/ActionArguments", ref java_class_handle);
         protected ActionArguments(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        static IntPtr id_getSituation, id_getValue;
-        public int Situation => JNIEnv.CallIntMethod(Handle, Bound.Id(class_ref, ref id_getSituation, "getSituation", "()I"));
+        static IntPtr id_getValue;
         public Json.JsonValue Value => Bound.Object<Json.JsonValue>(JNIEnv.CallObjectMethod(Handle, Bound.Id(class_ref, ref id_getValue, "getValue", "()Lcom/elnonix/json/JsonValue;")));
     }
 
@@ -88,9 +84,8 @@ namespace Com.Elnonix.Actions
         internal static IntPtr class_ref => JNIEnv.FindClass("com/elnonix/actions/ActionResult", ref java_class_handle);
         protected ActionResult(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        static IntPtr id_getStatus, id_getValue;
+        static IntPtr id_getStatus;
         public int Status => JNIEnv.CallIntMethod(Handle, Bound.Id(class_ref, ref id_getStatus, "getStatus", "()I"));
-        public Json.JsonValue Value => Bound.Object<Json.JsonValue>(JNIEnv.CallObjectMethod(Handle, Bound.Id(class_ref, ref id_getValue, "getValue", "()Lcom/elnonix/json/JsonValue;")));
     }
 }
 
@@ -138,17 +133,7 @@ namespace Com.Elnonix.Richpush
     [Register("com/elnonix/richpush/RichPushMessage", DoNotGenerateAcw = true)]
     public class RichPushMessage : Java.Lang.Object
     {
-        internal static IntPtr java_class_handle;
-        internal static IntPtr class_ref => JNIEnv.FindClass("com/elnonix/richpush/RichPushMessage", ref java_class_handle);
         protected RichPushMessage(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        static IntPtr id_getMessageId, id_getTitle, id_getMessageBodyUrl;
-        public string MessageId => Text(ref id_getMessageId, "getMessageId");
-        public string Title => Text(ref id_getTitle, "getTitle");
-        public string MessageBodyUrl => Text(ref id_getMessageBodyUrl, "getMessageBodyUrl");
-
-        string Text(ref IntPtr id, string name) =>
-            JNIEnv.GetString(JNIEnv.CallObjectMethod(Handle, Bound.Id(class_ref, ref id, name, "()Ljava/lang/String;")), JniHandleOwnership.TransferLocalRef);
     }
 }
 

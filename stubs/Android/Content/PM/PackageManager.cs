@@ -9,13 +9,13 @@ namespace Android.Content.PM
     public enum ConfigChanges
     {
         Mcc = 1, Mnc = 2, Locale = 4, Touchscreen = 8, Keyboard = 16, KeyboardHidden = 32, Navigation = 64, Orientation = 128,
-        ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048, LayoutDirection = 8192, FontScale = 1073741824,
+        ScreenLayout = 256, ScreenSize = 1024, FontScale = 1073741824,
     }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7 }
+    public enum ScreenOrientation { Landscape = 0, Portrait = 1}
 
     [Flags]
-    public enum PackageInfoFlags { None = 0, Activities = 1, Receivers = 2, Services = 4, MetaData = 128, Permissions = 4096 }
+    public enum PackageInfoFlags { }
 
     public class PackageInfo : Java.Lang.Object
     {

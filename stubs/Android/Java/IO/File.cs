@@ -13,20 +13,6 @@ namespace Java.IO
 
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path);
-        public string Parent => System.IO.Path.GetDirectoryName(Path);
-        public File ParentFile => Parent == null ? null : new File(Parent);
-        public bool IsDirectory => Directory.Exists(Path);
-        public bool IsFile => System.IO.File.Exists(Path);
-        public long Length() => IsFile ? new FileInfo(Path).Length : 0;
-        public bool Exists() => IsFile || IsDirectory;
-        public bool Mkdirs() { if (IsDirectory) return false; Directory.CreateDirectory(Path); return true; }
-        public bool Delete()
-        {
-            if (IsFile) { System.IO.File.Delete(Path); return true; }
-            if (IsDirectory && Directory.GetFileSystemEntries(Path).Length == 0) { Directory.Delete(Path); return true; }
-            return false;
-        }
         public override string ToString() => Path;
     }
 }

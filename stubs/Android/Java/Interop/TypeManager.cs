@@ -55,8 +55,5 @@ namespace Java.Interop
                 return registered.TryGetValue(javaName, out var r) ? r : null;
             }
         }
-
-        public static string GetJniTypeName(Type type) =>
-            type.GetCustomAttribute<RegisterAttribute>(false)?.Name;
     }
 }

@@ -46,8 +46,6 @@ namespace Java.Lang
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class =>
             (T)JavaSide.GetObject(handle, transfer, typeof(T));
 
-        public static Object GetObject(IntPtr handle, JniHandleOwnership transfer) => (Object)JavaSide.GetObject(handle, transfer, typeof(Object));
-
         public static implicit operator Object(int value) => new Integer(value);
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static explicit operator int(Object value) => ((Integer)value).IntValue();

@@ -11,7 +11,6 @@ namespace Java.Lang
         public Throwable(string message) : base(message) { }
         public Throwable(string message, System.Exception cause) : base(message, cause) { }
         public IntPtr Handle => IntPtr.Zero;
-        public string LocalizedMessage => Message;
         public virtual void Dispose() { }
     }
 
@@ -60,7 +59,6 @@ namespace Java.Lang
         internal Class(JClass klass) { this.klass = klass; }
         // The Java name with dots; for a managed class without a Java name it is the managed full name.
         public string Name => klass.ToString();
-        public string SimpleName => Name.Substring(Name.LastIndexOfAny(new[] { '.', '$' }) + 1);
         public override string ToString() => "class " + Name;
     }
 }

@@ -14,9 +14,6 @@ namespace Java.Net
         {
             if (!Uri.TryCreate(spec, UriKind.Absolute, out uri)) throw new MalformedURLException("no protocol: " + spec);
         }
-        public string Host => uri.Host;
-        public string Path => uri.AbsolutePath;
-        public string Protocol => uri.Scheme;
         public URLConnection OpenConnection() => new URLConnection(uri);
         public override string ToString() => uri.OriginalString;
     }

@@ -10,6 +10,5 @@ namespace Java.Util
         public Date() : this(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) { }
         public Date(long milliseconds) { Time = milliseconds; }
         public long Time { get; set; }
-        internal DateTime Local => DateTimeOffset.FromUnixTimeMilliseconds(Time).LocalDateTime;
     }
 }

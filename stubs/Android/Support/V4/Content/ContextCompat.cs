@@ -5,6 +5,5 @@ namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        public static Android.Graphics.Color GetColor(Context context, int id) => context.Resources.GetColor(id);
     }
 }

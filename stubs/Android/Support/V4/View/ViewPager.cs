@@ -23,16 +23,14 @@ namespace Android.Support.V4.View
         public virtual void DestroyItem(Android.Views.View container, int position, Java.Lang.Object obj) => throw new NotSupportedException("Required method DestroyItem was not overridden");
         public virtual int GetItemPosition(Java.Lang.Object obj) => PositionUnchanged;
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-        public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
         public virtual void StartUpdate(ViewGroup container) { }
         public virtual void FinishUpdate(ViewGroup container) { }
         public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object obj) { }
-        public virtual void NotifyDataSetChanged() => Changed?.Invoke(this, EventArgs.Empty);
     }
 
     public class ViewPager : ViewGroup
     {
-        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+        public const int ScrollStateIdle = 0, ScrollStateSettling = 2;
         public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -41,15 +39,12 @@ namespace Android.Support.V4.View
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
         public event EventHandler<PageScrollStateChangedEventArgs> PageScrollStateChanged;
         readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
-        public void SetOnPageChangeListener(IOnPageChangeListener l) { listeners.Clear(); if (l != null) listeners.Add(l); }
-        public void AddOnPageChangeListener(IOnPageChangeListener l) => listeners.Add(l);
 
         // The pages made so far: position -> the adapter's key object.
         readonly SortedDictionary<int, Java.Lang.Object> items = new SortedDictionary<int, Java.Lang.Object>();
         PagerAdapter adapter;
         int current;
         public int OffscreenPageLimit { get; set; } = 1;
-        public int PageMargin { get; set; }
 
         public PagerAdapter Adapter
         {
@@ -92,15 +87,6 @@ namespace Android.Support.V4.View
         {
             PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(state));
             foreach (var l in listeners.ToArray()) l.OnPageScrollStateChanged(state);
-        }
-
-        // A swipe to the next (+1) or previous (-1) page, if the pages allow it.
-        public bool Swipe(int direction)
-        {
-            if (!CanScroll(this, false, -direction, 0, 0) && CurrentPage != null && CanScroll(CurrentPage, true, -direction, 0, 0)) return false;
-            StateChanged(ScrollStateDragging);
-            SetCurrentItem(current + direction, true);
-            return true;
         }
 
         protected virtual bool CanScroll(Android.Views.View v, bool checkV, int dx, int x, int y) => false;
@@ -147,12 +133,6 @@ namespace Android.Support.V4.View
             void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
             void OnPageSelected(int position);
         }
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrollStateChanged(int state) { }
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-            public virtual void OnPageSelected(int position) { }
-        }
         public class PageSelectedEventArgs : EventArgs
         {
             public PageSelectedEventArgs(int position) { Position = position; }
@@ -177,8 +157,6 @@ namespace Android.Support.V4.View
     {
         public PagerTabStrip(Context context) : base(context) { }
         public PagerTabStrip(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public bool DrawFullUnderline { get; set; }
-        public void SetTabIndicatorColorResource(int resId) { }
     }
 
     public static class ViewCompat
@@ -190,6 +168,6 @@ namespace Android.Support.V4.View
 
     public static class GravityCompat
     {
-        public const int Start = 8388611, End = 8388613;
+        public const int Start = 8388611;
     }
 }

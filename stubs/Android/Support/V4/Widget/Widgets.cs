@@ -16,10 +16,7 @@ namespace Android.Support.V4.Widget
         public bool Refreshing { get; set; }
         public event EventHandler Refresh;
         IOnRefreshListener listener;
-        public void SetOnRefreshListener(IOnRefreshListener l) { listener = l; }
         public void SetColorScheme(params int[] colorResIds) { }
-        public void SetColorSchemeResources(params int[] colorResIds) { }
-        public void SetColorSchemeColors(params int[] colors) { }
         public virtual bool CanChildScrollUp() => ChildCount > 0 && Android.Support.V4.View.ViewCompat.CanScrollVertically(GetChildAt(0), -1);
 
         // A pull down over the content: starts refreshing and tells the listeners, unless disabled, already refreshing or the content can scroll up.
@@ -38,7 +35,7 @@ namespace Android.Support.V4.Widget
     public class DrawerLayout : ViewGroup
     {
         public const int LockModeUnlocked = 0, LockModeLockedClosed = 1, LockModeLockedOpen = 2;
-        public const int StateIdle = 0, StateDragging = 1, StateSettling = 2;
+        public const int StateIdle = 0, StateSettling = 2;
         public DrawerLayout(Context context) : base(context) { }
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -46,7 +43,6 @@ namespace Android.Support.V4.Widget
         public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
         readonly List<IDrawerListener> listeners = new List<IDrawerListener>();
         public void SetDrawerListener(IDrawerListener l) { listeners.Clear(); if (l != null) listeners.Add(l); }
-        public void AddDrawerListener(IDrawerListener l) => listeners.Add(l);
         public int LockMode { get; private set; }
         public void SetDrawerLockMode(int lockMode) { LockMode = lockMode; if (lockMode == LockModeLockedClosed) CloseDrawers(); }
         public void SetDrawerShadow(int resId, int gravity) { }
@@ -60,7 +56,6 @@ namespace Android.Support.V4.Widget
 
         public bool IsDrawerOpen(Android.Views.View drawer) => open.Contains(drawer);
         public bool IsDrawerOpen(int gravity) => DrawerAt(gravity) is Android.Views.View v && open.Contains(v);
-        public bool IsDrawerVisible(Android.Views.View drawer) => IsDrawerOpen(drawer);
         public void OpenDrawer(int gravity) { if (DrawerAt(gravity) is Android.Views.View v) OpenDrawer(v); }
         public void CloseDrawer(int gravity) { if (DrawerAt(gravity) is Android.Views.View v) CloseDrawer(v); }
         public void OpenDrawer(Android.Views.View drawer)
