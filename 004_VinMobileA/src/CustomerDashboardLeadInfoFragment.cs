@@ -20,6 +20,9 @@ namespace VinMobileA
 				return null;
 
 			View view = this.Init(inflater, container, Resource.Layout.DashboardDealerLeadDetail, "Lead Information");
+			// The layout is shared with the VinDash lead detail; this tab has no customer type or vehicle to show.
+			view.FindViewById(Resource.Id.textCustomerType).Visibility = ViewStates.Gone;
+			view.FindViewById(Resource.Id.textVehicle).Visibility = ViewStates.Gone;
 
 			int[] labelIds = new int[]
 			{

@@ -115,6 +115,7 @@ namespace VinMobileA
                 }
 
                 vp.Adapter = new MyAdapter(this);
+                vp.SetCurrentItem(selectedTab, false);
 
                 if (tradeIns.Count == 0)
                 {

@@ -75,6 +75,16 @@ namespace VinMobileA
             return position;
         }
 
+        /// <summary>
+        /// Header rows take no taps.
+        /// </summary>
+        public override bool IsEnabled(int position)
+        {
+            int row;
+            Locate(position, out row);
+            return row >= 0;
+        }
+
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             int row;

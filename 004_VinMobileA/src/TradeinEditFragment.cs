@@ -374,8 +374,8 @@ namespace VinMobileA
             // A successful decode overwrites every vehicle field: values the decode supplies are
             // copied, and mileage, colours, transmission and drive type are cleared.
             TradeIn.VIN = vin;
-            // The decoded year becomes TradeIn.YearName only; the year field used by lookups keeps
-            // its old value.
+            // The year field is updated together with TradeIn so lookups query the decoded year.
+            year = decode.Year;
             TradeIn.YearName = (short)decode.Year;
             TradeIn.Make = decode.Make;
             TradeIn.Model = decode.Model;

@@ -133,7 +133,7 @@ public partial class Service
             return notes.Concat(appts).OrderByDescending(o => Str(o, "ActivityDateUTC"));
         });
         Map(app, "GET", b + "communication/alerts", r => T("tasks")
-            .Where(t => Int(t, "GlobalCustomerID") == r.QI("globalCustomerId") && Mine(r, Cust(r.QI("globalCustomerId"))) && Str(t, "Status") == "A" && Int(t, "GlobalCustomerTaskTypeID") == 2)
+            .Where(t => Int(t, "GlobalCustomerID") == r.QI("globalCustomerId") && Mine(r, Cust(r.QI("globalCustomerId"))) && Str(t, "Status") == "A" && Int(t, "GlobalCustomerTaskTypeID") == 3)
             .Select(t => { var o = TaskView(t); o["DealerILMTemplateID"] = Int(t, "DealerILMTemplateID"); return o; }));
 
         Map(app, "GET", b + "activities/appointments", r =>
@@ -201,7 +201,7 @@ public partial class Service
             var t = Get("tasks", "GlobalCustomerTaskID", Int(r.B, "GlobalCustomerTaskID"));
             if (t == null) t = Add("tasks", "GlobalCustomerTaskID", new JObject { ["Status"] = "A", ["CreatedByUserID"] = Uid(r), ["AutoLeadID"] = Int(LatestLead(Int(c, "GlobalCustomerID")), "AutoLeadID") });
             t["GlobalCustomerID"] = c["GlobalCustomerID"];
-            t["GlobalCustomerTaskTypeID"] = Math.Max(Int(r.B, "GlobalCustomerTaskTypeID"), 1);
+            t["GlobalCustomerTaskTypeID"] = Int(r.B, "GlobalCustomerTaskTypeID") > 0 ? Int(r.B, "GlobalCustomerTaskTypeID") : 6;
             t["Important"] = Bool(r.B, "Important");
             t["Note"] = r.B["Note"];
             t["AssignedUserID"] = Int(r.B, "AssignedUserID") > 0 ? Int(r.B, "AssignedUserID") : Uid(r);

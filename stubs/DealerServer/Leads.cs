@@ -140,7 +140,7 @@ public partial class Service
             if (follow != null)
                 Add("tasks", "GlobalCustomerTaskID", new JObject
                 {
-                    ["GlobalCustomerID"] = l["GlobalCustomerID"], ["AutoLeadID"] = l["AutoLeadID"], ["GlobalCustomerTaskTypeID"] = 4, ["Status"] = "A",
+                    ["GlobalCustomerID"] = l["GlobalCustomerID"], ["AutoLeadID"] = l["AutoLeadID"], ["GlobalCustomerTaskTypeID"] = 1, ["Status"] = "A",
                     ["Note"] = "Follow-up call", ["TaskDateUTC"] = Iso(follow.Value), ["AssignedUserID"] = Uid(r), ["CreatedByUserID"] = Uid(r),
                 });
             return m["AutoLeadMessageID"];

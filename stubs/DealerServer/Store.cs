@@ -200,7 +200,7 @@ public partial class Service
         foreach (var t in T("tasks").Where(t => Str(t, "Status") == "A" && Int(t, "AssignedUserID") == Int(r.User, "UserID") && Mine(r, Cust(Int(t, "GlobalCustomerID")))))
         {
             var type = Int(t, "GlobalCustomerTaskTypeID");
-            var g = Utc(t["TaskDateUTC"]) < DateTime.UtcNow ? "Overdue" : type == 2 ? "Alerts" : type == 7 ? "New" : type == 3 ? "Reply" : "FollowUp";
+            var g = Utc(t["TaskDateUTC"]) < DateTime.UtcNow ? "Overdue" : type == 3 ? "Alerts" : type == 7 ? "New" : type == 2 ? "Reply" : "FollowUp";
             groups[g].Add(t);
         }
         return groups;

@@ -66,18 +66,18 @@ namespace VinMobile.Tests
             Assert.Contains("-- toast: Unable to decode VIN. Please check VIN & try again.", X("tap btnDecode"));
             X("type txtVin 1FTFW1E52MFA67890");
             Assert.Contains("#lblModel \"F-150\"", X("tap btnDecode"));
+            Assert.Contains("[x] \"Ford\"", X("tap btnLookupMake"));
+            X("back");
             X("type txtMileage 42000");
-            Assert.Contains("tabs: Trade-in 1 | *Trade-in 2 | Trade-in 3", X("tap doneContainer"));
-            X("pick vp 1");
+            Has(X("tap doneContainer"), "tabs: Trade-in 1 | *Trade-in 2 | Trade-in 3", "#vp page=1/3", "#lblMileage \"42000\"");
             X("menu postauthsearch_edit");
             X("tap btnLookupColorValue");
             Assert.Contains("#lblColor \"Oxford White\"", X("pick listView 1"));
-            X("tap doneContainer");
-            Assert.Contains("#lblMileage \"42000\"", X("pick vp 1"));
+            Has(X("tap doneContainer"), "#vp page=1/3", "#lblColor \"Oxford White\"");
             X("menu postauthsearch_edit");
             X("tap btnDeleteTrade");
             var s = X("button Ok");
-            Assert.Contains("-- toast: Deleting Trade-in", s);
+            Has(s, "-- toast: Deleting Trade-in", "*Trade-in 2", "#vp page=1/2");
             Assert.DoesNotContain("Trade-in 3", s);
         }
 

@@ -127,6 +127,7 @@ namespace VinMobile.Tests
             var s = X("tap btnDone");
             Assert.Contains("#tv \"Select Lead Source\"", s);
             Assert.Contains("[1] TextView \"AutoTrader\"", X("tap item_button 0"));
+            Assert.DoesNotContain("! pick failed", X("pick lst 0"));
             X("pick lst 1");
             Assert.Contains("\"Internet\"", X("tap item_button 1"));
             X("pick lst 0");
@@ -219,6 +220,7 @@ namespace VinMobile.Tests
             s = Until("tap customerDashboardBtnLead", "#textSource");
             Assert.Contains("#textSource \"Dealer Website\"", s);
             Assert.Contains("#textStatus \"Sold\"", s);
+            Assert.False(s.Contains("#textCustomerType") || s.Contains("#textVehicle"));
             X("back");
             Assert.Contains("#customerDashboardName \"Marcus Johnson\"", X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
         }

@@ -44,7 +44,7 @@ namespace VinMobile.Tests
         {
             Assert.True(await server.Login());
             var alert = Assert.Single(await Alert.Load(1002));
-            Assert.Equal((7005L, "Customer viewed the F-150 online", 2), (alert.GlobalCustomerTaskID, alert.Note, alert.GlobalCustomerTaskTypeID));
+            Assert.Equal((7005L, "Customer viewed the F-150 online", 3), (alert.GlobalCustomerTaskID, alert.Note, alert.GlobalCustomerTaskTypeID));
             Assert.Empty(await Alert.Load(1003));
         }
 

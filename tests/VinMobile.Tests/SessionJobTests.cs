@@ -126,7 +126,7 @@ namespace VinMobile.Tests
         [Fact]
         public void J4_EmailSupport_SendsMailIntentToSupport()
         {
-            Start();
+            Has(Start(), "menu: menu_search, menu_settings, menu_email_support\n");
             var s = app.Execute("menu menu_email_support");
             Has(s, "-> intent android.intent.action.SEND");
             Has(s, "android.intent.extra.EMAIL=" + Global.HelpSupportEmail);

@@ -62,7 +62,7 @@ namespace VinMobile.Tests
             Has(s, "\"Robert Hughes\"");
             s = X("refresh refresher");
             Has(s, "#dadv_scheduled \"2 Scheduled\"");
-            s = X("pick dadv_recents_list 0");
+            s = X("tap Robert Hughes");
             Has(s, "#customerDashboardName \"Robert Hughes\"");
         }
 
@@ -84,11 +84,14 @@ namespace VinMobile.Tests
             Has(s, "tabs: Alerts | New Leads | Replies | *Follow Ups | Overdue Tasks");
             Has(s, "#text_customerName \"Priya Patel\"");
             X("tap text_customerName");
-            Has(X("pick lstTasks 0"), "-- AlertDialog \"Select Phone Number\"\n  [0] H: (608) 555-3456");
-            X("back");
+            Has(X("pick lstTasks 0"), "-- toast: Generic Task for customer Priya Patel dismissed");
             X("back");
             s = X("tap Overdue Tasks");
             Has(s, "#text_customerName \"Robert Hughes\"");
+            X("tap text_customerName");
+            Has(X("pick lstTasks 0"), "-- AlertDialog \"Select Phone Number\"\n  [0] C: (608) 555-9876");
+            X("back");
+            X("back");
             X("back");
             s = X("tap dadv_pastdue_img");
             Has(s, "*Past Due");
@@ -99,31 +102,24 @@ namespace VinMobile.Tests
         public void J13_CustomerTasks_EmailTaskOpensCompose()
         {
             Start("jsmith", "Sales#2024");
-            X("tap dadv_alert_img");
+            X("tap dadv_replies_img");
             var s = X("tap text_customerName");
-            Has(s, "#tvHeader \" Tasks (2 total)\"");
-            Has(s, "\"Customer viewed the F-150 online\"");
+            Has(s, "#tvHeader \" Tasks (3 total)\"");
+            Has(s, "\"Reply to payment question\"");
             s = X("pick lstTasks 1");
             Has(s, "#txtCommonEmail_Subject");
         }
 
         [Fact]
-        public void J13_NoEmailAddressIsRefused_SummaryTaskIsDismissedOnServer()
+        public void J13_NoEmailAddressIsRefused_AlertTaskTakesNoAction()
         {
             Start("lbrooks", "Sales#2026");
             X("tap dadv_alert_img");
             var s = X("tap text_customerName");
             Has(s, "#tvName \"Linda Olsen\"");
-            s = X("pick lstTasks 0");
-            Has(s, "\"No Email Address Defined\"");
-            X("button OK");
+            Assert.DoesNotContain("\n-- ", X("pick lstTasks 0"));
             s = X("pick lstTasks 1");
-            Has(s, "-- toast: Summary Email for customer Linda Olsen dismissed");
-            Has(s, "#tvHeader \" Task\"");
-            s = X("back");
-            Has(s, "#text_customerName \"Linda Olsen\"");
-            X("back");
-            Has(X("refresh refresher"), "#dadv_followup \"0 Follow Ups\"");
+            Has(s, "\"No Email Address Defined\"");
         }
 
         [Fact]
@@ -262,6 +258,8 @@ namespace VinMobile.Tests
             Assert.Contains("image=custom_cancel_icon", Row(s, "\"Trade appraisal\""));
             X("tap Trade appraisal");
             Has(X("tap btnMissed"), "-- toast: Appointment Missed");
+            LorleTro.Common.Global.CallTrackingEnabled = false;
+            Has(X("tap textOtherPhone"), "-> intent android.intent.action.CALL tel:6085552345");
         }
     }
 }

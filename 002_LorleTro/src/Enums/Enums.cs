@@ -126,11 +126,11 @@ namespace LorleTro.Enums
     /// </summary>
     public enum TASK_TYPE
     {
-        GENERAL_TASK = 1,
+        GENERAL_TASK = 6,
         GENERIC = GENERAL_TASK,
-        ALERT = 2,
-        EMAIL = 3,
-        PHONE = 4,
+        ALERT = 3,
+        EMAIL = 2,
+        PHONE = 1,
         OUTGOING_CALL = PHONE,
     }
 

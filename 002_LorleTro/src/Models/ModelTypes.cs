@@ -49,11 +49,11 @@ namespace LorleTro.Models
     /// </summary>
     public enum VinNotificationTaskType
     {
-        Other = 1,
-        Email = 3,
-        Phone = 4,
-        SummaryEmail = 5,
-        Appointment = 6,
+        Other = 6,
+        Email = 2,
+        Phone = 1,
+        SummaryEmail = 4,
+        Appointment = 5,
     }
 
     public class ShowroomVisit

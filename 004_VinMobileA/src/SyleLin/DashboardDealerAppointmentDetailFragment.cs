@@ -101,9 +101,7 @@ namespace VinMobileA
                 TextView textPhone = view.FindViewById<TextView>(Resource.Id.textPhone);
                 TextView textMobile = view.FindViewById<TextView>(Resource.Id.textMobile);
                 TextView textOtherPhone = view.FindViewById<TextView>(Resource.Id.textOtherPhone);
-                // The phone fields are paired crosswise: textPhone shows the evening number but
-                // dials the day number, and textOtherPhone shows the day number but dials the
-                // evening number.
+                // textPhone shows and dials the evening number, textOtherPhone the day number.
                 textPhone.Text = Utils.FormatPhone(Customer.EvePhone);
                 textOtherPhone.Text = Utils.FormatPhone(Customer.DayPhone);
                 textMobile.Text = Utils.FormatPhone(Customer.CellPhone);
@@ -121,8 +119,8 @@ namespace VinMobileA
                     // is on.
                     if (App.HasTelephony || Global.CallTrackingEnabled)
                     {
-                        textPhone.Click += delegate { Utils.CallPhone(Customer, Customer.PhoneNumberType.Day); };
-                        textOtherPhone.Click += delegate { Utils.CallPhone(Customer, Customer.PhoneNumberType.Evening); };
+                        textPhone.Click += delegate { Utils.CallPhone(Customer, Customer.PhoneNumberType.Evening); };
+                        textOtherPhone.Click += delegate { Utils.CallPhone(Customer, Customer.PhoneNumberType.Day); };
                         textMobile.Click += delegate { Utils.CallPhone(Customer, Customer.PhoneNumberType.Cell); };
                     }
                 }

@@ -173,8 +173,9 @@ namespace Android.Widget
 
         View RowAt(int position) { var all = GetRows(); return position >= 0 && position < all.Count ? all[position] : null; }
 
-        // A tap on row "position" (headers counted).
-        public bool PerformItemClick(int position) => PerformItemClick(RowAt(position), position, GetItemIdAtPosition(position));
+        // A tap on row "position" (headers counted); a list delivers none on a row its adapter says is not enabled.
+        public bool PerformItemClick(int position) => RowEnabled(position - HeaderCount) && PerformItemClick(RowAt(position), position, GetItemIdAtPosition(position));
+        internal virtual bool RowEnabled(int position) => true;
         public virtual bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick != null) { ItemClick(this, new ItemClickEventArgs(this, view, position, id)); return true; }
@@ -302,6 +303,8 @@ namespace Android.Widget
         }
         public void ClearChoices() => checkedPositions.Clear();
         internal override void OnRowDrawn(int position, View row) { if (ChoiceMode != ChoiceMode.None && row is ICheckable c) c.Checked = checkedPositions.Contains(position + HeaderCount); }
+
+        internal override bool RowEnabled(int position) => !(Adapter is BaseAdapter b) || position < 0 || position >= b.Count || b.IsEnabled(position);
 
         public override bool PerformItemClick(View view, int position, long id)
         {
