@@ -8,6 +8,7 @@ namespace Acuant
 {
     public enum TaskState
     {
+        None,
         Running,
         Finished,
         Failed
@@ -50,20 +51,17 @@ namespace Acuant
 
     public class CardCroppingFinish2EventArgs : EventArgs
     {
-        public CardCroppingFinish2EventArgs(Bitmap p0, bool p1) { P0 = p0; P1 = p1; }
         public Bitmap P0 { get; private set; }
         public bool P1 { get; private set; }
     }
 
     public class PDF417FinishEventArgs : EventArgs
     {
-        public PDF417FinishEventArgs(string p0) { P0 = p0; }
         public string P0 { get; private set; }
     }
 
     public class ProcessImageServiceCompletedEventArgs : EventArgs
     {
-        public ProcessImageServiceCompletedEventArgs(Card p0) { P0 = p0; }
         public Card P0 { get; private set; }
     }
 

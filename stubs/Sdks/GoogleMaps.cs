@@ -89,7 +89,6 @@ namespace Android.Gms.Maps
 
         public class MarkerClickEventArgs : EventArgs
         {
-            public MarkerClickEventArgs(Marker marker) { Marker = marker; }
             public Marker Marker { get; private set; }
         }
 

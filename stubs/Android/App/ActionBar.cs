@@ -159,8 +159,6 @@ namespace Android.App
         public class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, int gravity) : base(width, height) { Gravity = gravity; }
-            public int Gravity { get; set; }
         }
     }
 }

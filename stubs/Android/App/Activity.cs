@@ -143,7 +143,6 @@ namespace Android.App
     public class ContextThemeWrapper : ContextWrapper
     {
         public ContextThemeWrapper() { }
-        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { }
     }
 
     /// <summary>The host's activity stack.</summary>

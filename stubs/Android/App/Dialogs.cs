@@ -20,7 +20,6 @@ namespace Android.App
 
         public Dialog(Context context) : this(context, 0) { }
         public Dialog(Context context, int theme) { Context = context; Window = new Window(context); }
-        protected Dialog(Context context, bool cancelable, EventHandler cancelHandler) : this(context, 0) { this.cancelable = cancelable; if (cancelHandler != null) CancelEvent += cancelHandler; }
 
         public Context Context { get; }
         public Window Window { get; }
@@ -114,7 +113,6 @@ namespace Android.App
         internal IDialogInterfaceOnClickListener itemListener;
 
         protected AlertDialog(Context context) : base(context) { }
-        protected AlertDialog(Context context, int theme) : base(context, theme) { }
 
         public string Message { get; private set; }
         public int CheckedItem { get; private set; } = -1;
@@ -172,7 +170,6 @@ namespace Android.App
             readonly List<(int which, string text, EventHandler<DialogClickEventArgs> handler, IDialogInterfaceOnClickListener listener)> buttons = new List<(int, string, EventHandler<DialogClickEventArgs>, IDialogInterfaceOnClickListener)>();
 
             public Builder(Context context) { this.context = context; }
-            public Builder(Context context, int theme) : this(context) { }
 
             public Builder SetTitle(string title) { this.title = title; return this; }
             public Builder SetMessage(string message) { this.message = message; return this; }
@@ -219,7 +216,6 @@ namespace Android.App
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }
-        public ProgressDialog(Context context, int theme) : base(context, theme) { }
 
         public bool Indeterminate { get; set; } = true;
 

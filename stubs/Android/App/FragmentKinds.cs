@@ -7,7 +7,6 @@ using Android.Widget;
 
 namespace Android.App
 {
-
     public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
     {
         bool dismissed = true, viewDestroyed, shownByMe;

@@ -16,7 +16,6 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ConnectivityService = "connectivity";
-        public const string TelephonyService = "phone";
         public const string InputMethodService = "input_method";
         public const string WindowService = "window";
         public const string LocationService = "location";
@@ -45,7 +44,6 @@ namespace Android.Content
                 s = name switch
                 {
                     ConnectivityService => new Android.Net.ConnectivityManager(),
-                    TelephonyService => new Android.Telephony.TelephonyManager(),
                     InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                     WindowService => new Android.Views.WindowManagerImpl(),
                     LocationService => new Android.Locations.LocationManager(),

@@ -21,11 +21,6 @@ namespace Android.Content
         public Intent(string action) { Action = action; }
         public Intent(Context packageContext, Type type) { Component = type; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
-        public Intent(Intent other)
-        {
-            Action = other.Action; Component = other.Component; Flags = other.Flags; Type = other.Type;
-            if (other.extras != null) extras = new Bundle(other.extras);
-        }
 
         public string Action { get; set; }
         public Type Component { get; set; }

@@ -111,7 +111,6 @@ namespace Android.Content
     {
         readonly List<string> actions = new List<string>();
         public IntentFilter() { }
-        public IntentFilter(string action) { actions.Add(action); }
         public bool HasAction(string action) => actions.Contains(action);
     }
 

@@ -45,7 +45,6 @@ namespace Android.Graphics
     public class Paint : Java.Lang.Object
     {
         public Paint() { Flags = PaintFlags.FilterBitmap; TextSize = 12; }
-        public Paint(PaintFlags flags) { Flags = flags; TextSize = 12; }
 
         public PaintFlags Flags { get; set; }
         public float TextSize { get; set; }
@@ -68,7 +67,6 @@ namespace Android.Graphics
         internal SKMatrix Sk = SKMatrix.Identity;
 
         public Matrix() { }
-        public Matrix(Matrix src) { Sk = src.Sk; }
 
         public void Reset() { Sk = SKMatrix.Identity; }
         public void Set(Matrix src) { Sk = src == null ? SKMatrix.Identity : src.Sk; }
@@ -111,7 +109,6 @@ namespace Android.Graphics
     public class Point : Java.Lang.Object
     {
         public Point() { }
-        public Point(int x, int y) { X = x; Y = y; }
 
         public int X { get; set; }
         public int Y { get; set; }
@@ -120,7 +117,6 @@ namespace Android.Graphics
     public class RectF : Java.Lang.Object
     {
         public RectF() { }
-        public RectF(float left, float top, float right, float bottom) { Set(left, top, right, bottom); }
 
         public float Left { get; set; }
         public float Top { get; set; }

@@ -4,8 +4,6 @@ namespace Android.Graphics
     public struct Color
     {
         readonly uint argb;
-
-        public Color(int argb) { this.argb = unchecked((uint)argb); }
         public Color(int r, int g, int b) : this(255, r, g, b) { }
         public Color(int a, int r, int g, int b) { argb = (uint)(((a & 255) << 24) | ((r & 255) << 16) | ((g & 255) << 8) | (b & 255)); }
 

@@ -28,8 +28,6 @@ namespace Android.Media
                 Read(s);
         }
 
-        public ExifInterface(System.IO.Stream stream) { Read(stream); }
-
         public int GetAttributeInt(string tag, int defaultValue)
         {
             int v;

@@ -30,7 +30,6 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ResourceDesignerAttribute : Attribute
     {
-        public ResourceDesignerAttribute(string fullName) { FullName = fullName; }
         public string FullName { get; }
         public bool IsApplication { get; set; }
     }

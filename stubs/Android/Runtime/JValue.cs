@@ -5,19 +5,12 @@ namespace Android.Runtime
 {
     public struct JValue
     {
-
         internal readonly long j;
         internal readonly double d;
         internal readonly IntPtr l;
 
         public JValue(bool value) : this() { j = value ? 1 : 0; }
-        public JValue(sbyte value) : this() { j = value; }
-        public JValue(char value) : this() { j = value; }
-        public JValue(short value) : this() { j = value; }
         public JValue(int value) : this() { j = value; }
-        public JValue(long value) : this() { j = value; }
-        public JValue(float value) : this() { d = value; }
-        public JValue(double value) : this() { d = value; }
         public JValue(IntPtr value) : this() { l = value; }
         public JValue(IJavaObject value) : this() { l = value == null ? IntPtr.Zero : value.Handle; }
 

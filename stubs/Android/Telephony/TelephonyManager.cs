@@ -1,7 +1,6 @@
-// Stand-in for the Android SDK (Mono.Android): Android.Telephony (the stand-in phone's SIM and line).
+// Stand-in for the Android SDK (Mono.Android): Android.Telephony, the namespace the app imports.
 namespace Android.Telephony
 {
-
     public class TelephonyManager : Java.Lang.Object
     {
     }

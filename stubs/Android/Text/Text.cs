@@ -20,7 +20,6 @@ namespace Android.Text
         readonly string text;
         public readonly List<(Java.Lang.Object span, int start, int end)> Spans = new List<(Java.Lang.Object, int, int)>();
         public SpannableString(string text) { this.text = text ?? ""; }
-        public SpannableString(ICharSequence text) : this(text?.ToString()) { }
         public char CharAt(int index) => text[index];
         public int Length() => text.Length;
         public override string ToString() => text;
@@ -70,7 +69,6 @@ namespace Android.Text
 
     public static class TextUtils
     {
-
         public sealed class TruncateAt : Java.Lang.Object
         {
             readonly string name;

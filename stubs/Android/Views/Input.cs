@@ -37,7 +37,10 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1    }
+        NoGravity = 0, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1,
+        // parsed by name from the layouts' layout_gravity
+        Start = 8388611
+    }
 
     public class ViewConfiguration : Java.Lang.Object
     {
@@ -50,7 +53,6 @@ namespace Android.Views
         readonly IOnGestureListener listener;
         MotionEvent down;
         public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
-        public GestureDetector(Context context, IOnGestureListener listener) : this(listener) { }
         public GestureDetector(Context context, IOnGestureListener listener, Android.OS.Handler handler, bool unused) : this(listener) { }
 
         // A down followed by an up: a single tap (and confirmed tap); down and up apart: a fling.

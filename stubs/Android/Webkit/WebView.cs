@@ -36,7 +36,6 @@ namespace Android.Webkit
     {
         public WebView(Context context) : base(context) { }
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public WebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public WebSettings Settings { get; } = new WebSettings();

@@ -244,7 +244,6 @@ namespace Android.Widget
     {
         public AdapterView(Context context) : base(context) { }
         public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public virtual T Adapter { get => (T)RawAdapter; set => RawAdapter = value; }
     }
 
@@ -252,7 +251,6 @@ namespace Android.Widget
     {
         public AbsListView(Context context) : base(context) { }
         public AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AbsListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         public bool FastScrollEnabled { get; set; }
         public bool FastScrollAlwaysVisible { get; set; }
@@ -294,7 +292,6 @@ namespace Android.Widget
     {
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         readonly List<View> headers = new List<View>(), footers = new List<View>();
         internal override IEnumerable<View> Headers => headers;
@@ -314,7 +311,6 @@ namespace Android.Widget
     {
         public GridView(Context context) : base(context) { }
         public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public GridView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
     }
 
@@ -322,7 +318,6 @@ namespace Android.Widget
     {
         public AbsSpinner(Context context) : base(context) { }
         public AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AbsSpinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         protected override void OnAdapterSet() => SetSelection(Count > 0 ? 0 : InvalidPosition);
     }
 
@@ -330,7 +325,6 @@ namespace Android.Widget
     {
         public Spinner(Context context) : base(context) { }
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Spinner(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
         public override bool PerformItemClick(View view, int position, long id) { SetSelection(position); return true; }
     }
 }

@@ -12,7 +12,6 @@ namespace Android.Widget
     {
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ImageView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         // A resource image is a blank placeholder drawable that remembers its id.
         public Drawable Drawable { get; private set; }

@@ -28,8 +28,6 @@ namespace Android.Widget
     {
         public PopupWindow() { }
         public PopupWindow(Context context) { }
-        public PopupWindow(View contentView) { ContentView = contentView; }
-        public PopupWindow(View contentView, int width, int height) : this(contentView, width, height, false) { }
         public PopupWindow(View contentView, int width, int height, bool focusable) { ContentView = contentView; Width = width; Height = height; Focusable = focusable; }
 
         public View ContentView { get; set; }

@@ -79,10 +79,7 @@ namespace Android.Widget
         public enum BufferType { Normal = 0}
         public class EditorActionEventArgs : EventArgs
         {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-            public bool Handled { get; set; }
             public ImeAction ActionId { get; private set; }
-            public KeyEvent Event { get; private set; }
         }
     }
 
@@ -90,7 +87,6 @@ namespace Android.Widget
     {
         public EditText(Context context) : base(context) { }
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public EditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
     }
 
     public class Button : TextView

@@ -8,7 +8,5 @@ namespace Java.Text
     [Register("java/text/SimpleDateFormat")]
     public class SimpleDateFormat : Java.Lang.Object
     {
-        readonly string pattern;
-        public SimpleDateFormat(string pattern) { this.pattern = pattern; }
     }
 }
