@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using Android.App;
 using Launcher;
 using Microsoft.AspNetCore.Builder;
+using Xunit;
 
 namespace VinMobile.Tests
 {
@@ -39,6 +42,31 @@ namespace VinMobile.Tests
         public string Execute(string command)
         {
             return DeviceLauncher.Execute(command);
+        }
+
+        /// <summary>A command, then waits while a HUD still shows a load in progress; returns the screen.</summary>
+        public string X(string command)
+        {
+            var s = Execute(command);
+            for (int i = 0; i < 30 && s.Contains("-- HUD:"); i++) s = Execute("wait");
+            return s;
+        }
+
+        /// <summary>The screen holds every part (the whole screen is the failure message).</summary>
+        public static void Has(string screen, params string[] parts)
+        {
+            foreach (var p in parts) Assert.True(screen.Contains(p), "no " + p + " in:\n" + screen + string.Join("\n", Device.Errors));
+        }
+
+        /// <summary>A new process (on the given data folder, if any) signed in through its login dialog; returns the VinDash.</summary>
+        public string Start(string user = "jsmith", string password = "Sales#2024", string dir = null)
+        {
+            var s = Boot(dir);
+            for (int i = 0; i < 30 && !s.Contains("-- Dialog \"Login\""); i++) s = Execute("wait");
+            s = LogIn(user, password);
+            for (int i = 0; i < 50 && (s.Contains("-- HUD:") || !s.Contains("#txt_dealer_name")); i++) { Thread.Sleep(100); s = Execute("wait"); }
+            Has(s, "#txt_dealer_name");
+            return s;
         }
 
         /// <summary>Signs in through the open login dialog; returns the screen.</summary>

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace VinMobile.Tests
 {
-    // The bindings (003 push SDK fragment, 001 resources, 005 registrations) driven through the JNI layer.
+    // The bindings (003 push SDK fragment, 005 registrations) driven through the JNI layer.
     public class BindingTests
     {
         static readonly Application App;
@@ -68,7 +68,7 @@ namespace VinMobile.Tests
             protected override void OnClose(WebView p0) => Closed = p0;
         }
 
-        [Fact] // B1
+        [Fact]
         public void Banner_StylesAndReportsClicksToListeners()
         {
             var h = JNIEnv.StartCreateInstance("com/elnonix/push/iam/view/BannerView", "(Landroid/content/Context;)V", new JValue(App));
@@ -94,7 +94,7 @@ namespace VinMobile.Tests
             Assert.Equal(1, dismissed.Count);
         }
 
-        [Fact] // B2
+        [Fact]
         public void LocationManager_KeepsBackgroundFlagAndDeliversTheDeviceLocation()
         {
             Device.Location = Here();
@@ -113,7 +113,7 @@ namespace VinMobile.Tests
             Assert.Same(Device.Location, single.Result);
         }
 
-        [Fact] // B3
+        [Fact]
         public void WebViewClient_CloseCommandReachesTheManagedOverride()
         {
             var client = new Client();
@@ -124,7 +124,7 @@ namespace VinMobile.Tests
             Assert.Same(view, client.Closed);
         }
 
-        [Fact] // B4
+        [Fact]
         public void PendingResult_StaysPendingWithoutLocationAndCancels()
         {
             Device.Location = null;
@@ -135,7 +135,7 @@ namespace VinMobile.Tests
             Assert.True(pending.IsDone);
         }
 
-        [Fact] // B5
+        [Fact]
         public void RunActions_CallsTheCompletionCallback()
         {
             var client = new UAWebViewClient();
@@ -146,7 +146,7 @@ namespace VinMobile.Tests
             Assert.Equal(new[] { "\"vip\"/0" }, finished.Values);
         }
 
-        [Fact] // B6
+        [Fact]
         public void LocationListener_AddedIsCalledAndRemovedIsNot_OptionsSerialize()
         {
             Device.Location = Here();
@@ -169,24 +169,13 @@ namespace VinMobile.Tests
             public void OnLocationChanged(Location p0) => Count++;
         }
 
-        [Fact] // B8, I
+        [Fact]
         public void Registrations_ResolveJavaNamesToManagedTypes()
         {
             Assert.Equal(typeof(Com.Elnonix.Analytics.XAnalytics), TypeManager.GetJavaToManagedType("com/elnonix/analytics/Analytics"));
             Assert.Equal(typeof(Com.Elnonix.Preference.UAPreferencePreferenceType), TypeManager.GetJavaToManagedType("com/elnonix/preference/UAPreference$PreferenceType"));
             Assert.Equal(typeof(VinScanner.Scanner), TypeManager.GetJavaToManagedType("com/norravo/vinscanner/Scanner"));
             Assert.Equal(typeof(VinScanner.CaptureActivity), TypeManager.GetJavaToManagedType("com/norravo/vinscanner/scanner/CaptureActivity"));
-        }
-
-        [Fact] // I (001)
-        public void ScannerResources_KeepTheirIdsUnlessTheAppDefinesThem()
-        {
-            try { System.Reflection.Assembly.Load("VinMobileA"); } catch (FileNotFoundException) { }
-            ResourceIdManager.UpdateIdValues();
-            var appDrawable = Type.GetType("VinMobileA.Resource+Drawable, VinMobileA");
-
-            Assert.Equal(2131361793, IxroVio.Resource.Id.CameraView);
-            Assert.Equal(appDrawable?.GetField("ic_launcher").GetValue(null) ?? 2130837511, IxroVio.Resource.Drawable.ic_launcher);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace VinMobile.Tests
         }
     }
 
-    /// <summary>J26-J36, J47, J48: finding, adding, merging and working a customer from the dashboard.</summary>
+    /// <summary>Finding, adding, merging and working a customer from the dashboard.</summary>
     [Collection("LibraryGlobals")]
     public class CustomerJobTests : IClassFixture<CustomerJobFixture>
     {
@@ -48,126 +48,118 @@ namespace VinMobile.Tests
 
         public CustomerJobTests(CustomerJobFixture app) { this.app = app; }
 
-        string X(string command) => app.Execute(command);
-
         // A load still under way when the UI went quiet shows on the next look.
-        string Until(string command, string expected) { var s = X(command); return s.Contains(expected) ? s : X("wait"); }
-
-        void Start(string user, string password)
-        {
-            app.Boot();
-            app.LogIn(user, password);
-        }
+        string Until(string command, string expected) { var s = app.X(command); return s.Contains(expected) ? s : app.X("wait"); }
 
         // Signs in and opens the Customers screen (drawer row 2).
         string Customers(string user = "jsmith", string password = "Sales#2024")
         {
-            Start(user, password);
-            X("menu home");
-            return X("pick lstmenu 2");
+            app.Start(user, password);
+            app.X("menu home");
+            return app.X("pick lstmenu 2");
         }
 
         // The search runs 750 ms after typing stops.
-        string Search(string text) { X("type txtSearch " + text); System.Threading.Thread.Sleep(800); var s = X("wait"); return s.Contains("toast: Searching") ? s + X("wait") : s; }
+        string Search(string text) { app.X("type txtSearch " + text); System.Threading.Thread.Sleep(800); var s = app.X("wait"); return s.Contains("toast: Searching") ? s + app.X("wait") : s; }
 
-        string Dash(string lastName) { Customers(); Search(lastName); return X("pick lst 0"); }
+        string Dash(string lastName) { Customers(); Search(lastName); return app.X("pick lst 0"); }
 
         // The manual add form, filled with a name.
         string NewCustomerForm(string first, string last, string user = "jsmith", string password = "Sales#2024")
         {
             Customers(user, password);
-            X("menu mnuAdd");
-            X("tap Manual Add");
-            X("type txtNameFirst " + first);
-            return X("type txtNameLast " + last);
+            app.X("menu mnuAdd");
+            app.X("tap Manual Add");
+            app.X("type txtNameFirst " + first);
+            return app.X("type txtNameLast " + last);
         }
 
         [Fact]
-        public void J26_Search_ListsRows_OtherRepsGreyAndClosed()
+        public void Search_ListsRows_OtherRepsGreyAndClosed()
         {
             Customers("lbrooks", "Sales#2026");
             var s = Search("Ca");
             Assert.Contains("#textCustomerNameAddCustomer \"Emily Carter\" disabled", s);
             Assert.Contains("#textCustomerNameAddCustomer \"Robert Hughes\"\n", s);
             Assert.Contains("#textCustomerDetail3AddCustomer \"Lead Status: Active\"", s);
-            Assert.DoesNotContain("#customerDashboardName", X("pick lst 0"));
-            Assert.Contains("#customerDashboardName \"Robert Hughes\"", X("pick lst 1"));
+            Assert.DoesNotContain("#customerDashboardName", app.X("pick lst 0"));
+            Assert.Contains("#customerDashboardName \"Robert Hughes\"", app.X("pick lst 1"));
         }
 
         [Fact]
-        public void J27_QuickSearch_CustomersAndVehicles_RowOpensDashboard()
+        public void QuickSearch_CustomersAndVehicles_RowOpensDashboard()
         {
-            Start("jsmith", "Sales#2024");
-            X("menu menu_search");
+            app.Start("jsmith", "Sales#2024");
+            app.X("menu menu_search");
             var s = Search("zz");
             Assert.Contains("-- toast: No Customers Found.  Please change your search criteria and try again.", s);
             s = Search("an");
             Assert.Contains("#textCustomerName \"Robert Hughes\"", s);
             Assert.Contains("#textCustomerDetail1 \"77 Elm St\"", s);
-            X("tap rbVehicleSearch");
+            app.X("tap rbVehicleSearch");
             s = Search("Outback");
             Assert.Contains("[29] LinearLayout", s);
             Assert.DoesNotContain("[30] LinearLayout", s);
-            s = X("tap Load More Vehicles...");
+            s = app.X("tap Load More Vehicles...");
             Assert.Contains("[30] LinearLayout", s);
             Assert.Contains("#inventory_row_stock_value \"S930\"", s);
             Assert.DoesNotContain("Load More", s);
-            X("tap rbCustomerSearch");
-            Assert.Contains("#customerDashboardName \"Robert Hughes\"", X("pick lstSearch 0"));
+            app.X("tap rbCustomerSearch");
+            Assert.Contains("#customerDashboardName \"Robert Hughes\"", app.X("pick lstSearch 0"));
         }
 
         [Fact]
-        public void J28_AddCustomer_FormThenLead_SavedDashboardOpensAndTheMapPlacesIt()
+        public void AddCustomer_FormThenLead_SavedDashboardOpensAndTheMapPlacesIt()
         {
             NewCustomerForm("Dana", "Whitfield");
-            X("type txtEmail dana@bad");
-            Assert.Contains("-- toast: Invalid Email Address: dana@bad is  invalid.", X("type txtCell 6085550177"));
-            X("type txtEmail dana@mail.example");
-            X("type txtStreet 12 Lake St");
-            X("type txtCity Madison");
-            X("type txtZip 53703");
-            X("pick spinnerState 50");
-            var s = X("tap btnDone");
+            app.X("type txtEmail dana@bad");
+            Assert.Contains("-- toast: Invalid Email Address: dana@bad is  invalid.", app.X("type txtCell 6085550177"));
+            app.X("type txtEmail dana@mail.example");
+            app.X("type txtStreet 12 Lake St");
+            app.X("type txtCity Madison");
+            app.X("type txtZip 53703");
+            app.X("pick spinnerState 50");
+            var s = app.X("tap btnDone");
             Assert.Contains("#tv \"Select Lead Source\"", s);
-            Assert.Contains("[1] TextView \"AutoTrader\"", X("tap item_button 0"));
-            Assert.DoesNotContain("! pick failed", X("pick lst 0"));
-            X("pick lst 1");
-            Assert.Contains("\"Internet\"", X("tap item_button 1"));
-            X("pick lst 0");
-            s = X("tap action_done");
+            Assert.Contains("[1] TextView \"AutoTrader\"", app.X("tap item_button 0"));
+            Assert.DoesNotContain("! pick failed", app.X("pick lst 0"));
+            app.X("pick lst 1");
+            Assert.Contains("\"Internet\"", app.X("tap item_button 1"));
+            app.X("pick lst 0");
+            s = app.X("tap action_done");
             Assert.Contains("-- toast: Customer added", s);
             Assert.Contains("#customerDashboardName \"Dana Whitfield\"", s);
             Assert.Contains("#customerDashboardTextContact \" (608) 555-0177\"", s);
-            Assert.Contains("marker Dana Whitfield at 43.0766,-89.3712 (12 Lake St, Madison, WI 53703, USA)", X("tap customerDashboardTextPrefix 2"));
+            Assert.Contains("marker Dana Whitfield at 43.0766,-89.3712 (12 Lake St, Madison, WI 53703, USA)", app.X("tap customerDashboardTextPrefix 2"));
             var saved = Customer.Load("Whitfield", 1).Result.Single();
             Assert.Equal(("dana@mail.example", "WI"), (saved.Email, saved.State));
         }
 
         [Fact]
-        public void J28_AddCustomer_RefusedWithoutPermission()
+        public void AddCustomer_RefusedWithoutPermission()
         {
             Customers("tnguyen", "Sales#2025");
-            var s = X("menu mnuAdd");
+            var s = app.X("menu mnuAdd");
             Assert.Contains("-- AlertDialog \"Error\"\n  You do not have permission to add customers.", s);
-            Assert.DoesNotContain("#txtNameFirst", X("button OK"));
+            Assert.DoesNotContain("#txtNameFirst", app.X("button OK"));
         }
 
         [Fact]
-        public void J29_J31_PickAMatch_ResolveFieldByField_SavesTheCustomer()
+        public void PickAMatch_ResolveFieldByField_SavesTheCustomer()
         {
             NewCustomerForm("Priya", "Patel");
-            X("type txtCompany Patel Design");
-            X("type txtEmail priya@pateldesign.example");
-            var s = X("tap btnFindCustomers");
+            app.X("type txtCompany Patel Design");
+            app.X("type txtEmail priya@pateldesign.example");
+            var s = app.X("tap btnFindCustomers");
             Assert.Contains("#Email1 \"priya@pateldesign.example\"", s);
             Assert.Contains("#Email1 \"priya.patel@mail.example\"", s);
-            s = X("pick MatchList 0");
+            s = app.X("pick MatchList 0");
             Assert.Contains("#Page \"1 of ", s);
-            while (s.Contains("ResolveNext")) s = X("menu ResolveNext");
+            while (s.Contains("ResolveNext")) s = app.X("menu ResolveNext");
             // the new address as primary, the stored one as alternate
-            X("tap optionPrimary 0");
-            X("tap optionAlternate 2");
-            s = X("menu ResolveDone");
+            app.X("tap optionPrimary 0");
+            app.X("tap optionAlternate 2");
+            s = app.X("menu ResolveDone");
             Assert.Contains("-- toast: Customer saved", s);
             Assert.Contains("#customerDashboardName \"Priya Patel\"", s);
             var c = Customer.Load(1003).Result;
@@ -175,43 +167,43 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J29_CreateNewLead_GoesToTheLeadStep()
+        public void CreateNewLead_GoesToTheLeadStep()
         {
             NewCustomerForm("Emily", "Carter");
-            var s = X("tap btnDone");
+            var s = app.X("tap btnDone");
             Assert.Contains("#SalesRep1 \"Jake Smith\"", s);
-            Assert.Contains("#tv \"Select Lead Source\"", X("tap CreateNewLead"));
+            Assert.Contains("#tv \"Select Lead Source\"", app.X("tap CreateNewLead"));
         }
 
         [Fact]
-        public void J29_OwnershipRule_RefusesAnotherRepsCustomer()
+        public void OwnershipRule_RefusesAnotherRepsCustomer()
         {
             NewCustomerForm("Emily", "Carter", "lbrooks", "Sales#2026");
             Global.PreventMobileTakingOwnership = true;
-            X("tap btnDone");
-            var s = X("pick MatchList 0");
+            app.X("tap btnDone");
+            var s = app.X("pick MatchList 0");
             Assert.Contains("-- AlertDialog \"Cannot Complete Action\"\n  This customer is assigned to a different sales rep.", s);
             Assert.DoesNotContain("#Page", s);
         }
 
         [Fact]
-        public void J30_LicenceScan_RefusedByTheScanner_ManualAddGoesOn()
+        public void LicenceScan_RefusedByTheScanner_ManualAddGoesOn()
         {
             Customers();
-            var s = X("menu mnuAdd");
+            var s = app.X("menu mnuAdd");
             Assert.Contains("[0] Scan Driver's License", s);
-            s = X("tap Scan Driver's License");
+            s = app.X("tap Scan Driver's License");
             Assert.Contains("-- toast: The license scanner's license key is not valid.", s);
             Search("Carter");
-            X("pick lst 0");
-            Assert.Contains("-- toast: The license scanner's license key is not valid.", X("tap customerDashboardBtnScanDLID"));
-            X("back");
-            X("menu mnuAdd");
-            Assert.Contains("#txtNameFirst", X("tap Manual Add"));
+            app.X("pick lst 0");
+            Assert.Contains("-- toast: The license scanner's license key is not valid.", app.X("tap customerDashboardBtnScanDLID"));
+            app.X("back");
+            app.X("menu mnuAdd");
+            Assert.Contains("#txtNameFirst", app.X("tap Manual Add"));
         }
 
         [Fact]
-        public void J32_J35_J36_Dashboard_ContactsLeadAndTabs()
+        public void Dashboard_ContactsLeadAndTabs()
         {
             var s = Dash("Johnson");
             Assert.Contains("#customerDashboard_leadStatusLabel \"Sold - Internet - ", s);
@@ -221,60 +213,60 @@ namespace VinMobile.Tests
             s = Until("tap customerDashboardBtnSale", "#dealNumber");
             Assert.Contains("#dealNumber \"D-88213\"", s);
             Assert.Contains("#VIN \"7FARS4H7XRE004411\"", s);
-            X("back");
+            app.X("back");
             s = Until("tap customerDashboardBtnLead", "#textSource");
             Assert.Contains("#textSource \"Dealer Website\"", s);
             Assert.Contains("#textStatus \"Sold\"", s);
             Assert.False(s.Contains("#textCustomerType") || s.Contains("#textVehicle"));
-            X("back");
-            Assert.Contains("#customerDashboardName \"Marcus Johnson\"", X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
+            app.X("back");
+            Assert.Contains("#customerDashboardName \"Marcus Johnson\"", app.X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
         }
 
         [Fact]
-        public void J33_Call_TrackedThroughTheServer_OrDialledDirectly()
+        public void Call_TrackedThroughTheServer_OrDialledDirectly()
         {
             Dash("Carter");
             var before = AutoLeadNotesAndHistory.Load(1001).Result.Count;
-            var s = X("tap customerDashboardImagePhone 0");
+            var s = app.X("tap customerDashboardImagePhone 0");
             Assert.DoesNotContain("-> intent", s);
             Assert.Equal(before + 1, AutoLeadNotesAndHistory.Load(1001).Result.Count);
             Global.CallTrackingEnabled = false;
-            Assert.Contains("-> intent android.intent.action.CALL tel:6085551234", X("tap customerDashboardImagePhone 0"));
+            Assert.Contains("-> intent android.intent.action.CALL tel:6085551234", app.X("tap customerDashboardImagePhone 0"));
         }
 
         [Fact]
-        public void J34_Edit_SavedAndShownBack()
+        public void Edit_SavedAndShownBack()
         {
             Dash("Hughes");
-            var s = X("tap customerDashboardBtnEdit");
+            var s = app.X("tap customerDashboardBtnEdit");
             Assert.Contains("#txtStreet \"77 Elm St\"", s);
-            X("type txtCity Verona");
-            X("type txtEmailAlt rob@bad");
-            Assert.Contains("-- toast: Invalid Email Address: rob@bad is  invalid.", X("type txtZip 53593"));
-            X("type txtEmailAlt rob.hughes@mail.example");
-            s = X("tap btnDone");
+            app.X("type txtCity Verona");
+            app.X("type txtEmailAlt rob@bad");
+            Assert.Contains("-- toast: Invalid Email Address: rob@bad is  invalid.", app.X("type txtZip 53593"));
+            app.X("type txtEmailAlt rob.hughes@mail.example");
+            s = app.X("tap btnDone");
             Assert.Contains("-- toast: Customer saved", s);
             Assert.Contains("#customerDashboardTextPrefix \"77 Elm St\r\\nVerona, WI 53593\"", s);
             Assert.Equal("rob.hughes@mail.example", Customer.Load(1002).Result.EmailAlt);
         }
 
         [Fact]
-        public void J47_BeBackVisit_StartsOnce_RefusedForLostLead()
+        public void BeBackVisit_StartsOnce_RefusedForLostLead()
         {
             var s = Dash("Patel");
             Assert.Contains("#customerDashboardShowroomBtnLbl \"Start BeBack\"", s);
-            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", X("tap customerDashboardBtnShowroom"));
-            Assert.Contains("-- toast: An open showroom visit already exists", X("tap customerDashboardBtnShowroom"));
-            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", app.X("tap customerDashboardBtnShowroom"));
+            Assert.Contains("-- toast: An open showroom visit already exists", app.X("tap customerDashboardBtnShowroom"));
+            Assert.Contains("#customerDashboardShowroomBtnLbl \"Active Visit\"", app.X("refresh salesLeadDetailSummarySwipeRefreshWidget"));
         }
 
         [Fact]
-        public void J48_ReactivateLostLead()
+        public void ReactivateLostLead()
         {
             var s = Dash("Olsen");
             Assert.Contains("#customerDashboard_leadStatusLabel \"Lost - Phone - ", s);
-            Assert.Contains("-- toast: Cannot create visit for a Lost or Bad lead", X("tap customerDashboardBtnShowroom"));
-            s = X("tap customerDashboard_ReacivateBtn");
+            Assert.Contains("-- toast: Cannot create visit for a Lost or Bad lead", app.X("tap customerDashboardBtnShowroom"));
+            s = app.X("tap customerDashboard_ReacivateBtn");
             Assert.Contains("#customerDashboard_leadStatusLabel \"Active - Phone - ", s);
             Assert.DoesNotContain("#customerDashboard_ReacivateBtn", s);
             Assert.Equal("Active", CustomerDashboard.Load(1005).Result.Customer.LeadStatusTypeName);

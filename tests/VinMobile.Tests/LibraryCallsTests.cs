@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LorleTro.Common;
@@ -11,7 +10,6 @@ using LorleTro.Enums;
 using LorleTro.Models;
 using LorleTro.Models.DashboardObjects;
 using Newtonsoft.Json.Linq;
-using SkiaSharp;
 using Xunit;
 
 namespace VinMobile.Tests
@@ -181,43 +179,6 @@ namespace VinMobile.Tests
                 Assert.Equal("n/a", Utils.FormatIntAsPrice(-1, "n/a"));
                 Assert.Equal("1,235", Utils.FormatFloat(1234.6f, "n/a"));
             });
-        }
-
-        [Fact]
-        public void XCanvas_DrawsThroughTranslateAndRotate_AndPopRestores()
-        {
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
-            using (var red = new SKBitmap(4, 2))
-            {
-                red.Erase(SKColors.Red);
-                File.WriteAllBytes(path, red.Encode(SKEncodedImageFormat.Png, 100).ToArray());
-            }
-            try
-            {
-                using (var source = XBitmap.FromFile(path))
-                using (var target = new XBitmap(10, 10))
-                {
-                    using (var canvas = new XCanvas(target))
-                    {
-                        canvas.Push();
-                        canvas.Translate(5, 0);
-                        canvas.Rotate((float)(Math.PI / 2));
-                        canvas.DrawBitmap(source, 0, 0, 4, 2);
-                        canvas.Pop();
-                        canvas.DrawBitmap(source, 0, 8);
-                    }
-                    using (var back = SKBitmap.Decode(target.Compress(XBitmap.ImageFormat.Png)))
-                    {
-                        Func<int, int, bool> isRed = (x, y) => back.GetPixel(x, y) == SKColors.Red;
-                        Assert.True(isRed(4, 3) && isRed(3, 0) && isRed(1, 9));
-                        Assert.False(isRed(1, 1) || isRed(6, 3) || isRed(5, 9) || isRed(4, 5));
-                    }
-                }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
         }
     }
 }

@@ -2,15 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using Android.App;
 using LorleTro.Common;
 using LorleTro.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static VinMobile.Tests.AppFixture;
 
 namespace VinMobile.Tests
 {
-    /// <summary>J1-J8, J11, J55, J57: drawer, update check, users, settings, support mail, dealer switch, push and notifications.</summary>
+    /// <summary>Sign-in, drawer, update check, users, settings, support mail, dealer switch, push and notifications.</summary>
     [Collection("LibraryGlobals")]
     public class SessionJobTests : IClassFixture<AppFixture>
     {
@@ -21,17 +21,6 @@ namespace VinMobile.Tests
             this.app = app;
         }
 
-        string Boot(string dir = null) => app.Boot(dir);
-
-        string Start(string user = "jsmith", string password = "Sales#2024", string dir = null)
-        {
-            app.Boot(dir);
-            return app.LogIn(user, password);
-        }
-
-        // The screen holds the text (the whole screen is the failure message).
-        static void Has(string s, string text) => Assert.True(s.Contains(text), "no " + text + " in:\n" + s + string.Join("\n", Device.Errors));
-
         string Drawer(int row)
         {
             app.Execute("menu home");
@@ -39,9 +28,19 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J1_DrawerOpensEachRootScreen_BackLeavesApp()
+        public void WrongPassword_KeepsLoginWithServerMessage()
         {
-            Start();
+            app.Boot();
+            var s = app.LogIn("jsmith", "wrong");
+            Assert.Contains("-- Dialog \"Login\"", s);
+            Assert.True(s.Contains("-- toast: The user name or password is incorrect."), s);
+            Assert.DoesNotContain("#txt_dealer_name", s);
+        }
+
+        [Fact]
+        public void DrawerOpensEachRootScreen_BackLeavesApp()
+        {
+            app.Start();
             var s = Drawer(4);
             Has(s, "== MainActivity \"Notifications\"");
             Has(s, "#notification_row_name \"Patel, Priya\"");
@@ -54,7 +53,7 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J2_RequiredUpdate_OkOpensStore_RemindGoesToLogin_NoReminderPastGrace()
+        public void RequiredUpdate_OkOpensStore_RemindGoesToLogin_NoReminderPastGrace()
         {
             var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             seed["requirements"]["2"]["RequiredApplicationVersion"] = "2.5.0";
@@ -66,13 +65,13 @@ namespace VinMobile.Tests
             WebRequest.DefaultWebProxy = new WebProxy(url) { BypassProxyOnLocal = true };
             try
             {
-                var s = Boot();
+                var s = app.Boot();
                 Has(s, "-- AlertDialog \"Update Required\"");
                 Has(s, "buttons: OK | Remind Me Later");
                 Assert.Contains("-> intent android.intent.action.VIEW http://apps.dealer-crm.example/android/", app.Execute("button OK"));
                 Has(app.Execute("back"), "-- AlertDialog \"Update Required\"");
 
-                Boot();
+                app.Boot();
                 s = app.Execute("button Remind Me Later");
                 Has(s, "-- Dialog \"Login\"");
                 Assert.DoesNotContain("Update Required", s);
@@ -84,7 +83,7 @@ namespace VinMobile.Tests
                     ["RequiredVersion"] = "2.5.0", ["RequiredVersionInitialNoticeDate"] = DateTime.Now.AddDays(-20).ToString(),
                     ["RequiredVersionLastRemindDate"] = DateTime.Now.AddDays(-15).ToString(),
                 }.ToString());
-                s = Boot(dir);
+                s = app.Boot(dir);
                 Has(s, "buttons: OK\n");
                 Assert.DoesNotContain("Login", s);
             }
@@ -96,10 +95,10 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J3_ChangeUser_SavedCredentialsNextStart_StaleKeyBringsLoginBack()
+        public void ChangeUser_SavedCredentialsNextStart_StaleKeyBringsLoginBack()
         {
             var dir = Path.Combine(Path.GetTempPath(), "vinmobile-session-" + Path.GetRandomFileName());
-            Start(dir: dir);
+            app.Start(dir: dir);
             var s = Drawer(5);
             Has(s, "-- Dialog \"Change User\"");
             Has(s, "#user \"jsmith\"");
@@ -109,7 +108,7 @@ namespace VinMobile.Tests
             Assert.DoesNotContain("-- Dialog", s);
             Has(s, "#dbdealer_lbl_visits \"2 Visits\"");
 
-            s = Boot(dir);
+            s = app.Boot(dir);
             Assert.DoesNotContain("-- Dialog", s);
             Has(s, "#dbdealer_lbl_internet \"1 Internet\"");
 
@@ -124,9 +123,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J4_EmailSupport_SendsMailIntentToSupport()
+        public void EmailSupport_SendsMailIntentToSupport()
         {
-            Has(Start(), "menu: menu_search, menu_settings, menu_email_support\n");
+            Has(app.Start(), "menu: menu_search, menu_settings, menu_email_support\n");
             var s = app.Execute("menu menu_email_support");
             Has(s, "-> intent android.intent.action.SEND");
             Has(s, "android.intent.extra.EMAIL=" + Global.HelpSupportEmail);
@@ -134,9 +133,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J5_Settings_LoadedFromServer_SavedWhenLeaving()
+        public void Settings_LoadedFromServer_SavedWhenLeaving()
         {
-            Start();
+            app.Start();
             var s = app.Execute("menu menu_settings");
             Has(s, "[1] CheckedTextView [x] \"New Internet Lead\"");
             Has(s, "[4] CheckedTextView [ ] \"New Parts Leads\"");
@@ -153,9 +152,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J6_PushRegistered_TokenSentAtLogin_PostedNotificationShownThenOpened()
+        public void PushRegistered_TokenSentAtLogin_PostedNotificationShownThenOpened()
         {
-            Boot();
+            app.Boot();
             Assert.False(string.IsNullOrEmpty(Global.DeviceToken));
             Assert.Equal(Com.Elnonix.UAirship.Shared().PushManager.ChannelId, Global.DeviceToken);
             app.LogIn();
@@ -167,9 +166,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J7_OpenedPush_RoutesWhileRunning_AndStartsAppWhenClosed()
+        public void OpenedPush_RoutesWhileRunning_AndStartsAppWhenClosed()
         {
-            Start();
+            app.Start();
             var s = app.Execute("push id=2 rtid=2 rid=9007");
             Has(s, "\"SMS Message Received\"");
             Has(s, "#lblTextBody \"Thanks! Can I test drive the Camry on Saturday?\"");
@@ -185,9 +184,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J8_NotificationsList_TapMarksReadAndOpensByType_RefreshAndEmpty()
+        public void NotificationsList_TapMarksReadAndOpensByType_RefreshAndEmpty()
         {
-            Start();
+            app.Start();
             var s = Drawer(4);
             Has(s, "[0] LinearLayout");
             Has(s, "#notification_row_message \"Tracked call with Robert Hughes ended\"");
@@ -203,16 +202,16 @@ namespace VinMobile.Tests
             app.Execute("back");
             Assert.Contains("#notification_row_name \"Patel, Priya\"", app.Execute("refresh refresh"));
 
-            Start("tnguyen", "Sales#2025");
+            app.Start("tnguyen", "Sales#2025");
             s = Drawer(4);
             Has(s, "ListView #list");
             Assert.DoesNotContain("#notification_row_name", s);
         }
 
         [Fact]
-        public void J11_DealerSwitch_ListsDealers_ReloadsVinDash()
+        public void DealerSwitch_ListsDealers_ReloadsVinDash()
         {
-            var s = Start();
+            var s = app.Start();
             s = app.Execute("tap txt_dealer_name");
             Has(s, "-- popup");
             Has(s, "\"Hilltop Auto Group\"");
@@ -231,9 +230,9 @@ namespace VinMobile.Tests
         }
 
         [Fact]
-        public void J55_J57_TextAndEmailDetail_ReplyOpensComposer()
+        public void TextAndEmailDetail_ReplyOpensComposer()
         {
-            Start();
+            app.Start();
             Drawer(4);
             var s = app.Execute("pick list 0");
             Has(s, "#lblCustomer \"Priya Patel\"");
