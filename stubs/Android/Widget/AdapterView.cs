@@ -60,7 +60,6 @@ namespace Android.Widget
         public const int InvalidPosition = -1;
         public AdapterView(Context context) : base(context) { }
         public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
