@@ -1,4 +1,4 @@
-// Stand-in for the Android SDK (Mono.Android): Android.Hardware and Android.Hardware.Camera2 (the stand-in device's cameras).
+// Stand-in for the Android SDK (Mono.Android): Android.Hardware, Android.Hardware.Camera2 and Android.Nfc, the namespaces the app imports; it calls nothing from them.
 namespace Android.Hardware
 {
     public class SensorManager : Java.Lang.Object { }
@@ -6,9 +6,7 @@ namespace Android.Hardware
 
 namespace Android.Hardware.Camera2
 {
-    public class CameraManager : Java.Lang.Object
-    {
-    }
+    public class CameraManager : Java.Lang.Object { }
 }
 
 namespace Android.Nfc.Tech

@@ -103,5 +103,5 @@ namespace Android.Text.Method
 
 namespace Android.Text.Util
 {
-    [Flags] public enum MatchOptions { }
+    public enum MatchOptions { }
 }

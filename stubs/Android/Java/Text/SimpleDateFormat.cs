@@ -1,12 +1,5 @@
-// Stand-in for the Android SDK (Mono.Android): java.text.SimpleDateFormat for the common pattern letters.
-using System.Globalization;
-using System.Text;
-using Android.Runtime;
-
+// Stand-in for the Android SDK (Mono.Android): Java.Text, the namespace the app imports; it calls nothing from it.
 namespace Java.Text
 {
-    [Register("java/text/SimpleDateFormat")]
-    public class SimpleDateFormat : Java.Lang.Object
-    {
-    }
+    public class SimpleDateFormat : Java.Lang.Object { }
 }

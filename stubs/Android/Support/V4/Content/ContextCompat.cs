@@ -1,9 +1,5 @@
-// Stand-in for the Android SDK (Mono.Android): Android.Support.V4.Content.
-using Android.Content;
-
+// Stand-in for the Android SDK (Mono.Android): Android.Support.V4.Content, the namespace the app imports; it calls nothing from it.
 namespace Android.Support.V4.Content
 {
-    public class ContextCompat : Java.Lang.Object
-    {
-    }
+    public class ContextCompat : Java.Lang.Object { }
 }
