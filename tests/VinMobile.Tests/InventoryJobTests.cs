@@ -84,13 +84,22 @@ namespace VinMobile.Tests
             app.X("back");
             app.X("back");
             app.X("pick radio_inventory_type 0");
+            app.X("pick spinner_priceMin 4");
             app.X("pick spinner_priceMax 5");
             var prices = Regex.Matches(app.X("tap button_search"), @"#inventory_row_price_value ""\$([\d,]+)""").Select(m => int.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
             Assert.NotEmpty(prices);
-            Assert.All(prices, p => Assert.InRange(p, 0, 30000));
-            app.X("back");
+            Assert.All(prices, p => Assert.InRange(p, 20000, 30000));
+            // The form is built again by Back and keeps the price range; of $20,000-$30,000 only the Camry (9 days) is on the lot.
+            s = app.X("back");
+            Assert.Contains("#spinner_priceMin selected=4", s);
+            Assert.Contains("#spinner_priceMax selected=5", s);
+            app.X("pick spinner_yearMin 1");
+            app.X("pick spinner_yearMax 3");
+            const string none = "-- toast: No Vehicles Found: Please change your search criteria and try again";
+            Assert.Contains(none, app.X("tap button_search"));
+            app.X("pick spinner_yearMin 0");
             app.X("pick spinner_photoMin 4");
-            Assert.Contains("-- toast: No Vehicles Found: Please change your search criteria and try again", app.X("tap button_search"));
+            Assert.Contains(none, app.X("tap button_search"));
         }
 
         [Fact]

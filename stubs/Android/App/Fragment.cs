@@ -152,7 +152,7 @@ namespace Android.App
         internal virtual void AfterDestroyView() { }
         internal virtual View PerformCreateView(LayoutInflater inflater, ViewGroup container) => OnCreateView(inflater, container, null);
 
-        // As Android does, the views with ids keep their typed text and checked state while the
+        // As Android does, the views with ids keep their typed text, checked state and selection while the
         // fragment's view is gone (on the back stack), and get them back after OnActivityCreated.
         Dictionary<int, object> savedViewState;
 
@@ -160,6 +160,7 @@ namespace Android.App
         {
             if (v.Id != -1 && v is EditText e) savedViewState[v.Id] = e.Text;
             else if (v.Id != -1 && v is CompoundButton c) savedViewState[v.Id] = c.Checked;
+            else if (v.Id != -1 && v is Spinner s) savedViewState[v.Id] = s.SelectedItemPosition;
             if (v is ViewGroup g && !(v is AdapterView)) for (int i = 0; i < g.ChildCount; i++) SaveViewState(g.GetChildAt(i));
         }
 
@@ -169,6 +170,7 @@ namespace Android.App
             {
                 if (v is EditText e && value is string text) e.Text = text;
                 else if (v is CompoundButton c && value is bool isChecked) c.Checked = isChecked;
+                else if (v is Spinner s && value is int position) s.SetSelection(position);
             }
             if (v is ViewGroup g && !(v is AdapterView)) for (int i = 0; i < g.ChildCount; i++) RestoreViewState(g.GetChildAt(i));
         }
