@@ -209,9 +209,8 @@ namespace VinMobileA
 
         private void OnDateSet(object sender, DatePickerDialog.DateSetEventArgs e)
         {
-            // A picked date replaces all of dtTask, time included, so a time set earlier is
-            // dropped until the time is picked again, though tvTime still shows it.
-            dtTask = e.Date;
+            // A time picked earlier is kept on the new date.
+            dtTask = dtTime.HasValue ? e.Date.Add(dtTime.Value.TimeOfDay) : e.Date;
             tvDate.Text = dtTask.ToShortDateString();
 
             EnableSave();

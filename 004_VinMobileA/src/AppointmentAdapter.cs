@@ -35,13 +35,18 @@ namespace VinMobileA
             var item = items[position];
             view.FindViewById<TextView>(Resource.Id.text_customerName).Text = item.FullName;
             view.FindViewById<TextView>(Resource.Id.text_appointmentSubject).Text = item.Subject;
-            // With no start time the date and time fields are not set, so a recycled row keeps the
-            // previous appointment's values.
+            // With no start time the date and time fields are cleared, so a recycled row keeps none
+            // of the previous appointment's values.
             if (item.StartTimeUTC != null)
             {
-                // The UTC value is shown as stored, with no conversion to local time.
+                // The loads have already converted the start time to local time.
                 view.FindViewById<TextView>(Resource.Id.text_appointmentDatetime).Text = item.StartTimeUTC.Value.ToShortDateString();
                 view.FindViewById<TextView>(Resource.Id.text_appointmentTime).Text = item.StartTimeUTC.Value.ToShortTimeString();
+            }
+            else
+            {
+                view.FindViewById<TextView>(Resource.Id.text_appointmentDatetime).Text = string.Empty;
+                view.FindViewById<TextView>(Resource.Id.text_appointmentTime).Text = string.Empty;
             }
             return view;
 

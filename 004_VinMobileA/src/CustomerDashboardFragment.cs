@@ -673,6 +673,9 @@ namespace VinMobileA
                 // The negative tag is also accepted, so a press on the showroom button while it is
                 // disabled still reaches the checks below and shows the matching message.
                 case -(int)CustomerDashboardButton.StartVisit:
+                    // Nothing to check before the lead summary has loaded.
+                    if (lead == null)
+                        break;
                     var showRoomVisit = HasOpenVisit;
 
                     // Lost or Bad leads cannot get a visit. Only one open visit may exist at a
@@ -873,8 +876,9 @@ namespace VinMobileA
             if (e.Event.Action == MotionEventActions.Down)
             {
                 cancelButtonTouch = false;
-                // Records the button area at press time. A move outside it cancels the press.
-                rect = new RectangleF(v.GetX(), v.GetX(), v.Width, v.Height);
+                // Records the button area at press time, in the view's own coordinates as the
+                // events give them. A move outside it cancels the press.
+                rect = new RectangleF(0, 0, v.Width, v.Height);
                 // Only enabled buttons (tag 0 or higher) are tinted while pressed.
                 if (tag >= 0) v.SetColorFilter(Color.Argb(150, 155, 155, 155));
             }

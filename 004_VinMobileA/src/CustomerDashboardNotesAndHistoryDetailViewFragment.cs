@@ -73,7 +73,7 @@ namespace VinMobileA
 				// two.
 				description = description.Replace("\r\n", "<br/>").Replace("\r", "<br/>").Replace("\n", "<br/>");
 
-				this.webView.LoadData(description, "text/html; charset=UTF-8", null);
+				this.webView.LoadDataWithBaseURL(null, description, "text/html", "UTF-8", null);
 			}
 
 			// Null on failure. Otherwise the two strings fill date_created and createdBy in that

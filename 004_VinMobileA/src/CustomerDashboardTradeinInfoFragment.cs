@@ -297,8 +297,9 @@ namespace VinMobileA
                 // Edit
                 case Resource.Id.postauthsearch_edit:
 
-                    // Ignored on the add page, where there is no trade-in to edit.
-                    if (selectedTab < tradeIns.Count)
+                    // Ignored on the add page, where there is no trade-in to edit, and before the
+                    // trade-ins have loaded.
+                    if (tradeIns != null && selectedTab < tradeIns.Count)
                         Utils.PushFragment(FragmentManager, new TradeinEditFragment() { TradeIn = tradeIns[selectedTab] }, true);
 
                     return true;

@@ -102,7 +102,7 @@ namespace VinMobileA
             WebView webView = view.FindViewById<WebView>(Resource.Id.webViewMain);
 
             // A detail already fully loaded shows at once; otherwise the body is fetched first.
-            if (CustomerLeadDetail.FullLoad) webView.LoadData(CustomerLeadDetail.MessageContent, "text/html", "UTF-8");
+            if (CustomerLeadDetail.FullLoad) webView.LoadDataWithBaseURL(null, CustomerLeadDetail.MessageContent, "text/html", "UTF-8", null);
             else LoadData(webView);
 
             return view;
@@ -131,7 +131,7 @@ namespace VinMobileA
                 // An empty body falls back to the first 300 characters kept with the lead.
                 if (string.IsNullOrEmpty(CustomerLeadDetail.MessageContent))
                     CustomerLeadDetail.MessageContent = CustomerLeadDetail.MessageContentFirst300;
-                webView.LoadData(CustomerLeadDetail.MessageContent, "text/html", "UTF-8");
+                webView.LoadDataWithBaseURL(null, CustomerLeadDetail.MessageContent, "text/html", "UTF-8", null);
             }
             else
             {

@@ -92,9 +92,9 @@ namespace VinMobileA
                     refresh.Refreshing = false;
             }
 
-            // Null or empty results keep the cached list and current adapter, so a failed refresh
-            // still shows old rows.
-            if (details != null && details.Count > 0)
+            // A null result keeps the cached list and current adapter, so a failed refresh still
+            // shows old rows.
+            if (details != null)
             {
                 callLeadDetails = details;
                 BindData<CallLeadDetails>(details);
@@ -124,7 +124,7 @@ namespace VinMobileA
                     refresh.Refreshing = false;
             }
 
-            if (details != null && details.Count > 0)
+            if (details != null)
             {
                 customerLeadDetails = details;
                 BindData<CustomerLeadDetail>(details);

@@ -59,8 +59,8 @@ namespace VinMobileA
                     refresh.Refreshing = false;
             }
 
-            // Empty or null results leave the previous appointments and adapter in place.
-            if (data != null && data.Count > 0)
+            // A null result leaves the previous appointments and adapter in place.
+            if (data != null)
             {
                 appointments = data;
                 BindData();

@@ -15,6 +15,7 @@ namespace VinMobileA
     public class DashboardDealerLeadDetailFragment : Fragment
     {
         public Lead Lead;
+        private const string KeyLead = "vinmobile:lead";
 
         public DashboardDealerLeadDetailFragment()
         {
@@ -23,6 +24,15 @@ namespace VinMobileA
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            // A fragment recreated through its empty constructor gets its lead back.
+            if (savedInstanceState != null && savedInstanceState.ContainsKey(KeyLead))
+                Lead = JsonConvert.DeserializeObject<Lead>(savedInstanceState.GetString(KeyLead));
+        }
+
+        public override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString(KeyLead, JsonConvert.SerializeObject(Lead));
         }
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)

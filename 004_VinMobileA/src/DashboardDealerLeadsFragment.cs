@@ -104,8 +104,9 @@ namespace VinMobileA
                     refresh.Refreshing = false;
             }
 
-			// An empty or null result leaves the previous list and adapter untouched.
-			if (_leads != null && _leads.Count > 0)
+			// A null result (a failed call) leaves the previous list and adapter untouched; an
+			// empty one is shown.
+			if (_leads != null)
             {
                 leads = _leads;
                 BindData();

@@ -122,9 +122,8 @@ namespace VinMobileA
 			else if (refresh != null)
 				refresh.Refreshing = false;
 			
-			// An empty result is handled like a failure. The previous list stays bound and is not
-			// cleared.
-			if (items != null && items.Count > 0) {
+			// A null result is a failure. The previous list stays bound and is not cleared.
+			if (items != null) {
 				sold=items; 
 				await BindSoldData ();
 			} else {
@@ -167,7 +166,7 @@ namespace VinMobileA
 			} else if (refresh != null)
 				refresh.Refreshing = false;
 
-			if (items != null && items.Count > 0) {
+			if (items != null) {
 				visits = items;
 				BindVisitData();
 			} else {

@@ -169,11 +169,11 @@ namespace VinMobileA
             if (dismissed)
             {
                 HUD.Dismiss();
-                // row was captured at tap time and is read after the await.
-                var message = tasks[row].TaskTypeName + " for customer " + Task.CustomerFullName + " dismissed at " + DateTime.Now;
+                // The task itself, not its row at tap time, is read after the await.
+                var message = task.TaskTypeName + " for customer " + Task.CustomerFullName + " dismissed at " + DateTime.Now;
                 Utils.DisplayGlobalMessage(message);
 
-                var t = tasks[row];
+                var t = task;
                 var adapter = (UserAlertTaskDetailAdapter) lst.Adapter;
                 // The task is dropped from both the adapter and tasks, so later row positions
                 // still match tasks.

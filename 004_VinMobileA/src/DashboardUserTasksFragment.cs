@@ -144,11 +144,9 @@ namespace VinMobileA
                         this.refresh[this.SelectedTab].Refreshing = false;
                     }
                 }
+                loadingData = false;
                 if (userTasks != null)
                 {
-                    // loadingData is cleared only on success, so after a failed load BindData
-                    // keeps returning early until a later load succeeds.
-                    loadingData = false;
                     this.UserTasks = userTasks;
                     this.BindData();
                 }
@@ -171,9 +169,9 @@ namespace VinMobileA
                         this.refresh[this.SelectedTab].Refreshing = false;
                     }
                 }
+                loadingData = false;
                 if (userAppointments != null)
                 {
-                    loadingData = false;
                     this.UserAppointments = userAppointments;
                     this.BindData();
                 }
@@ -442,12 +440,15 @@ namespace VinMobileA
         public override void OnDestroyView()
         {
             // Unhooks the refresh handlers so destroyed views do not keep this fragment alive
-            // through event subscriptions.
-            foreach (var r in this.refresh)
+            // through event subscriptions. refresh is null when OnCreateView returned early.
+            if (this.refresh != null)
             {
-                if (r != null)
+                foreach (var r in this.refresh)
                 {
-                    r.Refresh -= ptr_view_RefreshActivated;
+                    if (r != null)
+                    {
+                        r.Refresh -= ptr_view_RefreshActivated;
+                    }
                 }
             }
             base.OnDestroyView();

@@ -255,6 +255,10 @@ namespace VinMobileA
 
         void LoadFullData()
         {
+            // No view was built, or it is gone after the vehicle load.
+            if (View == null)
+                return;
+
             Activity.ActionBar.Title = Vehicle.Title;
 
             // Certified takes precedence over PreOwned; a vehicle with neither flag is shown as

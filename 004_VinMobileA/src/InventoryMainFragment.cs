@@ -88,7 +88,7 @@ namespace VinMobileA
                 App.VinMaxAge = currItem.ToString().ToLower();
                 // Both sentinels are compared in lower case because the selected item text is
                 // lowered before it is stored.
-                if (App.VinMaxAge != "no max" && App.VinMinAge != "no min" && spinYearMin.SelectedItemPosition > e.Position - 1)
+                if (App.VinMaxAge != "no max" && App.VinMinAge != "no min" && spinYearMin.SelectedItemPosition > e.Position + 1)
                 {
                     // Pushes the min year to one past the new max position, so max position 3
                     // forces min to 4. SetSelection raises the min handler, which can then adjust

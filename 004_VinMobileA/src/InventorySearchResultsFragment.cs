@@ -120,11 +120,10 @@ namespace VinMobileA
 		/// </summary>
 		async void RefreshPage()
 		{
-			XHUD.HUD.Show("Loading Vehicle", -1, XHUD.MaskType.Clear);
-
 			// Paging is done only for the full search; a quick search never loads more pages.
 			if(!QuickSearch)
 			{
+				XHUD.HUD.Show("Loading Vehicle", -1, XHUD.MaskType.Clear);
                 var pagedVehicles = await Vehicle.Load(currentPage, App.InventoryType, App.VinMake, App.VinModel, 
 					string.Empty, App.VinMinPrice, App.VinMaxPrice, App.VinMinAge, App.VinMaxAge,
 					App.VinMinPhotoCount, App.VinMaxPhotoCount);

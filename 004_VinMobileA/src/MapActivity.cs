@@ -65,10 +65,11 @@ namespace VinMobileA
 		{
 			base.OnResume();
 			MapFragment mf = (MapFragment)FragmentManager.FindFragmentByTag("map");
+			// The handler is added once; later resumes find the same map.
+			if (_map == mf.Map)
+				return;
 			_map = mf.Map;
 
-			// This handler is added on every resume, so after several resumes one tap can open
-			// directions more than once.
 			_map.InfoWindowClick += (sender, e) =>
 		                        	{ 
 				// Opens driving directions to the marker, for example "daddr=40.7,-74.0".

@@ -346,10 +346,8 @@ namespace VinMobileA
 
         void OnDateSet(object sender, DatePickerDialog.DateSetEventArgs e)
         {
-            // Replaces the whole value, which drops any time already picked; hour and minute
-            // remain set, so re-pick the time after changing the date for it to reach
-            // dtAppointment.
-            dtAppointment = e.Date;
+            // A time picked earlier is kept on the new date.
+            dtAppointment = dtTime.HasValue ? e.Date.Add(dtTime.Value.TimeOfDay) : e.Date;
             tvDate.Text = dtAppointment.ToShortDateString();
             dateSet = true;
 

@@ -76,10 +76,18 @@ namespace VinMobileA
 				holder.WebView.Settings.JavaScriptEnabled = false;
 				holder.WebView.Focusable = holder.WebView.FocusableInTouchMode = false;
 				holder.WebView.Clickable = true;
+				// One handler per row view; it reports the note the row shows when tapped.
+				var rowHolder = holder;
+				holder.WebView.Touch += (sender, e) =>
+				{
+					if (e.Event.Action == MotionEventActions.Up && Clicked != null)
+						Clicked(null, rowHolder.Note);
+				};
 				view.Tag = holder;
 		    }
 
 		    var note = items [position];                
+			holder.Note = note;
 
       
 			holder.Title.Text = note.Title;
@@ -106,17 +114,12 @@ namespace VinMobileA
 			{
 
 				// Descriptions are loaded as HTML with JavaScript disabled; an empty description
-				// leaves the recycled row's previous content in place.
-				holder.WebView.LoadData(note.Description, "text/html; charset=UTF-8", null);
-                // A handler is added each time a row is bound and never removed, so a reused view
-                // can raise Clicked several times, with earlier notes.
-                holder.WebView.Touch += (sender, e) =>
-                {
-                    if (e.Event.Action == MotionEventActions.Up && Clicked != null)
-                    	Clicked(null, note);
-                    
-                };
-
+				// clears the recycled row's previous content.
+				holder.WebView.LoadDataWithBaseURL(null, note.Description, "text/html", "UTF-8", null);
+			}
+			else
+			{
+				holder.WebView.LoadDataWithBaseURL(null, string.Empty, "text/html", "UTF-8", null);
 			}
 			return view;
 		}
@@ -128,6 +131,7 @@ namespace VinMobileA
 			public TextView By { get; set; }
 			public ImageView Image { get; set; }
 			public WebView WebView { get; set; }
+			public AutoLeadNotesAndHistory Note { get; set; }
 		}
 	}
 }

@@ -96,10 +96,13 @@ namespace VinMobileA
 		public override void OnDestroyView ()
 		{
 			base.OnDestroyView ();
-			var grid = View.FindViewById<GridView> (Resource.Id.grdPhotos);
-			// Drops the grid's reference to the shared adapter, which outlives the view because it
-			// is a field.
-			grid.Adapter = null;
+			// View is null when OnCreateView returned none.
+			if (View != null) {
+				var grid = View.FindViewById<GridView> (Resource.Id.grdPhotos);
+				// Drops the grid's reference to the shared adapter, which outlives the view because
+				// it is a field.
+				grid.Adapter = null;
+			}
 		}
 
 		public void OnServiceConnected (ComponentName name, IBinder binder)

@@ -38,8 +38,8 @@ namespace VinMobileA
             var info = this.items[position];
 			view.FindViewById<TextView>(Resource.Id.customerNameCell).Text = info.CustomerFullName;
             view.FindViewById<TextView>(Resource.Id.serviceAdvisiorCell).Text = info.ServiceAdvisorFullName;
-            // Date and time are the UTC value formatted as-is, with no conversion to local time,
-            // in the current culture's short formats.
+            // UserAppointmentPackage.Load has already converted AppointmentUTC to local time; it is
+            // shown in the current culture's short formats.
             view.FindViewById<TextView>(Resource.Id.serviceAppointmentDateCell).Text = info.AppointmentUTC.ToShortDateString();
 			view.FindViewById<TextView>(Resource.Id.serviceAppointmentTimeCell).Text = info.AppointmentUTC.ToShortTimeString();
 

@@ -19,6 +19,7 @@ namespace VinMobileA
 		EditText txtBody;
 		TextView lblCharCount;
 		View doneButton;	
+		bool sendInProgress;
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
@@ -65,8 +66,10 @@ namespace VinMobileA
 		public override void OnResume ()
 		{
 			base.OnResume ();
-			// Focus and keyboard are requested on every resume, not only on first display.
-			SetFocus ();
+			// Focus and keyboard are requested on every resume, not only on first display, when
+			// the view was built.
+			if (txtBody != null)
+				SetFocus ();
 
 		}
 
@@ -96,6 +99,11 @@ namespace VinMobileA
 		/// </summary>
 		private async void DoSend()
 		{
+			// A second tap while the first send is awaited sends nothing.
+			if (sendInProgress)
+				return;
+			sendInProgress = true;
+
 			var package = new SMSPackage ()
 			{
 				GlobalCustomerID = Customer.GlobalCustomerID,
@@ -106,6 +114,7 @@ namespace VinMobileA
 			XHUD.HUD.Show ("Sending Message", -1, XHUD.MaskType.None);
 			var success = await LorleTro.Models.SMSPackage.Send (package);
 			XHUD.HUD.Dismiss ();
+			sendInProgress = false;
 
 			if (success)
 			{

@@ -224,10 +224,16 @@ namespace VinMobileA
 
         private async Task<bool> DoSave()
         {
+            int mileage;
+            // Non-numeric or out-of-range mileage is refused before anything is saved.
+            if (!string.IsNullOrEmpty(txtMileage.Text) && !int.TryParse(txtMileage.Text, out mileage))
+            {
+                Utils.DisplayAlertDialog("Error", "Please enter a valid mileage");
+                return false;
+            }
             XHUD.HUD.Show("Saving Trade-in", -1, MaskType.None);
             TradeIn.VIN = txtVIN.Text;
-            // An empty box stores null mileage; non-numeric or out-of-range text makes int.Parse
-            // throw before the save is attempted.
+            // An empty box stores null mileage.
             TradeIn.Mileage = string.IsNullOrEmpty(txtMileage.Text) ? null : (int?)int.Parse(txtMileage.Text);
 
             var result = await AutoLeadTradeIn.Save(TradeIn);

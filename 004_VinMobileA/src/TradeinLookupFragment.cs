@@ -76,8 +76,9 @@ namespace VinMobileA
 				Utils.PopFragment(this);
 			};
 			// LoadData is not awaited, so the view is returned at once. The list adapter is
-			// attached later, after the service call for this lookup type finishes.
-			LoadData();
+			// attached later, after the service call for this lookup type finishes; a failed call
+			// is reported on the UI thread.
+			LoadData().ContinueWith(t => Utils.DisplayAlertDialog("Error", t.Exception.InnerException.Message), System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
 			return view;
 		}
 

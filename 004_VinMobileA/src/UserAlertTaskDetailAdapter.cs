@@ -120,7 +120,7 @@ namespace VinMobileA
 				item.Note = string.Empty;
 
 
-			notes.LoadData(item.Note, "text/html; charset=UTF-8", null);
+			notes.LoadDataWithBaseURL(null, item.Note, "text/html", "UTF-8", null);
 
 			// Software layer for the WebView embedded in a list row.
 			notes.SetLayerType(LayerType.Software, null);

@@ -76,6 +76,9 @@ namespace VinMobile.Tests
             app.X("menu postauthsearch_edit");
             app.X("tap btnLookupColorValue");
             Assert.Contains("#lblColor \"Oxford White\"", app.X("pick listView 1"));
+            app.X("type txtMileage 42,500");
+            Assert.Contains("-- AlertDialog \"Error\"\n  Please enter a valid mileage", app.X("tap doneContainer"));
+            app.X("button OK");
             app.X("type txtMileage 42500");
             Has(app.X("tap doneContainer"), page, "#lblColor \"Oxford White\"", "#lblMileage \"42500\"");
             app.X("menu postauthsearch_edit");
@@ -176,11 +179,13 @@ namespace VinMobile.Tests
             app.X("date tvDate 2027-01-15");
             app.X("tap tvTime");
             Assert.Contains("#tvBtnTitle \"Lena Brooks\"", app.X("button Set"));
+            // a date changed after the time keeps the time
+            var time = System.Text.RegularExpressions.Regex.Match(app.X("date tvDate 2027-01-16"), "#tvTime \"(.+?)\"").Groups[1].Value;
             Quiet(app.X("tap llActionBarDoneContainer"));
             app.X("type txtNote Call about the extended warranty");
             Assert.Contains("-- toast: Task added", app.X("tap llActionBarDoneContainer"));
             s = app.X("tap customerDashboardBtnTasks");
-            Has(s, "\"Assigned To: Lena Brooks\"", "#customerDashTaskNote \"Call about the extended warranty\"");
+            Has(s, "\"Assigned To: Lena Brooks\"", "#customerDashTaskNote \"Call about the extended warranty\"", "#customerDetailsTaskTime \"" + new DateTime(2027, 1, 16).ToShortDateString() + " " + time + "\"");
         }
 
         [Fact]
@@ -191,12 +196,14 @@ namespace VinMobile.Tests
             Quiet(app.X("tap actionbar_done_button"));
             app.X("tap item_button 0");
             app.X("pick popup_list 1");
-            app.X("date tvDate 2027-01-20");
+            app.X("date tvDate 2027-01-19");
             app.X("tap tvTime");
             app.X("button Set");
+            // a date changed after the time keeps the time
+            var time = System.Text.RegularExpressions.Regex.Match(app.X("date tvDate 2027-01-20"), "#tvTime \"(.+?)\"").Groups[1].Value;
             app.X("type description Second test drive");
             Assert.Contains("-- toast: Appointment saved", app.X("tap actionbar_done_button"));
-            Has(app.X("tap customerDashboardBtnAppts"), "#text_appointmentSubject \"Second test drive\"", "#text_appointmentSubject \"Test drive Accord EX\"");
+            Has(app.X("tap customerDashboardBtnAppts"), "#text_appointmentSubject \"Second test drive\"\n            TextView #text_appointmentDatetime \"" + new DateTime(2027, 1, 20).ToShortDateString() + "\"\n            TextView #text_appointmentTime \"" + time + "\"", "#text_appointmentSubject \"Test drive Accord EX\"");
         }
 
         [Fact]

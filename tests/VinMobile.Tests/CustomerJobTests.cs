@@ -156,6 +156,8 @@ namespace VinMobile.Tests
             s = app.X("pick MatchList 0");
             Assert.Contains("#Page \"1 of ", s);
             while (s.Contains("ResolveNext")) s = app.X("menu ResolveNext");
+            // the empty alternate addresses take no type
+            Assert.DoesNotContain("#optionAlternate [x]", s);
             // the new address as primary, the stored one as alternate
             app.X("tap optionPrimary 0");
             app.X("tap optionAlternate 2");

@@ -94,6 +94,8 @@ namespace VinMobile.Tests
             Assert.Contains("#spinner_priceMin selected=4", s);
             Assert.Contains("#spinner_priceMax selected=5", s);
             app.X("pick spinner_yearMin 1");
+            // max 30 days with min 15 is a range: the min stays
+            Assert.Contains("#spinner_yearMin selected=1", app.X("pick spinner_yearMax 1"));
             app.X("pick spinner_yearMax 3");
             const string none = "-- toast: No Vehicles Found: Please change your search criteria and try again";
             Assert.Contains(none, app.X("tap button_search"));

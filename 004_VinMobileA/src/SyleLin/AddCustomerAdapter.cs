@@ -82,7 +82,7 @@ namespace VinMobileA
             {
                 text1.Text = item.Email;
                 // Shows the first phone found, trying cell, then day, then evening; with none,
-                // text2 keeps the text from any recycled row.
+                // text2 is cleared.
                 if (!string.IsNullOrEmpty(item.CellPhone))
                 {
                     text2.Text = Utils.FormatPhone(item.CellPhone);
@@ -94,6 +94,10 @@ namespace VinMobileA
                 else if (!string.IsNullOrEmpty(item.EvePhone))
                 {
                     text2.Text = Utils.FormatPhone(item.EvePhone);
+                }
+                else
+                {
+                    text2.Text = string.Empty;
                 }
                 TextView text3 = v.FindViewById<TextView>(Resource.Id.textCustomerDetail3AddCustomer);
 

@@ -465,6 +465,7 @@ namespace VinMobileA {
 				if(!success) {
 					Utils.RestFailureCheck();
 					XHUD.HUD.Dismiss();
+					saveInProgress = false;
 					return;
 				}
 				toastMsg = "Call log";
@@ -474,6 +475,7 @@ namespace VinMobileA {
 				if(!success) {
 					Utils.RestFailureCheck();
 					XHUD.HUD.Dismiss();
+					saveInProgress = false;
 					return;
 				}
 				// Builds a combined message such as "Call log, task, appointment was saved" from
@@ -490,6 +492,7 @@ namespace VinMobileA {
 				if(!success) {
 					Utils.RestFailureCheck();
 					XHUD.HUD.Dismiss();
+					saveInProgress = false;
 					return;
 				}
 				if(toastMsg != string.Empty) {

@@ -109,7 +109,7 @@ namespace VinMobileA
 			lblFrom.Text = Email.From;
 			lblSubject.Text = Email.Subject;
 			lblDate.Text = Email.MessageTimeUTC.ToString();
-			webView.LoadData(Email.Body, "text/html; charset=UTF-8", null);
+			webView.LoadDataWithBaseURL(null, Email.Body, "text/html", "UTF-8", null);
 			webView.Focusable = webView.FocusableInTouchMode = false;
 			ivReply.Visibility = (this.CanReply) ? ViewStates.Visible : ViewStates.Gone;
 		}

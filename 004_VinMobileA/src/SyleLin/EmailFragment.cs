@@ -147,7 +147,7 @@ namespace VinMobileA
 			};
 
 			if (!string.IsNullOrEmpty(htmlReplyBody))
-				webViewReply.LoadData(htmlReplyBody, "text/html; charset=UTF-8", null);
+				webViewReply.LoadDataWithBaseURL(null, htmlReplyBody, "text/html", "UTF-8", null);
 			else
 				webViewReply.Visibility = ViewStates.Gone;
 
@@ -273,7 +273,7 @@ namespace VinMobileA
 			{
 				this.txtBody.Visibility = ViewStates.Gone;
 				this.wvCommonEmail_Body.Visibility = ViewStates.Visible;
-				this.wvCommonEmail_Body.LoadData(WrapBodyTemplate(htmlBody), "text/html; charset=UTF-8", null);
+				this.wvCommonEmail_Body.LoadDataWithBaseURL(null, WrapBodyTemplate(htmlBody), "text/html", "UTF-8", null);
 			}
 			else
 			{

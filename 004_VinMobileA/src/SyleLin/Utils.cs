@@ -91,7 +91,7 @@ namespace VinMobileA
 			if (e.Event.Action == MotionEventActions.Down)
 			{
 				cancelButtonTouch = false;
-				rect = new System.Drawing.RectangleF(v.GetX(), v.GetY(), v.Width, v.Height);
+				rect = new System.Drawing.RectangleF(0, 0, v.Width, v.Height);
 				v.SetColorFilter(Color.Argb(150, 155, 155, 155));
 			}
 			else if (e.Event.Action == MotionEventActions.Up)

@@ -38,6 +38,7 @@ namespace Android.Views
     public enum GravityFlags
     {
         NoGravity = 0, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1,
+        HorizontalGravityMask = 7, VerticalGravityMask = 112,
         // parsed by name from the layouts' layout_gravity
         Start = 8388611
     }

@@ -45,7 +45,7 @@ namespace Android.Webkit
         public string PlainText => Html == null ? null : Android.Text.Html.FromHtml(Html).ToString();
         WebViewClient client;
 
-        public void LoadData(string data, string mimeType, string encoding) => Show("data:" + mimeType, data);
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Show(baseUrl ?? "about:blank", data);
         void Show(string url, string html)
         {
             Url = url; Html = html;

@@ -93,11 +93,11 @@ namespace VinMobileA.Views.Common
 			description = view.FindViewById<EditText> (Resource.Id.descriptionText);
 
 			// Opens the camera only on first creation; after recreation the saved photo is just
-			// shown again.
+			// shown again, once the camera has written it.
 			if (attachment == null) {
 				StartCamera ();
 			}
-			else {
+			else if (System.IO.File.Exists (attachment.Path)) {
 				await ApplyAttachment (view, attachment);
 			}
 		}

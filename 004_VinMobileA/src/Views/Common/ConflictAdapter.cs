@@ -297,15 +297,15 @@ namespace VinMobileA.Views.Common
                 }
             };
 
-            // Restores saved choices when the page is re-created. Runs before the handlers are
-            // attached so these Checked changes do not rewrite resolutions.
+            // Restores saved choices when the page is re-created; an empty value matches none. Runs
+            // before the handlers are attached so these Checked changes do not rewrite resolutions.
             for (int i = 0; i < newButtons.GetLength(1) - 1; i++)
             {
                 var button = newButtons[row, i];
-                if (GetResolution(rowItems[i]) == srcValue)
+                if (srcValue != null && GetResolution(rowItems[i]) == srcValue)
                     button.Checked = true;
                 var eButton = existingButtons[row, i];
-                if (GetResolution(rowItems[i]) == destValue)
+                if (destValue != null && GetResolution(rowItems[i]) == destValue)
                     eButton.Checked = true;
             }
 

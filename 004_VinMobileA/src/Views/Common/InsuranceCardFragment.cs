@@ -161,7 +161,12 @@ namespace VinMobileA.Views.Common
                     case ReqImageCapture:
                         // The capture intent returns no data when an output URI is given, so the
                         // file is read from the known temp path.
-                        OnImageCapture(GetTempFileUri());
+                        // A failed read or upload closes the HUD and is reported on the UI thread.
+                        OnImageCapture(GetTempFileUri()).ContinueWith(t =>
+                        {
+                            HUD.Dismiss();
+                            Utils.DisplayAlertDialog("Error", t.Exception.InnerException.Message);
+                        }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
                         break;
                 }
             }
@@ -190,6 +195,7 @@ namespace VinMobileA.Views.Common
             }
             else
             {
+                cardImage = image;
                 UrlImageStore.DefaultUpdateImage(GetFileId(), imageBytes);
             }
 

@@ -201,6 +201,10 @@ namespace VinMobileA.Views.Dashboard
 				refresh.Refreshing = false;
 			}
 
+			// The view is gone when the user left while the data was awaited.
+			if (View == null)
+				return;
+
 			if (dashboardData != null)
 			{
 				UpdateDashboardCounts(dashboardData);

@@ -53,10 +53,10 @@ namespace VinMobileA.Views.Views
 				var textWidth = (int)Layout.Paint.MeasureText(this.TextFormatted, 0, this.Text.Length);
 
 				var left = 0;
-				if(this.Gravity.HasFlag(GravityFlags.CenterHorizontal)) {
+				if((this.Gravity & GravityFlags.HorizontalGravityMask) == GravityFlags.CenterHorizontal) {
 					left = Width/2 - textWidth/2;
 				}
-				else if(this.Gravity.HasFlag(GravityFlags.Right)) {
+				else if((this.Gravity & GravityFlags.HorizontalGravityMask) == GravityFlags.Right) {
 					left = Width - textWidth;
 				}
 
@@ -65,13 +65,13 @@ namespace VinMobileA.Views.Views
 				// With Top gravity the drawable is still vertically centred, the same as
 				// CenterVertical.
 				var tmp = 0;
-				if(this.Gravity.HasFlag(GravityFlags.CenterVertical)) {
+				if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.CenterVertical) {
 					tmp = Height/2 - height/2;
 				}
-				else if(this.Gravity.HasFlag(GravityFlags.Bottom)) {
+				else if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.Bottom) {
 					tmp = Height - height;
 				}
-				else if(this.Gravity.HasFlag(GravityFlags.Top)) {
+				else if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.Top) {
 					tmp = (Height - height)/2;
 				}
 
