@@ -436,8 +436,12 @@ namespace VinMobileA
             // Only reached in edit mode, where the delete button is wired, so AutoLeadTradeID has
             // a value here.
             var x = await AutoLeadTradeIn.Delete(TradeIn.AutoLeadTradeID.Value);
-            // DidDelete is set and the fragment popped regardless of the result returned by
-            // Delete.
+            // A failed delete shows the error and keeps the screen open.
+            if (!x)
+            {
+                Utils.RestFailureCheck();
+                return false;
+            }
             DidDelete = true;
             Utils.PopFragment(this);
             return true;

@@ -80,6 +80,13 @@ namespace VinMobile.Tests
             Has(app.X("tap doneContainer"), page, "#lblColor \"Oxford White\"", "#lblMileage \"42500\"");
             app.X("menu postauthsearch_edit");
             app.X("tap btnDeleteTrade");
+            // with the server out of reach the delete fails: the error shows and the trade-in stays open
+            var proxy = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
+            try { s = app.X("button Ok"); } finally { System.Net.WebRequest.DefaultWebProxy = proxy; }
+            Has(s, "-- AlertDialog \"Error\"", "#btnDeleteTrade");
+            app.X("button OK");
+            app.X("tap btnDeleteTrade");
             s = app.X("button Ok");
             Has(s, "-- toast: Deleting Trade-in", "*Trade-in " + (before + 1), page + (before + 1));
             Assert.DoesNotContain("Trade-in " + (before + 2), s);
