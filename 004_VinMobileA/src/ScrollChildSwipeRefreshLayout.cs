@@ -21,9 +21,9 @@ namespace VinMobileA
 
 		public override bool CanChildScrollUp()
 		{
-			// Only the first child's subtree is searched; with no child the sequence is empty and
-			// refresh is always allowed.
-			return GetChildrenRecursively(this.GetChildAt(0)).Any(v => ViewCompat.CanScrollVertically(v, -1));
+			// Every child's subtree is searched, since the first child can be the layout's own
+			// progress circle rather than the content.
+			return GetChildrenRecursively(this).Any(v => ViewCompat.CanScrollVertically(v, -1));
 		}
 
 		/// <summary>
