@@ -163,7 +163,7 @@ namespace VinMobileA
                 txtSearch.Hint = "Search by make, model, vin, stock #";
                 txtSearch.Text = vehicleSearchString;
 
-                lst.Adapter = new InventoryAdapter(this.Activity, Resource.Layout.InventoryItemNew, Vehicles);
+                LoadVehicles();
             };
 
 			// When the view is rebuilt with results still held, the list is refilled without a new
