@@ -232,13 +232,13 @@ namespace VinMobileA
             // no typing, and only the last keystroke's timer survives.
             timer = new System.Timers.Timer(searchDelay);
             timer.Elapsed += (sender, e) => {
-                // Elapsed fires on a pool thread, so the timer is disposed here and the search is
-                // moved to the UI thread, where txtSearch can be read.
-                if (timer != null)
+                // Elapsed fires on a pool thread, so the timer is disposed here, unless a later
+                // keystroke has already replaced it, and the search is moved to the UI thread,
+                // where txtSearch can be read.
+                if (System.Threading.Interlocked.CompareExchange(ref timer, null, (Timer)sender) == sender)
                 {
-                    timer.Stop();
-                    timer.Dispose();
-                    timer = null;
+                    ((Timer)sender).Stop();
+                    ((Timer)sender).Dispose();
                 }
 
                 App.RunOnUIThread(delegate {

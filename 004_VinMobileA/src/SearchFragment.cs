@@ -220,16 +220,15 @@ namespace VinMobileA
 			}
 
 			timer = new System.Timers.Timer(searchDelay);
-			// Runs on a thread-pool thread, so the timer is released here and the search is
-			// marshalled to the UI thread.
+			// Runs on a thread-pool thread, so the timer is released here, unless a later
+			// keystroke has already replaced it, and the search is marshalled to the UI thread.
 			timer.Elapsed += (object sender, ElapsedEventArgs e) =>
 			{
 
-				if (timer != null)
+				if (System.Threading.Interlocked.CompareExchange(ref timer, null, (System.Timers.Timer)sender) == sender)
 				{
-					timer.Stop();
-					timer.Dispose();
-					timer = null;
+					((System.Timers.Timer)sender).Stop();
+					((System.Timers.Timer)sender).Dispose();
 				}
 
 				App.RunOnUIThread(() =>
