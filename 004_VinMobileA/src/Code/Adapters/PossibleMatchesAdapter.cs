@@ -102,7 +102,7 @@ namespace VinMobileA.Code.Adapters {
                     FuzzyEquals(c.City, Customer.City, true) &&
                     FuzzyEquals(c.State, Customer.State, true) &&
                     FuzzyEquals(c.PostalCode, Customer.PostalCode, true);
-                var text = string.Format("{0}<br/>{1} {2}, {3}", c.Address, c.City, c.State, c.PostalCode);
+                var text = string.Format("{0}<br/>{1} {2}, {3}", Html.EscapeHtml(c.Address), Html.EscapeHtml(c.City), Html.EscapeHtml(c.State), Html.EscapeHtml(c.PostalCode));
                 text = isEqual ? string.Format("<b>{0}</b>", text) : text;
                 return Html.FromHtml(text);
             }
