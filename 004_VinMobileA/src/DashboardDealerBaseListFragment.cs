@@ -179,9 +179,11 @@ namespace VinMobileA
 					mipmap = Resource.Drawable.custom_cancel_icon;
 					break;
 				}
-				// With an unmatched status, mipmap stays 0 and the image view is left unchanged.
+				// With an unmatched status, mipmap stays 0 and the recycled row's icon is cleared.
 				if(mipmap > 0){
 					v.FindViewById<ImageView>(Resource.Id.dashb_appointementStatus).SetImageResource(mipmap);
+				}else{
+					v.FindViewById<ImageView>(Resource.Id.dashb_appointementStatus).SetImageDrawable(null);
 				}
 			}
 			return v;
