@@ -54,9 +54,9 @@ namespace VinMobileA
 					scale = targetScale;
 					scale = 2f;
 					scale = Math.Min(_image.GetMaxScale(), Math.Max(scale, _image.GetMinScale()));
-					// Always zooms to scale 2 around the tap point, whatever the current scale,
-					// with a duration of 20.
-					_image.ZoomTo(2, e.GetX(), e.GetY(), 20);
+					// Always zooms to scale 2, kept within the zoom limits, around the tap point,
+					// whatever the current scale, with a duration of 20.
+					_image.ZoomTo(scale, e.GetX(), e.GetY(), 20);
 					_image.Invalidate();
 				}
 
