@@ -35,8 +35,7 @@ namespace VinMobileA
                 var text = v.FindViewById<TextView>(Resource.Id.menu_text);
                 text.Text = items[position];
                 var icon = v.FindViewById<ImageView>(Resource.Id.menu_icon);
-                // Positions beyond 4 set no icon, so a recycled row can keep the icon it showed
-                // before.
+                // Positions beyond 4 show no icon, so a recycled row's icon is cleared.
                 switch (position)
                 {
                     case 0:
@@ -53,6 +52,9 @@ namespace VinMobileA
                         break;
                     case 4:
                         icon.SetImageResource(Resource.Drawable.settings_Opt);
+                        break;
+                    default:
+                        icon.SetImageDrawable(null);
                         break;
                 }
                 return v;
