@@ -293,7 +293,7 @@ namespace VinMobileA.Views.Common
             }
             else
             {
-                if (!ValidEmail())
+                if (!ValidEmail(custSave.Email, custSave.EmailAlt))
                     return null;
 
                 XHUD.HUD.Show("Saving Customer", -1, XHUD.MaskType.None);
@@ -329,8 +329,8 @@ namespace VinMobileA.Views.Common
 
         /// <summary>
         /// The chosen existing customer is promoted and saved through DoSave, using that customer's
-        /// own data rather than the form. The dashboard is opened only when the customer has a real
-        /// id.
+        /// own data rather than the form. The dashboard is opened only when the save succeeded and
+        /// the customer has a real id.
         /// </summary>
         public async void OnDuplicateResolved(Customer customer)
         {
@@ -339,9 +339,9 @@ namespace VinMobileA.Views.Common
             CustomerSave custSave = new CustomerSave();
             customer.ApplyTo(custSave);
 
-            await DoSave (custSave);
+            int? saved = await DoSave (custSave);
 
-            if (customer.GlobalCustomerID != -1)
+            if (saved != null && customer.GlobalCustomerID != -1)
             {
                 var customerFrag = new CustomerDashboardFragment() { GlobalCustomerId = customer.GlobalCustomerID };
                 Utils.PushFragment (FragmentManager, customerFrag, false);
