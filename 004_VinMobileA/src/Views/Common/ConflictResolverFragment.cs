@@ -105,6 +105,7 @@ namespace VinMobileA.Views.Common {
             if(conflicts.Length > 0) {
                 Action callback = () => {
                     var i = pager.CurrentItem;
+                    currentIndex = i;
                     fieldName.Text = conflicts[i].Name;
                     pageIndex.Text = string.Format("{0} of {1}", i + 1, adapter.Count);
                     Activity.InvalidateOptionsMenu();
@@ -154,8 +155,7 @@ namespace VinMobileA.Views.Common {
         public override void OnSaveInstanceState(Bundle outState) {
             base.OnSaveInstanceState(outState);
 
-            // currentIndex is only set from saved state or as 0; the pager's position is not
-            // copied back into it.
+            // currentIndex follows the pager's position, so recreation returns to the same page.
             outState.PutInt(KeyCurrentIndex, currentIndex);
             outState.PutStringArray(KeyResolutions, resolutions);
         }
