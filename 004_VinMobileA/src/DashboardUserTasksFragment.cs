@@ -114,6 +114,8 @@ namespace VinMobileA
         private async void LoadData(bool fromPullToRefresh)
         {
             loadingData = true;
+            // The pulled page, whose spinner is stopped even if another tab is selected meanwhile.
+            int page = this.SelectedTab;
 
             if (!fromPullToRefresh)
             {
@@ -125,7 +127,7 @@ namespace VinMobileA
                 {
                     // Only the current page's spinner is driven; refresh is null before the pager
                     // has been built.
-                    this.refresh[this.SelectedTab].Refreshing = true;
+                    this.refresh[page].Refreshing = true;
                 }
             }
 
@@ -141,7 +143,7 @@ namespace VinMobileA
                 {
                     if (this.refresh != null)
                     {
-                        this.refresh[this.SelectedTab].Refreshing = false;
+                        this.refresh[page].Refreshing = false;
                     }
                 }
                 if (userTasks != null)
@@ -168,7 +170,7 @@ namespace VinMobileA
                 {
                     if (this.refresh != null)
                     {
-                        this.refresh[this.SelectedTab].Refreshing = false;
+                        this.refresh[page].Refreshing = false;
                     }
                 }
                 if (userAppointments != null)
