@@ -48,9 +48,9 @@ namespace VinMobileA
             if (String.IsNullOrEmpty(url))
                 return null;
 
-            URL uu = new URL(url);
             try
             {
+                URL uu = new URL(url);
                 using (var uc = uu.OpenConnection())
                 {
                     if (authenticate)
