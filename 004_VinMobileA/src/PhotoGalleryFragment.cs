@@ -81,16 +81,16 @@ namespace VinMobileA
 		{
 			base.OnDestroy ();
 			
-			// Only unbinds when the service connected, since the controller and its event hookup
-			// exist only from that point.
+			// The controller and its event hookup exist only once the service connected; the
+			// binding made in OnCreate is released either way.
 			if (service != null) {
 				// Detaching the handler keeps the controller from calling back into this destroyed
 				// fragment.
 				controller.ImageSetUpdate -= OnImageSetUpdate;
 				controller = null;
 				service = null;
-				Activity.UnbindService (this);
 			}
+			Activity.UnbindService (this);
 		}
 
 		public override void OnDestroyView ()
