@@ -220,6 +220,8 @@ namespace VinMobileA {
 				NumberDialedCode = "O";
 			}
 			else {
+				// The list outlives the view, so a rebuilt view starts it afresh.
+				phoneNumbers.Clear();
 				if(!string.IsNullOrEmpty(Customer.CellPhone)) {
 					phoneNumbers.Add(new Lookup() { Id = "C", Name = "cell-" + Utils.FormatPhone(Customer.CellPhone) });
 				}
