@@ -169,6 +169,62 @@ namespace VinMobile.Tests
             }
         }
 
+        class Online : ISettingsProvider, IConnectivityInfo
+        {
+            public bool IsWifiOnly { get { return false; } }
+            public ConnectivityStatus Status { get { return ConnectivityStatus.OnlineWifi; } }
+            public event EventHandler<ConnectivityEventArgs> ConnectivityChanged { add { } remove { } }
+        }
+
+        [Fact]
+        public async Task ImageQueueController_UploadDoneOnTheLastTry_LeavesTheQueue()
+        {
+            var (oldHome, oldBase) = (Environment.GetEnvironmentVariable("HOME"), Global.BaseUrl);
+            var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Global.BaseUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
+            var photo = JpegWithOrientation6();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(Global.BaseUrl);
+                listener.Start();
+                // The upload fails twice, then the third try gets a photo id.
+                var serve = Task.Run(async () =>
+                {
+                    foreach (var id in new[] { -1, -1, 7 })
+                    {
+                        var ctx = await listener.GetContextAsync();
+                        ctx.Request.InputStream.CopyTo(Stream.Null);
+                        var bytes = Encoding.UTF8.GetBytes("{\"PhotoID\":" + id + "}");
+                        ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        ctx.Response.Close();
+                    }
+                });
+                try
+                {
+                    var db = new ImageQueuePersistor();
+                    var queue = new ImageQueueController(db, new Online(), new Online());
+                    queue.EnqueuePhotos(7, "2019 Car", new[] { photo });
+                    await serve.WaitAsync(TimeSpan.FromSeconds(10));
+                    // Done once the job has left both the queue and its saved copy.
+                    for (int i = 0; i < 50 && !(queue.Queue.IsEmpty && db.ListImageQueueJobs().Length == 0); i++) await Task.Delay(100);
+                    Assert.True(queue.Queue.IsEmpty);
+                    Assert.Equal(new[] { photo }, db.ListUploadedImages(7).Select(i => i.File));
+                }
+                finally
+                {
+                    File.Delete(photo);
+                    Directory.Delete(home, true);
+                    Environment.SetEnvironmentVariable("HOME", oldHome);
+                    Global.BaseUrl = oldBase;
+                }
+            }
+        }
+
         /// <summary>
         /// A 40x20 JPEG, red left half and blue right, with Exif orientation 6 (turn 90 degrees
         /// clockwise to view).

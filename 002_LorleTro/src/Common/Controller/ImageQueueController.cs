@@ -330,7 +330,7 @@ namespace LorleTro.Common.Controller
 				}
 			}
 
-			if (attempt >= MaxRetryCount) {
+			if (attempt >= MaxRetryCount && item.Status == ImageQueueStatus.Retrying) {
 				SetStatus (job, item, ImageQueueStatus.Faulted);
 			}
 		}
