@@ -77,6 +77,14 @@ namespace VinMobile.Tests
         }
 
         [Fact]
+        public async Task Customer_Call_GivesTheCallsMessageToComplete()
+        {
+            Assert.True(await server.Login());
+            var call = await Assert.Single(await Customer.Load("Robert", "Hughes")).Call(Customer.PhoneNumberType.Cell);
+            Assert.True(await AutoLeadMessage.CompleteVctTask(call.AutoLeadMessageId.Value));
+        }
+
+        [Fact]
         public async Task ExteriorColors_Load_ListsTheModelsColours()
         {
             Assert.True(await server.Login());

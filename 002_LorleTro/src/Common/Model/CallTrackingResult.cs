@@ -28,6 +28,7 @@ namespace LorleTro.Common.Model
             private const string KeyUserId = "UserId";
             private const string KeyAutoLeadId = "AutoLeadId";
             private const string KeyGlobalCustomerId = "GlobalCustomerId";
+            private const string KeyAutoLeadMessageId = "AutoLeadMessageId";
             private const string KeyCallSid = "CallSid";
             private const string KeyCallerPhoneNumber = "CallerPhoneNumber";
             private const string KeyCalledPartyPhoneNumber = "CalledPartyPhoneNumber";
@@ -52,7 +53,7 @@ namespace LorleTro.Common.Model
                 UserId = job.Value<int?>(KeyUserId);
                 AutoLeadId = job.Value<int?>(KeyAutoLeadId);
                 GlobalCustomerId = job.Value<int?>(KeyGlobalCustomerId);
-                AutoLeadMessageId = job.Value<long?>(KeyGlobalCustomerId);
+                AutoLeadMessageId = job.Value<long?>(KeyAutoLeadMessageId);
                 CallSid = job.Value<string>(KeyCallSid);
                 CallerPhoneNumber = job.Value<string>(KeyCallerPhoneNumber);
                 CalledPartyPhoneNumber = job.Value<string>(KeyCalledPartyPhoneNumber);
