@@ -156,6 +156,7 @@ namespace VinMobile.Tests
                 Assert.Equal((today.AddDays(-6), endOfToday), range(DASHBOARD_DATES.DB_LAST7));
                 Assert.Equal((month, endOfToday), range(DASHBOARD_DATES.DB_MONTH_TODATE));
                 Assert.Equal((month.AddMonths(-1), month.AddSeconds(-1)), range(DASHBOARD_DATES.DB_LAST_MONTH));
+                Assert.Equal((new DateTime(today.Year - 1, 1, 1), new DateTime(today.Year, 1, 1).AddSeconds(-1)), range(DASHBOARD_DATES.DB_LAST_YEAR));
                 Assert.Equal(today.AddDays(-(int)today.DayOfWeek), range(DASHBOARD_DATES.DB_WEEK_TO_DAY).Item1);
             });
             var wednesday = new DateTime(2024, 5, 8, 15, 30, 0);

@@ -176,8 +176,8 @@ namespace LorleTro.Common
                 #endregion DB_LAST_MONTH
                 #region DB_LAST_YEAR
                 case DASHBOARD_DATES.DB_LAST_YEAR:
-                    start = DateTime.Parse("2012-04-01");
-                    end = DateTime.Parse("2012-05-31");
+                    start = new DateTime(DateTime.Now.Year - 1, 1, 1);
+                    end = new DateTime(DateTime.Now.Year - 1, 12, 31);
                     break;
                 #endregion DB_LAST_YEAR
                 default:
