@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using LorleTro.Common;
 using LorleTro.Common.Controller;
+using LorleTro.Common.Model;
 using LorleTro.Common.Util;
 using LorleTro.Models;
 using SkiaSharp;
@@ -92,6 +93,21 @@ namespace VinMobile.Tests
             (reply, hit) = await Serve(200, "{}", url => RestClient.Request2("POST", "application/json", null, "{\"a\":1}", url));
             Assert.Null(hit.Token);
             Assert.Equal("{\"a\":1}", Encoding.UTF8.GetString(hit.Body));
+        }
+
+        [Fact]
+        public void ServiceResult_PageBodyFails_NullEntriesReadAsAbsent()
+        {
+            const string page = "<html><body>Server Error</body></html>";
+            Assert.False(new ServiceResult(page).Success);
+            Assert.False(ServiceResult.ParseResult<ServiceResult>(page).Success);
+            var call = new CallTrackingResult();
+            call.ParseJson("{\"Success\":false,\"Data\":null}");
+            Assert.Null(call.Data);
+            // A dealer without call tracking and a user without a dealer list.
+            var login = ServiceResult.ParseResult<LoginResult>("{\"Success\":true,\"Data\":{\"DealerID\":10,\"Dealers\":null,\"DealerCallTrackingSettings\":null}}");
+            Assert.Equal(10, Assert.Single(login.Data.Dealers).DealerId);
+            Assert.Null(login.Data.DealerCallTrackingSettings);
         }
 
         [Fact]

@@ -53,13 +53,8 @@ namespace LorleTro.Models
             // Messages are cleared on each parse so reusing the object does not pile up old ones.
             Messages.Clear();   
   
-            if (!string.Equals(json, "null") && !string.IsNullOrEmpty(json))
-            {
-                JsonData = JObject.Parse(json);
-            }
-  
-            // The literal "null" and null input leave JsonData as it was; empty or bad JSON is
-            // caught and clears it.
+            // The literal "null" leaves JsonData as it was; null, empty or bad JSON is caught,
+            // clears it and counts as a failure.
             if (!string.Equals(json, "null"))
             {
                 try
@@ -70,10 +65,11 @@ namespace LorleTro.Models
                 {
                     System.Console.WriteLine("ParseJson Exception: " + ex.Message);
                     JsonData = null;
+                    Success = false;
                 }
             }
 
-            // With no parsed JSON, Success and Global keep their previous values.
+            // With no parsed JSON, Global keeps its previous values.
             if (JsonData == null)
             {
                 return this;

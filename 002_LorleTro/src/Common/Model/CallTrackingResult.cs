@@ -104,9 +104,9 @@ namespace LorleTro.Common.Model
         public override ServiceResult ParseJson(string json)
         {
             base.ParseJson(json);
-            // When the response has no Data entry, Data is left unset rather than replaced by an
+            // When the response has no Data object, Data is left unset rather than replaced by an
             // empty object.
-            if (JsonData[KeyData] != null)
+            if (JsonData != null && JsonData.Value<JObject>(KeyData) != null)
             {
                 Data = new CallTrackingData(JsonData.Value<JObject>(KeyData));
             }

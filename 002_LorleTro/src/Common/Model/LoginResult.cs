@@ -87,7 +87,7 @@ namespace LorleTro.Common.Model
                   
 					// Dealers is added to and never replaced, so the UserContext constructor must
 					// create that list.
-					if (dataJson[KeyDealers] != null)
+					if (dataJson.Value<JArray>(KeyDealers) != null)
                     {
                         var dealers = dataJson.Value<JArray>(KeyDealers);
                         foreach (JObject dealer in dealers)
@@ -103,9 +103,9 @@ namespace LorleTro.Common.Model
                         Data.Dealers.Add(new Dealer(Data.SelectedDealerId, DefaultDealerName));
                     }
 
-                    // norraVoDealers is set only when the key exists; otherwise it keeps whatever
+                    // norraVoDealers is set only when the key holds a list; otherwise it keeps whatever
                     // UserContext starts with.
-                    if (dataJson[KeyNorraVoDealers] != null)
+                    if (dataJson.Value<JArray>(KeyNorraVoDealers) != null)
                     {
                         var norraVoDealers = dataJson.Value<JArray>(KeyNorraVoDealers);
                         Data.norraVoDealers = new List<string>();
@@ -117,7 +117,7 @@ namespace LorleTro.Common.Model
                         }
                     }
                     
-                    if (dataJson[KeyDealerCallTrackingSettings] != null)
+                    if (dataJson.Value<JObject>(KeyDealerCallTrackingSettings) != null)
                     {
                         // Call tracking settings are read from their own object by
                         // CallTrackingSettings.
