@@ -25,7 +25,7 @@ namespace LorleTro.Models
 			if (Success)
 			{
 				JObject detailObject = null;
-                if (JsonData["Data"] != null)
+                if (JsonData.Value<JObject>("Data") != null)
                 {
                     detailObject = JsonData.Value<JObject>("Data");
 					var dashboard = new Dashboard();
@@ -74,7 +74,7 @@ namespace LorleTro.Models
 		{
 			base.ParseJson(json);
 
-			if (Success && JsonData["Data"] != null)
+			if (Success && JsonData.Value<JArray>("Data") != null)
 			{
 				var appts = JsonData.Value<JArray>("Data");
 				Data = new List<DashboardObjects.Appointment>();
@@ -133,9 +133,8 @@ namespace LorleTro.Models
 		{
 			base.ParseJson(json);
 
-            // Unlike the other parsers, this checks that the key exists, so a null "Data" value
-            // reaches the loop.
-            if (Success && JsonData.IsKeyDefined("Data"))
+            // A null "Data" value leaves Data unset, as a missing key does.
+            if (Success && JsonData.Value<JArray>("Data") != null)
 			{
 				var leads = JsonData.Value<JArray>("Data");
 				Data = new List<Lead>();
