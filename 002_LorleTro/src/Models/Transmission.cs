@@ -11,12 +11,12 @@ namespace LorleTro.Models
 
         /// <summary>
         /// Transmissions offered for the given year, make and model. Make and model go into the
-        /// query string without escaping.
+        /// query string escaped.
         /// </summary>
         public static async Task<List<Transmission>> Load(int year, string make, string model)
         {
             return await ServiceResult.LoadSimpleList<Transmission>(
-                string.Format("{0}transmission?year={1}&make={2}&model={3}", Global.BaseInventoryUrl, year, make, model));
+                string.Format("{0}transmission?year={1}&make={2}&model={3}", Global.BaseInventoryUrl, year, Uri.EscapeDataString(make), Uri.EscapeDataString(model)));
         }
     }
 }

@@ -29,9 +29,8 @@ namespace LorleTro.Models
 
 		public static async Task<List<Trim>> Load (int year, string make, string model)
 		{
-			// Make and model go into the query string unescaped, so their characters reach the URL
-			// as given.
-			var url = string.Format ("{0}trims/?year={1}&make={2}&model={3}", Global.BaseInventoryUrl, year, make, model);
+			// Make and model go into the query string escaped, so the server reads them as given.
+			var url = string.Format ("{0}trims/?year={1}&make={2}&model={3}", Global.BaseInventoryUrl, year, Uri.EscapeDataString(make), Uri.EscapeDataString(model));
 			return await LorleTro.Models.ServiceResult.LoadSimpleList<LorleTro.Models.Trim> (url);
 		}
 	}
