@@ -139,6 +139,7 @@ namespace LorleTro.Common.Controller
 
 					// Only queue-backed images carry JobId and ItemId. Registering them lets
 					// OnPhotoStateChange update their status without a rebuild.
+					images.Clear ();
 					foreach (var img in cache.Images) {
 						if (img.JobId != null && img.ItemId != null) {
 							String k = string.Format ("{0}:{1}", img.JobId, img.ItemId);
