@@ -104,6 +104,7 @@ namespace VinMobile.Tests
             var call = new CallTrackingResult();
             call.ParseJson("{\"Success\":false,\"Data\":null}");
             Assert.Null(call.Data);
+            Assert.Empty(ServiceResult.GetList<Lookup>(new ServiceResult("{\"Success\":true,\"Data\":null}")));
             // A dealer without call tracking and a user without a dealer list.
             var login = ServiceResult.ParseResult<LoginResult>("{\"Success\":true,\"Data\":{\"DealerID\":10,\"Dealers\":null,\"DealerCallTrackingSettings\":null}}");
             Assert.Equal(10, Assert.Single(login.Data.Dealers).DealerId);

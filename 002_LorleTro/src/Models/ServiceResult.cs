@@ -243,7 +243,7 @@ namespace LorleTro.Models
         public static List<T> GetList<T>(ServiceResult result, Action<T, JObject> callback)
         {
             var newList = new List<T>();
-            if (result.JsonData["Data"] != null)
+            if (result.JsonData.Value<JArray>("Data") != null)
             {
                 var objs = result.JsonData.Value<JArray>("Data");
 
@@ -271,7 +271,7 @@ namespace LorleTro.Models
         public static List<T> GetList<T>(JObject result, string key, Action<T, JObject> callback)
         {
             var newList = new List<T>();
-            if (result[key] != null)
+            if (result.Value<JArray>(key) != null)
             {
                 var objs = result.Value<JArray>(key);
 
