@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using LorleTro.Common;
 using LorleTro.Common.Controller;
+using LorleTro.Common.Model;
 using LorleTro.Common.Util;
 using LorleTro.Models;
 using SkiaSharp;
@@ -95,6 +96,22 @@ namespace VinMobile.Tests
         }
 
         [Fact]
+        public void ServiceResult_PageBodyFails_NullEntriesReadAsAbsent()
+        {
+            const string page = "<html><body>Server Error</body></html>";
+            Assert.False(new ServiceResult(page).Success);
+            Assert.False(ServiceResult.ParseResult<ServiceResult>(page).Success);
+            var call = new CallTrackingResult();
+            call.ParseJson("{\"Success\":false,\"Data\":null}");
+            Assert.Null(call.Data);
+            Assert.Empty(ServiceResult.GetList<Lookup>(new ServiceResult("{\"Success\":true,\"Data\":null}")));
+            // A dealer without call tracking and a user without a dealer list.
+            var login = ServiceResult.ParseResult<LoginResult>("{\"Success\":true,\"Data\":{\"DealerID\":10,\"Dealers\":null,\"DealerCallTrackingSettings\":null}}");
+            Assert.Equal(10, Assert.Single(login.Data.Dealers).DealerId);
+            Assert.Null(login.Data.DealerCallTrackingSettings);
+        }
+
+        [Fact]
         public async Task RestClient_Request3_SendsOneMultipartPart()
         {
             var jpeg = new byte[] { 0xFF, 0xD8, 1, 2, 3, 0xFF, 0xD9 };
@@ -166,6 +183,62 @@ namespace VinMobile.Tests
             {
                 Directory.Delete(home, true);
                 Environment.SetEnvironmentVariable("HOME", old);
+            }
+        }
+
+        class Online : ISettingsProvider, IConnectivityInfo
+        {
+            public bool IsWifiOnly { get { return false; } }
+            public ConnectivityStatus Status { get { return ConnectivityStatus.OnlineWifi; } }
+            public event EventHandler<ConnectivityEventArgs> ConnectivityChanged { add { } remove { } }
+        }
+
+        [Fact]
+        public async Task ImageQueueController_UploadDoneOnTheLastTry_LeavesTheQueue()
+        {
+            var (oldHome, oldBase) = (Environment.GetEnvironmentVariable("HOME"), Global.BaseUrl);
+            var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Global.BaseUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
+            var photo = JpegWithOrientation6();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(Global.BaseUrl);
+                listener.Start();
+                // The upload fails twice, then the third try gets a photo id.
+                var serve = Task.Run(async () =>
+                {
+                    foreach (var id in new[] { -1, -1, 7 })
+                    {
+                        var ctx = await listener.GetContextAsync();
+                        ctx.Request.InputStream.CopyTo(Stream.Null);
+                        var bytes = Encoding.UTF8.GetBytes("{\"PhotoID\":" + id + "}");
+                        ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        ctx.Response.Close();
+                    }
+                });
+                try
+                {
+                    var db = new ImageQueuePersistor();
+                    var queue = new ImageQueueController(db, new Online(), new Online());
+                    queue.EnqueuePhotos(7, "2019 Car", new[] { photo });
+                    await serve.WaitAsync(TimeSpan.FromSeconds(10));
+                    // Done once the job has left both the queue and its saved copy.
+                    for (int i = 0; i < 50 && !(queue.Queue.IsEmpty && db.ListImageQueueJobs().Length == 0); i++) await Task.Delay(100);
+                    Assert.True(queue.Queue.IsEmpty);
+                    Assert.Equal(new[] { photo }, db.ListUploadedImages(7).Select(i => i.File));
+                }
+                finally
+                {
+                    File.Delete(photo);
+                    Directory.Delete(home, true);
+                    Environment.SetEnvironmentVariable("HOME", oldHome);
+                    Global.BaseUrl = oldBase;
+                }
             }
         }
 

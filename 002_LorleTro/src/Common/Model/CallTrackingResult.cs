@@ -28,6 +28,7 @@ namespace LorleTro.Common.Model
             private const string KeyUserId = "UserId";
             private const string KeyAutoLeadId = "AutoLeadId";
             private const string KeyGlobalCustomerId = "GlobalCustomerId";
+            private const string KeyAutoLeadMessageId = "AutoLeadMessageId";
             private const string KeyCallSid = "CallSid";
             private const string KeyCallerPhoneNumber = "CallerPhoneNumber";
             private const string KeyCalledPartyPhoneNumber = "CalledPartyPhoneNumber";
@@ -52,7 +53,7 @@ namespace LorleTro.Common.Model
                 UserId = job.Value<int?>(KeyUserId);
                 AutoLeadId = job.Value<int?>(KeyAutoLeadId);
                 GlobalCustomerId = job.Value<int?>(KeyGlobalCustomerId);
-                AutoLeadMessageId = job.Value<long?>(KeyGlobalCustomerId);
+                AutoLeadMessageId = job.Value<long?>(KeyAutoLeadMessageId);
                 CallSid = job.Value<string>(KeyCallSid);
                 CallerPhoneNumber = job.Value<string>(KeyCallerPhoneNumber);
                 CalledPartyPhoneNumber = job.Value<string>(KeyCalledPartyPhoneNumber);
@@ -103,9 +104,9 @@ namespace LorleTro.Common.Model
         public override ServiceResult ParseJson(string json)
         {
             base.ParseJson(json);
-            // When the response has no Data entry, Data is left unset rather than replaced by an
+            // When the response has no Data object, Data is left unset rather than replaced by an
             // empty object.
-            if (JsonData[KeyData] != null)
+            if (JsonData != null && JsonData.Value<JObject>(KeyData) != null)
             {
                 Data = new CallTrackingData(JsonData.Value<JObject>(KeyData));
             }
