@@ -76,11 +76,12 @@ namespace VinMobileA
 				holder.WebView.Settings.JavaScriptEnabled = false;
 				holder.WebView.Focusable = holder.WebView.FocusableInTouchMode = false;
 				holder.WebView.Clickable = true;
-				// One handler per row view; it reports the note the row shows when tapped.
+				// One handler per row view; it reports the note the row shows when tapped, if that
+				// note has a description.
 				var rowHolder = holder;
 				holder.WebView.Touch += (sender, e) =>
 				{
-					if (e.Event.Action == MotionEventActions.Up && Clicked != null)
+					if (e.Event.Action == MotionEventActions.Up && Clicked != null && !string.IsNullOrEmpty(rowHolder.Note.Description))
 						Clicked(null, rowHolder.Note);
 				};
 				view.Tag = holder;
