@@ -110,11 +110,19 @@ namespace VinMobile.Tests
             Assert.Contains("#lblMake \"Honda\"", app.X("pick listView 1"));
             app.X("tap btnLookupModelValue");
             Assert.Contains("#lblModel \"Accord\"", app.X("pick listView 0"));
+            // with the server out of reach a lookup reports the failure
+            var proxy = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
+            var s = string.Empty;
+            try { s = app.X("tap btnLookupEngineValue"); } finally { System.Net.WebRequest.DefaultWebProxy = proxy; }
+            Has(s, "-- AlertDialog \"Error\"");
+            app.X("button OK");
+            app.X("back");
             app.X("tap btnLookupColorValue");
             Assert.Contains("#lblColor \"Lunar Silver\"", app.X("pick listView 1"));
             app.X("type txtVin 1FTFW1E50MFB24680");
             app.X("tap btnDecode");
-            var s = app.X("tap btnLookupMake");
+            s = app.X("tap btnLookupMake");
             Assert.Contains("[x] \"Ford\"", s);
             Assert.DoesNotContain("Honda", s);
         }
