@@ -52,6 +52,14 @@ namespace VinMobile.Tests
             return s;
         }
 
+        /// <summary>A command run with the server out of reach (the proxy on a closed port); returns the screen.</summary>
+        public string Unreachable(string command)
+        {
+            var proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try { return X(command); } finally { WebRequest.DefaultWebProxy = proxy; }
+        }
+
         /// <summary>The screen holds every part (the whole screen is the failure message).</summary>
         public static void Has(string screen, params string[] parts)
         {

@@ -84,10 +84,7 @@ namespace VinMobile.Tests
             app.X("menu postauthsearch_edit");
             app.X("tap btnDeleteTrade");
             // with the server out of reach the delete fails: the error shows and the trade-in stays open
-            var proxy = System.Net.WebRequest.DefaultWebProxy;
-            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
-            try { s = app.X("button Ok"); } finally { System.Net.WebRequest.DefaultWebProxy = proxy; }
-            Has(s, "-- AlertDialog \"Error\"", "#btnDeleteTrade");
+            Has(app.Unreachable("button Ok"), "-- AlertDialog \"Error\"", "#btnDeleteTrade");
             app.X("button OK");
             app.X("tap btnDeleteTrade");
             s = app.X("button Ok");
@@ -111,18 +108,14 @@ namespace VinMobile.Tests
             app.X("tap btnLookupModelValue");
             Assert.Contains("#lblModel \"Accord\"", app.X("pick listView 0"));
             // with the server out of reach a lookup reports the failure
-            var proxy = System.Net.WebRequest.DefaultWebProxy;
-            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
-            var s = string.Empty;
-            try { s = app.X("tap btnLookupEngineValue"); } finally { System.Net.WebRequest.DefaultWebProxy = proxy; }
-            Has(s, "-- AlertDialog \"Error\"");
+            Has(app.Unreachable("tap btnLookupEngineValue"), "-- AlertDialog \"Error\"");
             app.X("button OK");
             app.X("back");
             app.X("tap btnLookupColorValue");
             Assert.Contains("#lblColor \"Lunar Silver\"", app.X("pick listView 1"));
             app.X("type txtVin 1FTFW1E50MFB24680");
             app.X("tap btnDecode");
-            s = app.X("tap btnLookupMake");
+            var s = app.X("tap btnLookupMake");
             Assert.Contains("[x] \"Ford\"", s);
             Assert.DoesNotContain("Honda", s);
         }

@@ -66,10 +66,7 @@ namespace VinMobile.Tests
             app.X("tap text_customerName");
             Has(app.X("pick lstTasks 0"), "-- toast: Generic Task for customer Priya Patel dismissed");
             // the reload on return fails; the tabs still show the tasks loaded before
-            var proxy = System.Net.WebRequest.DefaultWebProxy;
-            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:1");
-            try { s = app.X("back"); } finally { System.Net.WebRequest.DefaultWebProxy = proxy; }
-            Has(s, "-- AlertDialog \"Error\"");
+            Has(app.Unreachable("back"), "-- AlertDialog \"Error\"");
             app.X("button OK");
             s = app.X("tap Overdue Tasks");
             Has(s, "#text_customerName \"Robert Hughes\"");
