@@ -56,9 +56,10 @@ namespace VinMobileA
                 .SetTitle(Title ?? "Photo Picker")
                 .SetItems(items, (s, a) =>
                 {
-                    // Subscribers must be attached before the dialog is shown; with no handler,
-                    // ValueChanged is null and this throws.
-                    ValueChanged(this, values[a.Which]);
+                    // A picker rebuilt by the system (after a rotation) has no subscribers; the pick
+                    // then only closes the dialog.
+                    if (ValueChanged != null)
+                        ValueChanged(this, values[a.Which]);
                 })
                 .Create();
         }
