@@ -1,4 +1,4 @@
-// Example: the push SDK binding (003) used from C#, through the stand-in's JNI layer.
+// Example: the push SDK binding (ElnoNixBindings) used from C#, through the stand-in's JNI layer.
 using System;
 using System.IO;
 using Android.App;

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace VinMobile.Tests
 {
-    // The bindings (003 push SDK fragment, 005 registrations) driven through the JNI layer.
+    // The bindings (ElnoNixBindings for the push SDK, VinScannerBindings registrations) driven through the JNI layer.
     public class BindingTests
     {
         static readonly Application App;

@@ -1,5 +1,5 @@
 // Stand-in for the push SDK's Java library (com.elnonix core): base manager, preference store, pending results, JSON and actions.
-// Java-side classes, named by their Java names; the binding in 003 reaches them through JNIEnv.
+// Java-side classes, named by their Java names; the binding in ElnoNixBindings reaches them through JNIEnv.
 using Android.Content;
 using Android.Runtime;
 using System.Text.Json;

@@ -1,4 +1,4 @@
-// Stand-in for the push SDK's binding library (Com.Elnonix managed peers of the Java classes the 003 fragment names).
+// Stand-in for the push SDK's binding library (Com.Elnonix managed peers of the Java classes ElnoNixBindings names).
 using System;
 using Android.Runtime;
 using Java.Interop;
