@@ -35,11 +35,11 @@ namespace LorleTro.Models
 			string url = string.Format("{0}leads/autoleads/{1}/summary", Global.BaseCRMUrl, autoLeadId);
             var jsonResponse = await RestClient.Request2(url);
 
-			var result2 = new ServiceResult(jsonResponse);
-			if (result2.Success)
+			var result = new ServiceResult(jsonResponse);
+			if (result.Success)
 			{
 				// Data missing from a successful reply gives null, the same as a failed call.
-				var jData = result2.JsonData.Value<JObject>("Data");
+				var jData = result.JsonData.Value<JObject>("Data");
 				if (jData == null)
 					return null;
 
@@ -78,10 +78,10 @@ namespace LorleTro.Models
 			string url = string.Format("{0}leads/autoleads/{1}/salenote", Global.BaseCRMUrl, autoLeadId);
             var jsonResponse = await RestClient.Request2(url);
 
-			var result2 = new ServiceResult(jsonResponse);
-			if (result2.Success)
+			var result = new ServiceResult(jsonResponse);
+			if (result.Success)
 			{
-				var jData = result2.JsonData.Value<JObject>("Data");
+				var jData = result.JsonData.Value<JObject>("Data");
 				if (jData == null)
 					return null;
 

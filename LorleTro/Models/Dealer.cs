@@ -25,17 +25,17 @@ namespace LorleTro.Models
 		{
 			var url = string.Format("{0}dealers/v2/dealer/{1}/switch", Global.BaseCRMUrl, dealerId);
 			string result = await RestClient.Request2("POST", url);                                            
-			var srFinal = new ServiceResult(result);
-			if (srFinal != null && srFinal.Success)
+			var serviceResult = new ServiceResult(result);
+			if (serviceResult != null && serviceResult.Success)
 			{
-				if(srFinal.JsonData["Data"] != null)
+				if(serviceResult.JsonData["Data"] != null)
 				{
-					var data = srFinal.JsonData.Value<Newtonsoft.Json.Linq.JObject>("Data");
+					var data = serviceResult.JsonData.Value<Newtonsoft.Json.Linq.JObject>("Data");
 					// SearchLevel and IsCRMEnabled are set here from Data and then overwritten
 					// below by the UserAuth values, so the UserAuth ones win.
 					Global.UserSearchLevel = data.Value<int>("SearchLevel");
 					Global.IsCRMEnabled = data.Value<bool>("IsCRMEnabled");
-					var userAuth = ((Newtonsoft.Json.Linq.JToken)srFinal.JsonData).Value<Newtonsoft.Json.Linq.JObject>("Data").Value<Newtonsoft.Json.Linq.JObject>("UserAuth");
+					var userAuth = serviceResult.JsonData.Value<Newtonsoft.Json.Linq.JObject>("Data").Value<Newtonsoft.Json.Linq.JObject>("UserAuth");
 					Global.Key = userAuth.Value<string>("Key");
 					Global.CurrentUserFriendlyName = String.Format("{0} {1}", userAuth.Value<string>("FirstName"), userAuth.Value<string>("LastName"));
 					Global.CanUploadPhotos = userAuth.Value<bool>("CanUploadPhotos");

@@ -72,12 +72,12 @@ namespace LorleTro.Models
                 }
                 else
                 {
-                    var final = Newtonsoft.Json.JsonConvert.DeserializeObject<Notification>(item.ToString());
+                    var notification = Newtonsoft.Json.JsonConvert.DeserializeObject<Notification>(item.ToString());
                     // Same UTC-to-local step as the list load, so single and listed alerts show
                     // matching times.
-                    final.CreatedUTC = DateTime.SpecifyKind(final.CreatedUTC, DateTimeKind.Utc).ToLocalTime();
+                    notification.CreatedUTC = DateTime.SpecifyKind(notification.CreatedUTC, DateTimeKind.Utc).ToLocalTime();
 
-                    return final;
+                    return notification;
                 }
             }
             

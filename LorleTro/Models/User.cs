@@ -25,14 +25,14 @@ namespace LorleTro.Models
 		/// </summary>
 		public static async Task<List<User>> Load()
 		{
-			var responseText = await ServiceResult.LoadSimpleList<User>(string.Format("{0}users/search", Global.BaseCRMUrl));
+			var users = await ServiceResult.LoadSimpleList<User>(string.Format("{0}users/search", Global.BaseCRMUrl));
 			
-			foreach (var u in responseText)
+			foreach (var u in users)
 			{
 				u.FullName = u.FirstName + " " + u.LastName;
 			}
 			
-			return responseText;
+			return users;
 		}
 	}
 }

@@ -48,13 +48,13 @@ namespace LorleTro.Models
         {
             string url = string.Format("{0}activities/tasks/?globalCustomerId={1}&showAll={2}", Global.BaseCRMUrl, globalCustomerId, showAll ? "true" : "false");
             string json = await RestClient.Request2(url);
-            ServiceResult tr = new ServiceResult(json);
-            List<VinTask> r = null;
+            ServiceResult result = new ServiceResult(json);
+            List<VinTask> tasks = null;
             // Returns null, not an empty list, when the request fails, so callers must check for
             // null.
-            if (tr.Success)
+            if (result.Success)
             {
-                r = ServiceResult.GetList<VinTask>(tr, (item, o) =>
+                tasks = ServiceResult.GetList<VinTask>(result, (item, o) =>
                 {
                     // Server times arrive as UTC but may deserialize with Kind Unspecified, so the
                     // kind is stamped first; otherwise ToLocalTime would treat them as local and
@@ -62,7 +62,7 @@ namespace LorleTro.Models
                     item.TaskDateUTC = DateTime.SpecifyKind(item.TaskDateUTC, DateTimeKind.Utc).ToLocalTime();
                 });
             }
-            return r;
+            return tasks;
         }
 
         /// <summary>
