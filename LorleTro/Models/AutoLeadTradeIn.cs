@@ -82,9 +82,9 @@ namespace LorleTro.Models
         /// The value passed in is sent as the autoLeadTradeID query parameter, so it selects a
         /// single trade row. Returns the service's success flag only.
         /// </summary>
-        public static async Task<bool> Delete(int autoLeadId)
+        public static async Task<bool> Delete(int autoLeadTradeId)
         {
-            var url = string.Format(Global.BaseCRMUrl + "leads/AutoLeadTrade/?autoLeadTradeID={0}", autoLeadId);
+            var url = string.Format(Global.BaseCRMUrl + "leads/AutoLeadTrade/?autoLeadTradeID={0}", autoLeadTradeId);
             var content = await RestClient.Request2("DELETE", url);
             var result = new ServiceResult(content);
 

@@ -233,13 +233,13 @@ namespace LorleTro.Models
 
 			if (response.Success)
 			{
-                var jData1 = ((JToken)response.JsonData).Value<JObject>("Data");
+                var jData = response.JsonData.Value<JObject>("Data");
 
-				var c = Newtonsoft.Json.JsonConvert.DeserializeObject<Customer>(jData1.ToString());
+				var c = Newtonsoft.Json.JsonConvert.DeserializeObject<Customer>(jData.ToString());
 				c.FullLoad = true;
 				// Company name is read from the raw Data again and trimmed, overriding whatever
 				// the deserializer put there.
-				c.CompanyName = Utils.TrimNull(((JToken)jData1).Value<string>("CompanyName"));
+				c.CompanyName = Utils.TrimNull(jData.Value<string>("CompanyName"));
 				return c;
 			}
 
@@ -281,13 +281,13 @@ namespace LorleTro.Models
 
 			if (response.Success && (response.JsonData["Data"]!=null))
 			{
-                var jData1 = ((JToken)response.JsonData).Value<JObject>("Data");
-				can = ((JToken)jData1).Value<bool>("HasPermission");
+                var jData = response.JsonData.Value<JObject>("Data");
+				can = jData.Value<bool>("HasPermission");
 
 				if (!can)
 				{
 					// message will tell why you can't without them asking.
-					Global.ErrorMessage = ((JToken)jData1).Value<string>("Message");
+					Global.ErrorMessage = jData.Value<string>("Message");
 				}
 			}
 
@@ -336,7 +336,7 @@ namespace LorleTro.Models
 			var url = string.Format("{0}Customers/Identification/InsuranceCard/?id={1}", Global.BaseCRMUrl, globalCustomerId);
 			var response = await RestClient.Request3("POST", "image/jpeg", jpeg, url);
 			var result = ServiceResult.ParseResult<ServiceResult<bool>>(response);
-			return result != null && result.Success && result.JsonData != null && ((JToken)result.JsonData).Value<bool>("Data");
+			return result != null && result.Success && result.JsonData != null && result.JsonData.Value<bool>("Data");
 		}
         /// <summary>
         /// Wraps the bytes in a MemoryStream that is never disposed.

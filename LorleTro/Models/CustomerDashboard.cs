@@ -39,7 +39,7 @@ namespace LorleTro.Models
             {
                 // The nested Customer is deserialized separately from Data.Customer; a reply
                 // without it throws here.
-                var c = Newtonsoft.Json.JsonConvert.DeserializeObject<Customer>(((JToken)((JToken)response.JsonData).Value<JObject>("Data")).Value<JObject>("Customer").ToString());
+                var c = Newtonsoft.Json.JsonConvert.DeserializeObject<Customer>(response.JsonData.Value<JObject>("Data").Value<JObject>("Customer").ToString());
                 c.FullLoad = true;
                 // Trims the deserialized company name, matching the single-customer load.
                 c.CompanyName = Utils.TrimNull(c.CompanyName);

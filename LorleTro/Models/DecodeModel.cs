@@ -52,7 +52,7 @@ namespace LorleTro.Models
             {
                 // Only the Data member of the response is deserialized into Decode; the rest of
                 // the envelope is ignored.
-                var obj = ((JToken)serviceResult.JsonData).Value<JObject>("Data");
+                var obj = serviceResult.JsonData.Value<JObject>("Data");
                 if (obj != null)
                 {
                     var json = obj.ToString();

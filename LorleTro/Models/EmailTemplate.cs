@@ -55,7 +55,7 @@ namespace LorleTro.Models
         {
             var url = string.Format(Global.BaseCRMUrl + "dealers/emailtemplates");
             var input = JsonConvert.SerializeObject(template);
-            var content = await RestClient.Request2("POST", "application/json", (Dictionary<string, string>)null, input, url);
+            var content = await RestClient.Request2("POST", "application/json", null, input, url);
             var result = new ServiceResult(content);
 
             if (result.Success)

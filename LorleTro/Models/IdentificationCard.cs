@@ -43,7 +43,7 @@ namespace LorleTro.Models
             var url = string.Format("{0}Customers/Identification/{1}/?id={2}", Global.BaseCRMUrl, kind, globalCustomerId);
             var response = await RestClient.Request3(Global.Http_Post, "image/jpeg", jpeg, url);
             var result = ServiceResult.ParseResult<ServiceResult<bool>>(response);
-            return result != null && result.Success && result.JsonData != null && ((JToken)result.JsonData).Value<bool>("Data");
+            return result != null && result.Success && result.JsonData != null && result.JsonData.Value<bool>("Data");
         }
     }
 }

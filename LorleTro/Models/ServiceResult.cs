@@ -300,8 +300,7 @@ namespace LorleTro.Models
 
 			result = await RestClient.Request2(method, "application/json", null, data, url);
 			               
-            var json = result;
-            var sr = new ServiceResult(json);
+            var sr = new ServiceResult(result);
             return sr;
 
         }

@@ -110,7 +110,7 @@ namespace LorleTro.Models.DashboardObjects
 			var url = string.Format("{0}leads/AutoLeadMessages/PostAutoLeadMessage", Global.BaseCRMUrl);
 
 			var data = JsonConvert.SerializeObject(message);
-			var json = await RestClient.Request2("POST", "application/json", (Dictionary<string, string>)null, data, url);
+			var json = await RestClient.Request2("POST", "application/json", null, data, url);
 
 			var result = ServiceResult.ParseResult<ServiceResult>(json);
 			return (result != null && result.Success);
@@ -138,7 +138,7 @@ namespace LorleTro.Models.DashboardObjects
 		{
 			var url = string.Format("{0}VCT/CompleteVCTTask?autoLeadMessageId={1}", Global.CallTrackingBaseUrl, autoLeadMessageId);
 
-			var json = await RestClient.Request2("PUT", "application/json", (Dictionary<string, string>)null, (System.IO.Stream)null, url);
+			var json = await RestClient.Request2("PUT", "application/json", null, (System.IO.Stream)null, url);
 
 			var result = ServiceResult.ParseResult<ServiceResult>(json);
 			return (result != null && result.Success);
