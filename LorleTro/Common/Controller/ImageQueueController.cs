@@ -248,9 +248,9 @@ namespace LorleTro.Common.Controller
 
 				// Resetting every job to Pending lets the loop pass them again. Faulted and
 				// Waiting items are retried, and Completed items are kept.
-				foreach (var job2 in queue) {
-					job2.Status = ImageQueueStatus.Pending;
-					foreach (var img in job2.Items) {
+				foreach (var queuedJob in queue) {
+					queuedJob.Status = ImageQueueStatus.Pending;
+					foreach (var img in queuedJob.Items) {
 						if (img.Status == ImageQueueStatus.Faulted || img.Status == ImageQueueStatus.Waiting) {
 							img.Status = ImageQueueStatus.Pending;
 						}

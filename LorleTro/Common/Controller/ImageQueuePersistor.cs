@@ -310,9 +310,9 @@ namespace LorleTro.Common.Controller
                 ImageQueueJob[] jobs;
 
                 // No ORDER BY, so the order follows SQLite's row order rather than Sequence.
-                using (IDataReader itemsQuery = conn.ExecuteQuery("SELECT * FROM Jobs"))
+                using (IDataReader reader = conn.ExecuteQuery("SELECT * FROM Jobs"))
                 {
-                    jobs = itemsQuery.Deserialize(DoReadJob).ToArray();
+                    jobs = reader.Deserialize(DoReadJob).ToArray();
                 }
 
                 CloseConn();
@@ -360,8 +360,7 @@ namespace LorleTro.Common.Controller
         {
             lock (_sync)
             {
-                SqliteConnection conn = OpenConn
-                    ();
+                SqliteConnection conn = OpenConn();
 
                 string[] files;
 
