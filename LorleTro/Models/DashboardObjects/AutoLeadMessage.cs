@@ -44,41 +44,41 @@ namespace LorleTro.Models.DashboardObjects
 		public bool FullLoad {get;set;}		
 
 		/// <summary>
-		/// Fills db in place from d; a null d leaves db untouched. Absent numeric keys come back as
-		/// zero.
+		/// Fills message in place from json; a null json leaves message untouched. Absent numeric
+		/// keys come back as zero.
 		/// </summary>
-		public static void LoadFromJson(JObject d, AutoLeadMessage db)
+		public static void LoadFromJson(JObject json, AutoLeadMessage message)
 		{
-			if(d == null)
+			if(json == null)
 				return;					
 
-			db.AutoLeadMessageID = d.Value<long> ("AutoLeadMessageID");	
-			db.AutoLeadID = d.Value<int> ("AutoLeadID");
-			db.LeadMessageTypeID = d.Value<int> ("LeadMessageTypeID");
-			db.LeadMessageTypeName = d.Value<string> ("LeadMessageTypeName");
-			db.MessageField1 = d.Value<string> ("MessageField1");
-			db.MessageField2 = d.Value<string> ("MessageField2");
-			db.MessageField3 = d.Value<string> ("MessageField3");
-			db.MessageContentFirst300 = d.Value<string> ("MessageContentFirst300");
-			db.SalesPersonFullName = d.Value<string> ("SalesPersonFullName");
+			message.AutoLeadMessageID = json.Value<long> ("AutoLeadMessageID");	
+			message.AutoLeadID = json.Value<int> ("AutoLeadID");
+			message.LeadMessageTypeID = json.Value<int> ("LeadMessageTypeID");
+			message.LeadMessageTypeName = json.Value<string> ("LeadMessageTypeName");
+			message.MessageField1 = json.Value<string> ("MessageField1");
+			message.MessageField2 = json.Value<string> ("MessageField2");
+			message.MessageField3 = json.Value<string> ("MessageField3");
+			message.MessageContentFirst300 = json.Value<string> ("MessageContentFirst300");
+			message.SalesPersonFullName = json.Value<string> ("SalesPersonFullName");
 			// MessageTimeUTC is parsed, marked UTC and stored as local time; when the key is
 			// missing the field keeps its prior value.
-			if(d.Value<string> ("MessageTimeUTC") != null)
-				db.MessageTimeUTC = DateTime.SpecifyKind(DateTime.Parse(d.Value<string> ("MessageTimeUTC")), DateTimeKind.Utc).ToLocalTime();
+			if(json.Value<string> ("MessageTimeUTC") != null)
+				message.MessageTimeUTC = DateTime.SpecifyKind(DateTime.Parse(json.Value<string> ("MessageTimeUTC")), DateTimeKind.Utc).ToLocalTime();
 
 			// A preview of exactly 300 characters is treated as possibly cut off, so FullLoad
 			// stays false and MessageContent is left unset until LoadMessageContent fetches it.
 			// Shorter previews (299 characters, say) are taken as the whole text.
-			if(!string.IsNullOrEmpty(db.MessageContentFirst300) && db.MessageContentFirst300.Length == 300)
+			if(!string.IsNullOrEmpty(message.MessageContentFirst300) && message.MessageContentFirst300.Length == 300)
 			{
-				db.FullLoad = false;
+				message.FullLoad = false;
 			}
 			else
 			{
-				db.FullLoad = true;
+				message.FullLoad = true;
 				// An empty or null preview also counts as fully loaded, with MessageContent set to
 				// that same value.
-				db.MessageContent = db.MessageContentFirst300;
+				message.MessageContent = message.MessageContentFirst300;
 			}
 
 		}

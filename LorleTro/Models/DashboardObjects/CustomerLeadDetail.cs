@@ -20,16 +20,16 @@ namespace LorleTro.Models.DashboardObjects
 		public string Vehicle {get;set;}
 			
 		/// <summary>
-		/// Runs the base loader first, so a null d throws here on d.Value rather than returning
+		/// Runs the base loader first, so a null json throws here on json.Value rather than returning
 		/// quietly.
 		/// </summary>
-		public static void LoadFromJson(JObject d, CustomerLeadDetail db)
+		public static void LoadFromJson(JObject json, CustomerLeadDetail detail)
 		{
-			AutoLeadMessage.LoadFromJson (d, db);
-			db.GlobalCustomerID = d.Value<int> ("GlobalCustomerID");
-			db.SalesPersonFullName = d.Value<string> ("SalesPersonFullName");
-			db.CustomerFullName = d.Value<string> ("CustomerFullName");
-			db.Vehicle = d.Value<string> ("Vehicle");
+			AutoLeadMessage.LoadFromJson (json, detail);
+			detail.GlobalCustomerID = json.Value<int> ("GlobalCustomerID");
+			detail.SalesPersonFullName = json.Value<string> ("SalesPersonFullName");
+			detail.CustomerFullName = json.Value<string> ("CustomerFullName");
+			detail.Vehicle = json.Value<string> ("Vehicle");
 		}
 
 		/// <summary>
