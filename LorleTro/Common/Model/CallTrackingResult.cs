@@ -44,36 +44,36 @@ namespace LorleTro.Common.Model
             private const string KeyOverallCallStatus = "OverallCallStatus";
             private const string KeyCallBackUrlQryStringParams = "CallBackUrlQryStringParams";
 
-            public CallTrackingData(JObject job)
+            public CallTrackingData(JObject json)
             {
-                CallId = job.Value<int?>(KeyCallId);
+                CallId = json.Value<int?>(KeyCallId);
                 // DealerId uses the outer class's key constant, so it is read from the same
                 // "DealerId" name as the other fields in this object.
-                DealerId = job.Value<int?>(KeyDealerId);
-                UserId = job.Value<int?>(KeyUserId);
-                AutoLeadId = job.Value<int?>(KeyAutoLeadId);
-                GlobalCustomerId = job.Value<int?>(KeyGlobalCustomerId);
-                AutoLeadMessageId = job.Value<long?>(KeyAutoLeadMessageId);
-                CallSid = job.Value<string>(KeyCallSid);
-                CallerPhoneNumber = job.Value<string>(KeyCallerPhoneNumber);
-                CalledPartyPhoneNumber = job.Value<string>(KeyCalledPartyPhoneNumber);
-                FromNumber = job.Value<string>(KeyFromNumber);
+                DealerId = json.Value<int?>(KeyDealerId);
+                UserId = json.Value<int?>(KeyUserId);
+                AutoLeadId = json.Value<int?>(KeyAutoLeadId);
+                GlobalCustomerId = json.Value<int?>(KeyGlobalCustomerId);
+                AutoLeadMessageId = json.Value<long?>(KeyAutoLeadMessageId);
+                CallSid = json.Value<string>(KeyCallSid);
+                CallerPhoneNumber = json.Value<string>(KeyCallerPhoneNumber);
+                CalledPartyPhoneNumber = json.Value<string>(KeyCalledPartyPhoneNumber);
+                FromNumber = json.Value<string>(KeyFromNumber);
                 // Time strings go through ParseUtc, so a missing or unparsable value becomes null
                 // rather than failing the whole result.
-                CallerStartTimeUTC = DateUtil.ParseUtc(job.Value<string>(KeyCallerStartTimeUtc));
-                CallerEndTimeUTC = DateUtil.ParseUtc(job.Value<string>(KeyCallerEndTimeUtc));
-                CalledStartTimeUTC = DateUtil.ParseUtc(job.Value<string>(KeyCalledStartTimeUtc));
-                CalledEndTimeUTC = DateUtil.ParseUtc(job.Value<string>(KeyCalledEndTimeUtc));
+                CallerStartTimeUTC = DateUtil.ParseUtc(json.Value<string>(KeyCallerStartTimeUtc));
+                CallerEndTimeUTC = DateUtil.ParseUtc(json.Value<string>(KeyCallerEndTimeUtc));
+                CalledStartTimeUTC = DateUtil.ParseUtc(json.Value<string>(KeyCalledStartTimeUtc));
+                CalledEndTimeUTC = DateUtil.ParseUtc(json.Value<string>(KeyCalledEndTimeUtc));
                 // Costs are read as whole numbers; a fractional value in the JSON goes through the
                 // library's conversion to int.
-                CostCallerPhoneNumber = job.Value<int?>(KeyCostCallerPhoneNumber);
-                CostCalledPartyPhoneNumber = job.Value<int?>(KeyCostCalledPartyPhoneNumber);
+                CostCallerPhoneNumber = json.Value<int?>(KeyCostCallerPhoneNumber);
+                CostCalledPartyPhoneNumber = json.Value<int?>(KeyCostCalledPartyPhoneNumber);
                 // RecordingDuration is decimal, so fractional durations such as 12.5 keep their
                 // fraction.
-                RecordingDuration = job.Value<decimal?>(KeyRecordingDuration);
-                RecordingUrl = job.Value<string>(KeyRecordingUrl);
-                OverallCallStatus = job.Value<string>(KeyOverallCallStatus);
-                CallBackUrlQryStringParams = job.Value<string>(KeyCallBackUrlQryStringParams);
+                RecordingDuration = json.Value<decimal?>(KeyRecordingDuration);
+                RecordingUrl = json.Value<string>(KeyRecordingUrl);
+                OverallCallStatus = json.Value<string>(KeyOverallCallStatus);
+                CallBackUrlQryStringParams = json.Value<string>(KeyCallBackUrlQryStringParams);
             }
 
             public int? CallId { get; set; }
