@@ -31,7 +31,7 @@ namespace LorleTro.Models
 		{
 			// Make and model go into the query string escaped, so the server reads them as given.
 			var url = string.Format ("{0}trims/?year={1}&make={2}&model={3}", Global.BaseInventoryUrl, year, Uri.EscapeDataString(make), Uri.EscapeDataString(model));
-			return await LorleTro.Models.ServiceResult.LoadSimpleList<LorleTro.Models.Trim> (url);
+			return await ServiceResult.LoadSimpleList<Trim> (url);
 		}
 	}
 }
