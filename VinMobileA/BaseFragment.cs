@@ -77,15 +77,15 @@ namespace VinMobileA
 		/// </summary>
 		public bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
 		{
-			if (Math.Abs(e1.GetY() - e2.GetY()) > 250)
+			if (Math.Abs(e1.GetY() - e2.GetY()) > App.SWIPE_MAX_OFF_PATH)
 			{
 				return false;
 			}
 
-			if (e1.GetX() - e2.GetX() > 90 && Math.Abs(velocityX) > 200)
+			if (e1.GetX() - e2.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
 			{
 			}
-			else if (e2.GetX() - e1.GetX() > 90 && Math.Abs(velocityX) > 200)
+			else if (e2.GetX() - e1.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
 			{
 				FragmentTransaction transaction = this.FragmentManager.BeginTransaction();
 				this.FragmentManager.PopBackStack();
