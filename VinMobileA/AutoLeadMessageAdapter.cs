@@ -41,15 +41,15 @@ namespace VinMobileA
 		/// Appends to the shared list and refreshes the list view, so the new rows appear right
 		/// away.
 		/// </summary>
-		public override void AddItem(AutoLeadMessage vehicle)
+		public override void AddItem(AutoLeadMessage message)
 		{
-            this.items.Add(vehicle);
+            this.items.Add(message);
 			this.NotifyDataSetChanged();
 		}
 
-		public override void AddItems(List<AutoLeadMessage> vehicles)
+		public override void AddItems(List<AutoLeadMessage> messages)
 		{
-			this.items.AddRange(vehicles);
+			this.items.AddRange(messages);
 			this.NotifyDataSetChanged();
 		}
     }
