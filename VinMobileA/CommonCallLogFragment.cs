@@ -38,7 +38,7 @@ namespace VinMobileA {
 		protected List<KeyValuePair<string, int>> templates { get; private set; }
 		/// <summary>
 		/// Maps the call-type popup row to the model enum. Row 0 is Outbound and row 1 is Inbound,
-		/// matching the order of the items array, and -1 means nothing has been picked yet.
+		/// matching the order of the callTypeItems array, and -1 means nothing has been picked yet.
 		/// </summary>
 		public CallType? CallType {
 			get {
@@ -62,7 +62,7 @@ namespace VinMobileA {
 		private List<Lookup> phoneNumbers = new List<Lookup>();
 		private string[] contacted = new string[] { "Yes", "No", "Machine Answered" };
 
-		private string[] items = new string[] { "Outbound", "Inbound" };
+		private string[] callTypeItems = new string[] { "Outbound", "Inbound" };
 		private string[] taskTypeItems = new string[] { "Generic", "Alert", "Email", "Phone" };
 		private int selectedTab;
 		private Android.Views.View actionBarButtons;
@@ -141,11 +141,11 @@ namespace VinMobileA {
 		private async void LoadData() {
 
 			HUD.Show("Loading Contact History", -1, MaskType.None);
-			List<AutoLeadMessage> o = await AutoLeadMessage.LoadCustomers(Customer.AutoLeadId);
+			List<AutoLeadMessage> messages = await AutoLeadMessage.LoadCustomers(Customer.AutoLeadId);
 			HUD.Dismiss();
 
-			if(o != null) {
-				contactHistory = o;
+			if(messages != null) {
+				contactHistory = messages;
 				lstHistory.Adapter = new GenericAdapter<AutoLeadMessage>(Activity, Android.Resource.Layout.SimpleListItem2, contactHistory);
 			}
 			else {
@@ -286,12 +286,12 @@ namespace VinMobileA {
 						//if this is a message, then don't allow editing.
 						if(parent.Message == null) {
 							parent.popupType = 0; //call type popup
-							parent.popupWindow = Utils.DisplayPopup(parent.tvCallType, parent.tvPopupHeader, parent.popupView, parent.view, "Call Type", parent.items, false, parent.lst);
+							parent.popupWindow = Utils.DisplayPopup(parent.tvCallType, parent.tvPopupHeader, parent.popupView, parent.view, "Call Type", parent.callTypeItems, false, parent.lst);
 						}
 					});
 					parent.tvCallType = v.FindViewById<TextView>(Resource.Id.tvFirstString);
 					if(parent.CallType.HasValue) {
-						parent.tvCallType.Text = parent.items[parent.callTypeIndex];
+						parent.tvCallType.Text = parent.callTypeItems[parent.callTypeIndex];
 					}
 					else {
 						parent.tvCallType.Text = "Select Call Type";
@@ -559,7 +559,7 @@ namespace VinMobileA {
 		}
 
 		private void SetCallType(int row) {
-			tvCallType.Text = items[row];
+			tvCallType.Text = callTypeItems[row];
 			callTypeIndex = row;
 			viewDialedButton.Visibility = callTypeIndex == 0 ? ViewStates.Visible : ViewStates.Gone;
 			viewContactedButton.Visibility = callTypeIndex == 0 ? ViewStates.Visible : ViewStates.Gone;
@@ -636,7 +636,7 @@ namespace VinMobileA {
 				foreach(var u in Global.SalesReps) {
 					users.Add(new KeyValuePair<string, int>(u.FullName, u.UserID));
 				}
-				users.Sort(Compare2);
+				users.Sort(CompareByKey);
 			}
 			var items = new ListItemCollection<ListItemValue<int>>();
 			foreach(var u in users) {
@@ -680,7 +680,7 @@ namespace VinMobileA {
 					templates.Add(new KeyValuePair<string, int>(u.TemplateName, u.DealerILMTemplateID));
 				}
 				// Templates are sorted by name once and cached, the same way as users.
-				templates.Sort(Compare2);
+				templates.Sort(CompareByKey);
 			}
 			var items = new ListItemCollection<ListItemValue<int>>();
 			foreach(var u in templates) {
@@ -694,7 +694,7 @@ namespace VinMobileA {
 		/// <summary>
 		/// Orders entries by display name using the culture-aware string comparison.
 		/// </summary>
-		private static int Compare2(KeyValuePair<string, int> a, KeyValuePair<string, int> b) {
+		private static int CompareByKey(KeyValuePair<string, int> a, KeyValuePair<string, int> b) {
 			return a.Key.CompareTo(b.Key);
 		}
 
@@ -868,12 +868,12 @@ namespace VinMobileA {
 
 		private async Task<bool> SaveTask() {
 			TASK_TYPE taskType = TASK_TYPE.GENERIC;
-			int? n = null;
+			int? templateId = null;
 			switch(taskTypeIndex) {
 				case 0: taskType = TASK_TYPE.GENERIC; break;
 				case 1: taskType = TASK_TYPE.ALERT; break;
 				// Only email tasks carry a template ID. Every other type sends null.
-				case 2: taskType = TASK_TYPE.EMAIL; n = dealerILMTemplateID; break;
+				case 2: taskType = TASK_TYPE.EMAIL; templateId = dealerILMTemplateID; break;
 				case 3: taskType = TASK_TYPE.OUTGOING_CALL; break;
 			}
 			TaskSave t = new TaskSave {
@@ -883,15 +883,11 @@ namespace VinMobileA {
 				Note = tvTaskNote.Text,
 				AssignedUserID = selectedUserId,
 				AssignedUserType = string.Empty,
-				DealerILMTemplateID = n,
+				DealerILMTemplateID = templateId,
 				TaskDateUTC = dtTaskDate
 			};
 
-			bool b = await VinTask.Save(t);
-
-			bool ret = b;
-
-			return ret;
+			return await VinTask.Save(t);
 		}
 
 		private async Task<bool> SaveAppointment() {
@@ -901,7 +897,7 @@ namespace VinMobileA {
 			// The picked date and time are treated as local device time and then converted to UTC
 			// for the server.
 			c.StartTimeUTC = System.DateTime.SpecifyKind(dtApptDate, DateTimeKind.Local).ToUniversalTime();
-			c.AssignedToUserID = (int)selectedAppointmentUserId;
+			c.AssignedToUserID = selectedAppointmentUserId;
 			c.Subject = tvApptDescription.Text;
 			c.Memo = tvApptNote.Text;
 			bool b = await GlobalCustomerAppointmentBase.Save(c);
