@@ -356,7 +356,7 @@ namespace VinMobileA {
 		private void PopupCallback(int row) {
 			switch (popupType) {
 			case PopUpTypeLeadSource:
-				var listValueItem = (ListItemValue<string>)((IAdapter) lst.Adapter).GetItem(row);
+				var listValueItem = (ListItemValue<string>)lst.Adapter.GetItem(row);
 				tvButton[0].Text = listValueItem.Text;
 				selectedLeadSourceId = Int32.Parse(listValueItem.Value);
 				break;
@@ -375,12 +375,12 @@ namespace VinMobileA {
 
 				break;
 			case PopUpTypeSalesRep1:
-				var listValueItem1 = (ListItemValue<int>)((IAdapter) lst.Adapter).GetItem(row);
+				var listValueItem1 = (ListItemValue<int>)lst.Adapter.GetItem(row);
 				tvButton[2].Text = listValueItem1.Text;
 				CurrentSalesRepId = listValueItem1.Value;
 				break;
 			case PopUpTypeSalesRep2:
-				var listValueItem2 = (ListItemValue<int>)((IAdapter) lst.Adapter).GetItem(row);
+				var listValueItem2 = (ListItemValue<int>)lst.Adapter.GetItem(row);
 				tvButton[3].Text = listValueItem2.Text;
 				SplitSalesRepUserId = listValueItem2.Value;
 				break;
