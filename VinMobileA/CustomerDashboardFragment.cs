@@ -300,8 +300,8 @@ namespace VinMobileA
         /// </summary>
         async Task LoadPortrait(View v)
         {            
-            var targetUri2 = string.Format("{0}Customers/Identification/FaceImage/?id={1}", Global.BaseCRMUrl, GlobalCustomerId);
-            var drawable = await Image.RequestDrawableAsync(targetUri2, true);
+            var targetUri = string.Format("{0}Customers/Identification/FaceImage/?id={1}", Global.BaseCRMUrl, GlobalCustomerId);
+            var drawable = await Image.RequestDrawableAsync(targetUri, true);
 
             var imgPortrait = v.FindViewById<ImageView>(Resource.Id.bizCardCaptureImgPortrait);
             imgPortrait.SetImageDrawable(drawable);
@@ -591,63 +591,63 @@ namespace VinMobileA
 
         void NavigateToView(int viewId)
         {
-            Android.App.Fragment view = null;
+            Android.App.Fragment fragment = null;
             // The tag is compared as is, so a disabled button (negative tag) matches no case here
             // and nothing opens.
             switch (viewId)
             {
                 //Lead Information
                 case (int)CustomerDashboardButton.LeadInfo:
-                    view = new CustomerDashboardLeadInfoFragment {
+                    fragment = new CustomerDashboardLeadInfoFragment {
                         AutoLeadId = Customer.AutoLeadId
                     };
                     break;
                 //Sales Information
                 case (int)CustomerDashboardButton.SaleInfo:
-                    view = new CustomerDashboardSalesInfoFragment {
+                    fragment = new CustomerDashboardSalesInfoFragment {
                         AutoLeadId = Customer.AutoLeadId,
                         CustomerFullName = Customer.FirstName + " " + Customer.LastName
                     };
                     break;
                 //Vehicle Info
                 case (int)CustomerDashboardButton.VehicleInfo:
-                    view = new InventoryDetailsFragment {
+                    fragment = new InventoryDetailsFragment {
                         Vehicle = null,
                         AutoLeadId = Customer.AutoLeadId
                     };
                     break;
                 //Trade-In Information
                 case (int)CustomerDashboardButton.TradeIn:
-                    view = new CustomerDashboardTradeinInfoFragment {
+                    fragment = new CustomerDashboardTradeinInfoFragment {
                         AutoLeadId = Customer.AutoLeadId,
                         CustomerFullName = Customer.FirstName + " " + Customer.LastName
                     };
                                         break;
                 //Appointments
                 case (int)CustomerDashboardButton.Appointments:
-                    view = new CustomerDashboardAppointmentsFragment {
+                    fragment = new CustomerDashboardAppointmentsFragment {
                         GlobalCustomerId = GlobalCustomerId
                     };
                     break;
                 //Notes and History
                 case (int)CustomerDashboardButton.NotesAndHistory:
-                    view = new CustomerDashboardNotesAndHistoryFragment {
+                    fragment = new CustomerDashboardNotesAndHistoryFragment {
                         GlobalCustomerId = GlobalCustomerId,
                         Customer = Customer
                     };
                     break;
                 //Tasks
                 case (int)CustomerDashboardButton.Tasks:
-                    view = new CustomerDashboardTasksFragment() {
+                    fragment = new CustomerDashboardTasksFragment() {
                         GlobalCustomerId = GlobalCustomerId,
                         Customer = Customer                        
                     };
                     break;
 
             }
-            if (view != null)
+            if (fragment != null)
             {
-                Utils.PushFragment(FragmentManager, view, true);
+                Utils.PushFragment(FragmentManager, fragment, true);
             }
         }
         #endregion

@@ -76,7 +76,7 @@ namespace VinMobileA
 
 				// CustomerDashboard is set before the adapter is attached to the list.
 				var timelineAdapter = new TimelineAdapter (Activity, Resource.Layout.ListRowTimelineItem, null, response);
-				((TimelineAdapter)timelineAdapter).CustomerDashboard = true;
+				timelineAdapter.CustomerDashboard = true;
 
 				lstTimelineItems.Adapter = timelineAdapter;
 			} 

@@ -138,15 +138,15 @@ namespace VinMobileA
 
 			if (index < tradeIns.Count)
 			{
-                var views = new int[] { Resource.Id.lblName, Resource.Id.lblVin, Resource.Id.lblYear, Resource.Id.lblMake, Resource.Id.lblModel, Resource.Id.lblTrim, Resource.Id.lblMileage, Resource.Id.lblColor, Resource.Id.lblInteriorColor, Resource.Id.lblEngine, Resource.Id.lblTransmission, Resource.Id.lblDrive, Resource.Id.lblBodyStyle, Resource.Id.lblDoors };
+                var labelIds = new int[] { Resource.Id.lblName, Resource.Id.lblVin, Resource.Id.lblYear, Resource.Id.lblMake, Resource.Id.lblModel, Resource.Id.lblTrim, Resource.Id.lblMileage, Resource.Id.lblColor, Resource.Id.lblInteriorColor, Resource.Id.lblEngine, Resource.Id.lblTransmission, Resource.Id.lblDrive, Resource.Id.lblBodyStyle, Resource.Id.lblDoors };
 
-                // Each value maps by index to the label id at the same position in views, so both
+                // Each value maps by index to the label id at the same position in labelIds, so both
                 // arrays must keep the same order and length. Mileage of zero or less shows blank.
                 string[] data = new string[] { this.CustomerFullName, tradeIns[index].VIN, tradeIns[index].YearName.ToString(), tradeIns[index].Make, tradeIns[index].Model, tradeIns[index].ModelTrim, tradeIns[index].Mileage.HasValue && tradeIns[index].Mileage > 0 ? tradeIns[index].Mileage.ToString() : string.Empty, tradeIns[index].Color, tradeIns[index].InteriorColorName, tradeIns[index].EngineName, tradeIns[index].TransmissionName, tradeIns[index].DriveType, tradeIns[index].BodyStyle, tradeIns[index].Doors.HasValue ? tradeIns[index].Doors.Value.ToString() : string.Empty };
 
-                for (int i = 0; i < views.Length; i++)
+                for (int i = 0; i < labelIds.Length; i++)
                 {
-                    var view = v.FindViewById<TextView>(views[i]);
+                    var view = v.FindViewById<TextView>(labelIds[i]);
                     view.Text = data[i];
                 }
 
@@ -347,8 +347,7 @@ namespace VinMobileA
 
 			public override Java.Lang.Object InstantiateItem (ViewGroup container, int position)
 			{
-				View view = parent.AddView(position);
-				return view;
+				return parent.AddView(position);
 			}
 
 			public override Java.Lang.ICharSequence GetPageTitleFormatted (int p0)
