@@ -90,9 +90,9 @@ namespace VinMobileA
             tvCustomerName.Text = CustomerLeadDetail.CustomerFullName;
             tvCustomerName.Click += delegate
             {
-                var fragmenet = new CustomerDashboardFragment();
-                fragmenet.GlobalCustomerId = CustomerLeadDetail.GlobalCustomerID;
-                Utils.PushFragment(FragmentManager, fragmenet, true);
+                var fragment = new CustomerDashboardFragment();
+                fragment.GlobalCustomerId = CustomerLeadDetail.GlobalCustomerID;
+                Utils.PushFragment(FragmentManager, fragment, true);
             };
             view.FindViewById<TextView>(Resource.Id.textFromEmail).Text = CustomerLeadDetail.MessageField3;
             view.FindViewById<TextView>(Resource.Id.textToEmail).Text = CustomerLeadDetail.MessageField2;

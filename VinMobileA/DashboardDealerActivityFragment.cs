@@ -33,7 +33,7 @@ namespace VinMobileA
             string[] titles = { "Inbound Phone", "Outbound Phone", "Inbound Email", "Outbound Email", "Read Email" };
             // Titles are indexed by ReportType minus 10, so these five reports must be consecutive
             // enum values in this order.
-            Activity.ActionBar.Title = titles[(int) ReportType - 10];
+            Activity.ActionBar.Title = titles[(int) ReportType - (int) LorleTro.Enums.DASHBOARD_REPORTS.INBOUND_PHONE];
 
             var _view = base.OnCreateView(inflater, container, savedInstanceState);
 

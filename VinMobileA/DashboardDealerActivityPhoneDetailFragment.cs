@@ -41,9 +41,9 @@ namespace VinMobileA
             textCustomerName.Text = CallLeadDetails.CustomerFullName;
             textCustomerName.Click += delegate
             {
-                var fragmenet = new CustomerDashboardFragment();
-                fragmenet.GlobalCustomerId = CallLeadDetails.GlobalCustomerID;
-                Utils.PushFragment(FragmentManager, fragmenet, true);
+                var fragment = new CustomerDashboardFragment();
+                fragment.GlobalCustomerId = CallLeadDetails.GlobalCustomerID;
+                Utils.PushFragment(FragmentManager, fragment, true);
             };
             view.FindViewById<TextView>(Resource.Id.textVehicle).Text = CallLeadDetails.Vehicle;
 

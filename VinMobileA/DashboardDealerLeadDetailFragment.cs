@@ -48,9 +48,9 @@ namespace VinMobileA
             tvCustomerName.Text = Lead.FullName;
             tvCustomerName.Click += delegate
             {
-                var scFragmenet = new CustomerDashboardFragment();
-                scFragmenet.GlobalCustomerId = Lead.GlobalCustomerId;
-                Utils.PushFragment(FragmentManager, scFragmenet, true);
+                var fragment = new CustomerDashboardFragment();
+                fragment.GlobalCustomerId = Lead.GlobalCustomerId;
+                Utils.PushFragment(FragmentManager, fragment, true);
             };
 
             // The customer type is shown in parentheses after the name, for example "(Used)".

@@ -35,7 +35,7 @@ namespace VinMobileA
             string[] titles = { "Internet Leads", "Phone Leads", "Walk In Leads", "All Leads" };
             // Titles are indexed by ReportType minus 6, so the lead reports must be four
             // consecutive enum values in this order; any other value throws out of range.
-            Activity.ActionBar.Title = titles[(int) ReportType-6];
+            Activity.ActionBar.Title = titles[(int) ReportType-(int) DASHBOARD_REPORTS.INTERNET_LEADS];
 
             if (ReportType == DASHBOARD_REPORTS.INTERNET_LEADS)
                 LeadType = LEAD_TYPE.INTERNET;

@@ -41,7 +41,7 @@ namespace VinMobileA
             // The title index is the report value minus 17, so the six showroom report values must
             // be consecutive, with SHOWROOM_SOLD first and SHOWROOM_VISITS last, matching the
             // order of titles.
-            this.Activity.ActionBar.Title = titles[((int)ReportType) - 17];
+            this.Activity.ActionBar.Title = titles[((int)ReportType) - (int)DASHBOARD_REPORTS.SHOWROOM_SOLD];
 
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 			if (ReportType == DASHBOARD_REPORTS.SHOWROOM_SOLD) {
@@ -77,9 +77,7 @@ namespace VinMobileA
                 soldStatus.ItemSelected += (sender, args) => 
                 {
                     var adapter = (SoldStatusAdapter)soldStatus.Adapter;
-                    var selectedItem = adapter.Values[args.Position];
-
-                    selectedSoldStatus = selectedItem;
+                    selectedSoldStatus = adapter.Values[args.Position];
 
                     ApplyFilters();
                 };

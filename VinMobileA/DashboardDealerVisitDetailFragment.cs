@@ -42,7 +42,7 @@ namespace VinMobileA
 
             // A ReportType below 18 or above 22 falls outside the array and throws
             // IndexOutOfRangeException.
-            Activity.ActionBar.Title = reportTypes[(int) ReportType - 18];
+            Activity.ActionBar.Title = reportTypes[(int) ReportType - (int) LorleTro.Enums.DASHBOARD_REPORTS.SHOWROOM_DESKED];
             Activity.ActionBar.NavigationMode = ActionBarNavigationMode.Standard;
 
             var tvCustomerName = _view.FindViewById<TextView>(Resource.Id.textCustomerName);
@@ -50,9 +50,9 @@ namespace VinMobileA
             // The handler reads Visit when tapped, so it uses the Visit current at that moment.
             tvCustomerName.Click += delegate
             {
-                var scFragmenet = new CustomerDashboardFragment();
-                scFragmenet.GlobalCustomerId = Visit.GlobalCustomerId;
-                Utils.PushFragment(FragmentManager, scFragmenet, true);
+                var fragment = new CustomerDashboardFragment();
+                fragment.GlobalCustomerId = Visit.GlobalCustomerId;
+                Utils.PushFragment(FragmentManager, fragment, true);
             };
 
             _view.FindViewById<TextView>(Resource.Id.textVisitDate).Text = Visit.ActivityDate.ToString();
