@@ -162,11 +162,11 @@ namespace VinMobileA
                     // The map needs Google Play Services; without it the tap does nothing.
                     if (!Utils.IsGooglePlayServiceAvailable())
                         return;
-                    Intent typeActivity = new Intent(Activity, typeof(MapActivity));
+                    Intent intent = new Intent(Activity, typeof(MapActivity));
                     // The text shown is also what the map activity gets to look up.
-                    typeActivity.PutExtra("Address",address);
-                    typeActivity.PutExtra("MarkerTitle", Customer.FirstName + " " + Customer.LastName);
-                    StartActivity(typeActivity);
+                    intent.PutExtra("Address",address);
+                    intent.PutExtra("MarkerTitle", Customer.FirstName + " " + Customer.LastName);
+                    StartActivity(intent);
                 };
 
                 SetStatusImage();
@@ -184,9 +184,9 @@ namespace VinMobileA
         {
             string statusText = "Appointment ";
             XHUD.HUD.Show("Updating appointment...", -1);
-            bool flag = await Appointment.UpdateStatus(status, Appointment.GlobalCustomerAppointmentId);
+            bool updated = await Appointment.UpdateStatus(status, Appointment.GlobalCustomerAppointmentId);
             XHUD.HUD.Dismiss();
-            if (flag)
+            if (updated)
             {
                 switch (status)
                 {
@@ -212,7 +212,7 @@ namespace VinMobileA
                 }
             }
 
-            if (flag)
+            if (updated)
             {
                 SetStatusImage();
                 Utils.DisplayGlobalMessage(statusText);

@@ -93,14 +93,14 @@ namespace VinMobileA
 				
 					v.FindViewById<TextView>(Resource.Id.dashb_showroomVisitsSoldsListCustomerFullName).Text = details.CustomerFullName;
 					v.FindViewById<TextView>(Resource.Id.dashb_showroomVisitsSoldsListSoldStatus).Text = details.SoldStatus;
-					var salespersonsBothLastName = string.Empty;
+					var salespersonNames = string.Empty;
 					// One salesperson gives "Ann Lee". With a second it gives "Ann Lee/Bob Roe".
 					if(string.IsNullOrEmpty(details.SalesPerson2FirstName)){
-						salespersonsBothLastName = string.Format("{0} {1}", details.SalesPerson1FirstName, details.SalesPerson1LastName);
+						salespersonNames = string.Format("{0} {1}", details.SalesPerson1FirstName, details.SalesPerson1LastName);
 					}else{
-						salespersonsBothLastName = string.Format("{0} {1}/{2} {3}", details.SalesPerson1FirstName, details.SalesPerson1LastName,details.SalesPerson2FirstName, details.SalesPerson2LastName);
+						salespersonNames = string.Format("{0} {1}/{2} {3}", details.SalesPerson1FirstName, details.SalesPerson1LastName,details.SalesPerson2FirstName, details.SalesPerson2LastName);
 					}
-					v.FindViewById<TextView>(Resource.Id.dashb_showroomVisitsSoldsListSalespersonName).Text = salespersonsBothLastName;
+					v.FindViewById<TextView>(Resource.Id.dashb_showroomVisitsSoldsListSalespersonName).Text = salespersonNames;
 
 			}
 			else if(typeof(T) == typeof(LorleTro.Models.DashboardObjects.Visit))
