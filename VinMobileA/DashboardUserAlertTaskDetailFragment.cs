@@ -122,12 +122,12 @@ namespace VinMobileA
 
             //We need to get the customer info for the task so we are making the customer call here
 
-            var customerTask = await Customer.Load(Task.GlobalCustomerID);
-            if (customerTask != null)
+            var customer = await Customer.Load(Task.GlobalCustomerID);
+            if (customer != null)
             {
                 // CompleteEmailTask reads Customer's name and email, so email tasks depend on this
                 // load having finished.
-                Customer = customerTask;
+                Customer = customer;
             }
             else
             {
@@ -173,13 +173,12 @@ namespace VinMobileA
                 var message = task.TaskTypeName + " for customer " + Task.CustomerFullName + " dismissed at " + DateTime.Now;
                 Utils.DisplayGlobalMessage(message);
 
-                var t = task;
                 var adapter = (UserAlertTaskDetailAdapter) lst.Adapter;
                 // The task is dropped from both the adapter and tasks, so later row positions
                 // still match tasks.
-                adapter.Remove(t);
+                adapter.Remove(task);
                 adapter.NotifyDataSetChanged();
-                tasks.Remove(t);
+                tasks.Remove(task);
 
                 UpdateTaskCount();
             }

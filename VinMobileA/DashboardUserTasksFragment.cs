@@ -58,16 +58,16 @@ namespace VinMobileA
 
                 string[] taskTabTitles = new string[] { "Alerts", "New Leads", "Replies", "Follow Ups", "Overdue Tasks" };
                 string[] appointmentTabTitles = new string[] { "Scheduled", "Past Due", "Service" };
-                var ar = IsTasks ? taskTabTitles : appointmentTabTitles;
+                var tabTitles = IsTasks ? taskTabTitles : appointmentTabTitles;
 
-                for (var i = 0; i < ar.Length; i++)
+                for (var i = 0; i < tabTitles.Length; i++)
                 {
                     var tab = Activity.ActionBar.NewTab();
                     // Appointment tags are offset by 10 so they differ from task tags;
                     // OnTabSelected subtracts the same offset, and the two must change together.
                     tab.SetTag(i + (IsTasks ? 0 : 10));
                     tab.SetTabListener(this);
-                    tab.SetText(ar[i]);
+                    tab.SetText(tabTitles[i]);
                     // Only the tab matching SelectedTab is selected when added, which restores the
                     // previous tab after the view is rebuilt.
                     Activity.ActionBar.AddTab(tab, i == this.SelectedTab);
@@ -75,8 +75,8 @@ namespace VinMobileA
 
                 // These arrays are sized to the tab count and filled by MyAdapter.BuildListView as
                 // pages are instantiated, so a slot stays null until its page exists.
-                lst = new ListView[ar.Length];
-                refresh = new Android.Support.V4.Widget.SwipeRefreshLayout[ar.Length];
+                lst = new ListView[tabTitles.Length];
+                refresh = new Android.Support.V4.Widget.SwipeRefreshLayout[tabTitles.Length];
 
                 view = inflater.Inflate(Resource.Layout.pager_holder, container, false);
                 
