@@ -106,8 +106,8 @@ namespace VinMobileA {
 					SelectLeadSource();
 			});
 
-			tvButton[0] = lead_source_view.FindViewById<TextView>(Resource.Id.tv);
-			tvButton[0].Text = "Select Lead Source";
+			tvButton[PopUpTypeLeadSource] = lead_source_view.FindViewById<TextView>(Resource.Id.tv);
+			tvButton[PopUpTypeLeadSource].Text = "Select Lead Source";
 
 			View lead_type_view = Utils.RenderButton(layout, inflater, 0, "Lead Type", "Select Lead Type", tag => {
 				if (!Global.HasLeadTypes)
@@ -116,19 +116,19 @@ namespace VinMobileA {
 					SelectLeadType();
 			});
 
-			tvButton[1] = lead_type_view.FindViewById<TextView>(Resource.Id.tv);
-			tvButton[1].Text = "Select Lead Type";
+			tvButton[PopUpTypeLeadType] = lead_type_view.FindViewById<TextView>(Resource.Id.tv);
+			tvButton[PopUpTypeLeadType].Text = "Select Lead Type";
 			if (!Global.IsCRMEnabled)
 				view.FindViewById<CheckBox>(Resource.Id.onshowroom).Visibility = ViewStates.Gone;
 
 			View sale_rep_1_view = Utils.RenderButton(layout, inflater, 0, "Sales Rep 1", "Select Sales Rep", CreateSalesRepCallback(1));
-			tvButton[2] = sale_rep_1_view.FindViewById<TextView>(Resource.Id.tv);
-			tvButton[2].Text = Global.CurrentUserFriendlyName;
+			tvButton[PopUpTypeSalesRep1] = sale_rep_1_view.FindViewById<TextView>(Resource.Id.tv);
+			tvButton[PopUpTypeSalesRep1].Text = Global.CurrentUserFriendlyName;
 			CurrentSalesRepId = Global.CurrentUserId;
 
 			View sale_rep_2_view = Utils.RenderButton(layout, inflater, 0, "Sales Rep 2", "Select Sales Rep", CreateSalesRepCallback(2));
-			tvButton[3] = sale_rep_2_view.FindViewById<TextView>(Resource.Id.tv);
-			tvButton[3].Text = "Select Sales Rep";
+			tvButton[PopUpTypeSalesRep2] = sale_rep_2_view.FindViewById<TextView>(Resource.Id.tv);
+			tvButton[PopUpTypeSalesRep2].Text = "Select Sales Rep";
 
 			onShowroom = view.FindViewById<CheckBox>(Resource.Id.onshowroom);
 
@@ -357,11 +357,11 @@ namespace VinMobileA {
 			switch (popupType) {
 			case PopUpTypeLeadSource:
 				var listValueItem = (ListItemValue<string>)lst.Adapter.GetItem(row);
-				tvButton[0].Text = listValueItem.Text;
+				tvButton[PopUpTypeLeadSource].Text = listValueItem.Text;
 				selectedLeadSourceId = Int32.Parse(listValueItem.Value);
 				break;
 			case PopUpTypeLeadType:
-				tvButton[1].Text = leadTypes[row];
+				tvButton[PopUpTypeLeadType].Text = leadTypes[row];
 				selectedLeadTypeIndex = row;
 
 				// 2 in lookup table is walkin
@@ -376,12 +376,12 @@ namespace VinMobileA {
 				break;
 			case PopUpTypeSalesRep1:
 				var listValueItem1 = (ListItemValue<int>)lst.Adapter.GetItem(row);
-				tvButton[2].Text = listValueItem1.Text;
+				tvButton[PopUpTypeSalesRep1].Text = listValueItem1.Text;
 				CurrentSalesRepId = listValueItem1.Value;
 				break;
 			case PopUpTypeSalesRep2:
 				var listValueItem2 = (ListItemValue<int>)lst.Adapter.GetItem(row);
-				tvButton[3].Text = listValueItem2.Text;
+				tvButton[PopUpTypeSalesRep2].Text = listValueItem2.Text;
 				SplitSalesRepUserId = listValueItem2.Value;
 				break;
 
