@@ -900,8 +900,7 @@ namespace VinMobileA {
 			c.AssignedToUserID = selectedAppointmentUserId;
 			c.Subject = tvApptDescription.Text;
 			c.Memo = tvApptNote.Text;
-			bool b = await GlobalCustomerAppointmentBase.Save(c);
-			return b;
+			return await GlobalCustomerAppointmentBase.Save(c);
 		}
 	}
 }
