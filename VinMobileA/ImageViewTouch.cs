@@ -49,10 +49,7 @@ namespace VinMobileA
 				{
 					_image.mUserScaled = true;
 
-					float scale;
-					var targetScale = 2f;
-					scale = targetScale;
-					scale = 2f;
+					float scale = 2f;
 					scale = Math.Min(_image.GetMaxScale(), Math.Max(scale, _image.GetMinScale()));
 					// Always zooms to scale 2, kept within the zoom limits, around the tap point,
 					// whatever the current scale, with a duration of 20.
@@ -227,8 +224,8 @@ namespace VinMobileA
 
 			var action = e.Action;
 			// Masking strips the pointer-index bits from the action code.
-			var evc = action & MotionEventActions.Mask;
-			switch (evc)
+			var maskedAction = action & MotionEventActions.Mask;
+			switch (maskedAction)
 			{
 				case MotionEventActions.Up:
 					// If a pinch left the image below the minimum scale, lifting the finger

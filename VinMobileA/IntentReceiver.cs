@@ -45,9 +45,9 @@ namespace VinMobileA
 			// missing one, means the tap is not handled.
 			int.TryParse (id, out notificationId);
 			long.TryParse (refId, out iRefId);
-			int i_type;
-			int.TryParse (type, out i_type);
-			NotificationType d_type = (NotificationType)i_type;
+			int typeId;
+			int.TryParse (type, out typeId);
+			NotificationType notificationType = (NotificationType)typeId;
 
 			if (notificationId > 0) {
 				
@@ -60,7 +60,7 @@ namespace VinMobileA
 					newIntent.SetFlags (ActivityFlags.NewTask);
 					context.ApplicationContext.StartActivity (newIntent);
 
-					Utils.HandlePushNotification (App.RootActivity, notificationId, iRefId, d_type);
+					Utils.HandlePushNotification (App.RootActivity, notificationId, iRefId, notificationType);
 
 
 				} else {

@@ -296,7 +296,7 @@ namespace VinMobileA
             if (Vehicle.OptionsList.Count > 0)
             {
                 View.FindViewById<LinearLayout>(Resource.Id.InventoryDetailsOptionsLayout).Visibility = ViewStates.Visible;
-                var Container = View.FindViewById<TableLayout>(Resource.Id.InventoryDetailsOptionsContainer);
+                var container = View.FindViewById<TableLayout>(Resource.Id.InventoryDetailsOptionsContainer);
                 foreach (string strOption in Vehicle.OptionsList)
                 {
                     var newOption = new TextView(Activity);
@@ -305,7 +305,7 @@ namespace VinMobileA
                     newOption.SetText(strOption.Trim(), TextView.BufferType.Normal);
                     var newRow = new TableRow(Activity);
                     newRow.AddView(newOption);
-                    Container.AddView(newRow);
+                    container.AddView(newRow);
                 }
             }
 
@@ -423,12 +423,12 @@ namespace VinMobileA
             // A fling counts only if vertical drift is at most 250 and the horizontal travel is
             // over 90 at a speed over 200. A right swipe pops back one entry; a left swipe does
             // nothing.
-            if (e1 == null || e2 == null || Math.Abs(e1.GetY() - e2.GetY()) > 250)
+            if (e1 == null || e2 == null || Math.Abs(e1.GetY() - e2.GetY()) > App.SWIPE_MAX_OFF_PATH)
                 return false;
-            if (e1.GetX() - e2.GetX() > 90 && Math.Abs(velocityX) > 200)
+            if (e1.GetX() - e2.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
             {
             }
-            else if (e2.GetX() - e1.GetX() > 90 && Math.Abs(velocityX) > 200)
+            else if (e2.GetX() - e1.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
             {
                 var manager = FragmentManager;
                 var ft = manager.BeginTransaction();

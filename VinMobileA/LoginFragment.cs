@@ -178,16 +178,16 @@ namespace VinMobileA
 
         public bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
         {
-            if (Math.Abs(e1.GetY() - e2.GetY()) <= 250)
+            if (Math.Abs(e1.GetY() - e2.GetY()) <= App.SWIPE_MAX_OFF_PATH)
             {
                 // Horizontal
-                if (e1.GetX() - e2.GetX() > 90 && Math.Abs(velocityX) > 200)
+                if (e1.GetX() - e2.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
                 {
                     // Swipe Left
                     swipeIsGood = priorDirection == 0;
                     priorDirection = 1;
                 }
-                else if (e2.GetX() - e1.GetX() > 90 && Math.Abs(velocityX) > 200)
+                else if (e2.GetX() - e1.GetX() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityX) > App.SWIPE_THRESHOLD_VELOCITY)
                 {
                     // Swipe Right
                     startSwipe = DateTime.Now;
@@ -195,15 +195,15 @@ namespace VinMobileA
                 }
                 System.Console.WriteLine("Swipe:" + e1.GetX() + "," + e2.GetX() + ", direction = " + priorDirection + ", good?" + swipeIsGood);
             }
-            else if (Math.Abs(e1.GetX() - e2.GetX()) <= 250 && priorDirection >= 1)
+            else if (Math.Abs(e1.GetX() - e2.GetX()) <= App.SWIPE_MAX_OFF_PATH && priorDirection >= 1)
             {
                 // Vertical
-                if (e1.GetY() - e2.GetY() > 90 && Math.Abs(velocityY) > 200)
+                if (e1.GetY() - e2.GetY() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityY) > App.SWIPE_THRESHOLD_VELOCITY)
                 {
                     swipeIsGood = priorDirection == 1;
                     priorDirection = 2;
                 }
-                else if (e2.GetY() - e1.GetY() > 90 && Math.Abs(velocityY) > 200 && swipeIsGood)
+                else if (e2.GetY() - e1.GetY() > App.SWIPE_MIN_DISTANCE && Math.Abs(velocityY) > App.SWIPE_THRESHOLD_VELOCITY && swipeIsGood)
                 {
                     TimeSpan dif = DateTime.Now - startSwipe;
                     System.Console.WriteLine("total time:" + dif.TotalSeconds);

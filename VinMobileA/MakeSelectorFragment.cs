@@ -51,15 +51,15 @@ namespace VinMobileA
         {
             /* get the vehicles */
             HUD.Show("Load Makes");
-            var model = await Make.Load();
+            var makes = await Make.Load();
             HUD.Dismiss();
             // An empty list shows nothing and leaves App.VehicleMake null, so the next open asks
             // the server again.
-            if (model != null)
+            if (makes != null)
             {
-                if (model.Count > 0)
+                if (makes.Count > 0)
                 {
-                    App.VehicleMake = model;
+                    App.VehicleMake = makes;
                     LoadMakes();
                 }
             }

@@ -219,7 +219,7 @@ namespace VinMobileA
             popupWindow = Utils.DisplayPopup(tvButton[0], tvPopupHeader, popupView, this.view, "Select Appt Type", apptTypes, false, lst);
         }
 
-        private static int Compare2(KeyValuePair<string, int> a, KeyValuePair<string, int> b)
+        private static int CompareByName(KeyValuePair<string, int> a, KeyValuePair<string, int> b)
         {
             return a.Key.CompareTo(b.Key);
         }
@@ -263,7 +263,7 @@ namespace VinMobileA
                     users.Add(new KeyValuePair<string, int>(user.FullName, user.UserID));
                 }
 
-                users.Sort(Compare2);
+                users.Sort(CompareByName);
             }
 
             ListItemCollection<ListItemValue<int>> list = new ListItemCollection<ListItemValue<int>>();
@@ -289,7 +289,7 @@ namespace VinMobileA
             // Sections are shown in key order, so headers appear alphabetically regardless of
             // dictionary order.
             var orderedSortedObjects = from de in sortedObjects
-                                       orderby mm(de)
+                                       orderby SectionKey(de)
                                        select de;
 
             foreach (KeyValuePair<string, List<K>> dictionaryEntry in orderedSortedObjects)
@@ -304,7 +304,7 @@ namespace VinMobileA
             return adapter;
         }
 
-        private static string mm<K>(KeyValuePair<string, List<K>> de) where K : IHasLabel, IComparable<K>
+        private static string SectionKey<K>(KeyValuePair<string, List<K>> de) where K : IHasLabel, IComparable<K>
         {
             return de.Key;
         }
@@ -398,7 +398,7 @@ namespace VinMobileA
 
             LorleTro.Models.GlobalCustomerAppointmentBase appt = new LorleTro.Models.GlobalCustomerAppointmentBase();
             appt.AutoLeadID = AutoLeadID;
-            appt.GlobalCustomerAppointmentTypeID = (int)appointmentTypeId;
+            appt.GlobalCustomerAppointmentTypeID = appointmentTypeId;
             appt.GlobalCustomerID = GlobalCustomerId;
             // dtAppointment holds the picked wall-clock time with no kind attached; marking it
             // Local first makes ToUniversalTime shift it by the device offset, e.g. 14:30 at UTC-5
@@ -408,11 +408,9 @@ namespace VinMobileA
             appt.Subject = txtDescription.Text;
             appt.Memo = txtNotes.Text;
 
-            GlobalCustomerAppointmentBase obj = appt;    
-
             XHUD.HUD.Show("Saving Appointment", -1, XHUD.MaskType.None);
 
-            bool success = await GlobalCustomerAppointmentBase.Save(obj);
+            bool success = await GlobalCustomerAppointmentBase.Save(appt);
 
             // Cleared whether or not the save succeeded, so a failed save can be retried from the
             // same screen.
