@@ -24,26 +24,26 @@ namespace VinMobileA
 		/// 20 covers types 1 to 20.
 		/// </summary>
 		int[] images = new[] {
-			                   2130837771,
-			                   2130837766,
-			                   2130837769,
-			                   2130837765,
-			                   2130837770,
-			                   2130837767,
-			                   2130837759,
-			                   2130837760,
-			                   2130837764,
-			                   2130837774,
-			                   2130837761,
-			                   2130837775,
-			                   2130837768,
-			                   2130837773,
-			                   2130837772,
-			                   2130837766,
-			                   2130837765,
-			                   2130837762,
-			                   2130837762,
-			                   2130837763
+			                   Resource.Drawable.history_email_received,
+			                   Resource.Drawable.history_bounced_email,
+			                   Resource.Drawable.history_call_no_answer,
+			                   Resource.Drawable.history_beback,
+			                   Resource.Drawable.history_call_received,
+			                   Resource.Drawable.history_call_made,
+			                   Resource.Drawable.history_appointment,
+			                   Resource.Drawable.history_appointment_confirmed,
+			                   Resource.Drawable.history_autoresponder,
+			                   Resource.Drawable.history_text_received,
+			                   Resource.Drawable.history_appointment_missed,
+			                   Resource.Drawable.history_text_sent,
+			                   Resource.Drawable.history_call_missed,
+			                   Resource.Drawable.history_note,
+			                   Resource.Drawable.history_email_sent,
+			                   Resource.Drawable.history_bounced_email,
+			                   Resource.Drawable.history_beback,
+			                   Resource.Drawable.history_appraisal,
+			                   Resource.Drawable.history_appraisal,
+			                   Resource.Drawable.history_attachment
 		                   }; 
 
 		public NotesAndHistoryAdapter (Context context, int textViewResourceId, List<AutoLeadNotesAndHistory> _items) : base(context, textViewResourceId, _items)
