@@ -45,7 +45,7 @@ namespace VinMobileA
 		{
 			base.OnCreate (savedInstanceState);
 
-			var intent = new Intent ("vinmobile:resume");
+			var intent = new Intent (PhotoUploadService.ActionResume);
 			intent.SetClass (Activity, typeof (PhotoUploadService));
 			// Binding with AutoCreate starts the upload service if needed; the controller and
 			// gallery data only appear once OnServiceConnected runs.
@@ -185,8 +185,8 @@ namespace VinMobileA
 		{
 			StoreName = storeName;
 			// At most CONCURRENT_THREADS (5) downloads and writes run at the same time.
-			lcts = new LimitedConcurrencyLevelTaskScheduler (CONCURRENT_THREADS);
-			factory = new TaskFactory (lcts);
+			scheduler = new LimitedConcurrencyLevelTaskScheduler (CONCURRENT_THREADS);
+			factory = new TaskFactory (scheduler);
 
 			if(!System.IO.Directory.Exists(System.IO.Path.Combine (baseDir, "Library/Caches/Pictures/"))) {
 				System.IO.Directory.CreateDirectory (System.IO.Path.Combine (baseDir, "Library/Caches/Pictures/"));
@@ -276,7 +276,7 @@ namespace VinMobileA
 		}
 		TaskFactory factory;
 		const int CONCURRENT_THREADS = 5;
-		LimitedConcurrencyLevelTaskScheduler lcts;
+		LimitedConcurrencyLevelTaskScheduler scheduler;
 		/// <summary>
 		/// Returns the cached drawable if present; otherwise starts a background download and
 		/// returns null, delivering the image later through notify. Null or empty url returns null
