@@ -215,7 +215,7 @@ namespace VinMobileA
             base.OnActivityResult(requestCode, resultCode, data);
             // The request code is compared so that results from other activities started by this
             // fragment are ignored.
-            if (requestCode == ReqCaptureVin && (int)resultCode == (int)Result.Ok)
+            if (requestCode == ReqCaptureVin && resultCode == Result.Ok)
             {
                 var scanResult = data.GetStringExtra("com.vautoo.scanner.CAPTURE_ACTIVITY_VIN");
                 HandleScanResult(scanResult);
@@ -441,9 +441,9 @@ namespace VinMobileA
             XHUD.HUD.ShowToast("Deleting Trade-in", true, 1000);
             // Only reached in edit mode, where the delete button is wired, so AutoLeadTradeID has
             // a value here.
-            var x = await AutoLeadTradeIn.Delete(TradeIn.AutoLeadTradeID.Value);
+            var deleted = await AutoLeadTradeIn.Delete(TradeIn.AutoLeadTradeID.Value);
             // A failed delete shows the error and keeps the screen open.
-            if (!x)
+            if (!deleted)
             {
                 Utils.RestFailureCheck();
                 return false;

@@ -185,8 +185,8 @@ namespace VinMobileA
 			}
 
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-			List<LorleTro.Models.Make> items1 = await LorleTro.Models.Make.Load(year);
-			foreach(LorleTro.Models.Make item in items1)
+			List<LorleTro.Models.Make> makes = await LorleTro.Models.Make.Load(year);
+			foreach(LorleTro.Models.Make item in makes)
 			{
 				this.lookups.Add(new Lookup() 
    					{
@@ -225,8 +225,8 @@ namespace VinMobileA
 			}
 
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-			List<VehicleModel> items1 = await VehicleModel.Load(year, make);
-			foreach(VehicleModel item in items1)
+			List<VehicleModel> models = await VehicleModel.Load(year, make);
+			foreach(VehicleModel item in models)
 			{
 				this.lookups.Add(new Lookup() 
    					{
@@ -247,8 +247,8 @@ namespace VinMobileA
 			if (found)
 				return true;
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-			List<LorleTro.Models.Trim> items1 = await LorleTro.Models.Trim.Load(year, make, model);
-			foreach(LorleTro.Models.Trim item in items1)
+			List<LorleTro.Models.Trim> trims = await LorleTro.Models.Trim.Load(year, make, model);
+			foreach(LorleTro.Models.Trim item in trims)
 			{
 				this.lookups.Add(new Lookup() 
   					{
@@ -269,8 +269,8 @@ namespace VinMobileA
 			if (found)
 				return true;
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-			List<LorleTro.Models.Engines> items1 = await LorleTro.Models.Engines.Load(year, make, model);
-			foreach (LorleTro.Models.Engines item in items1)
+			List<LorleTro.Models.Engines> engines = await LorleTro.Models.Engines.Load(year, make, model);
+			foreach (LorleTro.Models.Engines item in engines)
 			{
 				this.lookups.Add(new Lookup()
 				{
@@ -316,8 +316,8 @@ namespace VinMobileA
 			if (found)
 				return true;
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-		 	List<LorleTro.Models.Colors> items1 = await Colors.Load(interior, year, make, model);
-				foreach(LorleTro.Models.Colors item in items1)
+		 	List<LorleTro.Models.Colors> colors = await Colors.Load(interior, year, make, model);
+				foreach(LorleTro.Models.Colors item in colors)
 				{
 					this.lookups.Add(new Lookup() 
 					{
@@ -343,8 +343,8 @@ namespace VinMobileA
 			if (found)
 				return true;
 			Utils.DisplayGlobalMessage("Loading Data", ToastLength.Short);
-			List<DriveTypes> trans = await DriveTypes.Load(year, make, model);
-			foreach (DriveTypes item in trans)
+			List<DriveTypes> driveTypes = await DriveTypes.Load(year, make, model);
+			foreach (DriveTypes item in driveTypes)
 			{
 				this.lookups.Add(new Lookup()
 				{
