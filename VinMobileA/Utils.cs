@@ -345,8 +345,8 @@ namespace VinMobileA
 			{
 				// Inactive state uses a fixed dark grey text color instead of a style, and the
 				// button stops taking clicks and focus.
-				var red = Color.Rgb(50, 50, 50);  //<--- Default
-				tv.SetTextColor(red);
+				var inactiveColor = Color.Rgb(50, 50, 50);  //<--- Default
+				tv.SetTextColor(inactiveColor);
 				img.SetImageResource(Resource.Drawable.done);
 				layoutRightButton.Focusable = false;
 				layoutRightButton.Clickable = false;
@@ -359,7 +359,7 @@ namespace VinMobileA
 			//Do reflection
 			var classRef = new ClassWrapper("android.app.ActionBar");
 			// Uses JNI reflection to call setCustomView with a null View on the native ActionBar.
-			var reference = new ObjectWrapper(classRef, ((Java.Lang.Object)App.RootActivity.ActionBar).Handle);
+			var reference = new ObjectWrapper(classRef, App.RootActivity.ActionBar.Handle);
 			reference.CallVoidMethod("setCustomView", new[] { "android.view.View" }, new object[] { null });
 		}
 
@@ -389,7 +389,7 @@ namespace VinMobileA
 			imgButton.Tag = index;
 			imgButton.Touch += (sender, e) =>
 			{
-				HandleTouch((ImageView)imgButton, e, (tag) =>
+				HandleTouch(imgButton, e, (tag) =>
 				{
 					cb(tag);
 				});
@@ -465,8 +465,7 @@ namespace VinMobileA
 				int iEndBody = htmlContent.Substring(iBody).IndexOf(">");
 				if (iEndBody > 0)
 				{
-					string e = htmlContent.Substring(0, iBody + iEndBody + 1) + content + htmlContent.Substring((iBody + iEndBody + 1));
-					return e;
+					return htmlContent.Substring(0, iBody + iEndBody + 1) + content + htmlContent.Substring((iBody + iEndBody + 1));
 				}
 			}
 
