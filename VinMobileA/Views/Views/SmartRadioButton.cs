@@ -64,18 +64,17 @@ namespace VinMobileA.Views.Views
 
 				// With Top gravity the drawable is still vertically centred, the same as
 				// CenterVertical.
-				var tmp = 0;
+				var top = 0;
 				if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.CenterVertical) {
-					tmp = Height/2 - height/2;
+					top = Height/2 - height/2;
 				}
 				else if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.Bottom) {
-					tmp = Height - height;
+					top = Height - height;
 				}
 				else if((this.Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.Top) {
-					tmp = (Height - height)/2;
+					top = (Height - height)/2;
 				}
 
-				var top = tmp;
 				var bottom = top+height ;
 
 
