@@ -193,9 +193,9 @@ namespace VinMobileA.Views.Dashboard
 		{
 			DashboardDealerFragment dealer;
 
-			public NavigationListener(DashboardDealerFragment o)
+			public NavigationListener(DashboardDealerFragment dealer)
 			{
-				dealer = o;
+				this.dealer = dealer;
 			}
 
 			bool afterFirstLoad = false;

@@ -69,7 +69,7 @@ namespace VinMobileA.Views.Dashboard
 				if (Global.Dealers.Count <= 1) return;
 
 				LinearLayout layout = (LinearLayout)Activity.FindViewById(Resource.Id.Dealer_Popup_Element);
-				LayoutInflater layoutInflater = (LayoutInflater)Activity.GetSystemService("layout_inflater");
+				LayoutInflater layoutInflater = (LayoutInflater)Activity.GetSystemService(Android.Content.Context.LayoutInflaterService);
 				View popupView = layoutInflater.Inflate(Resource.Layout.Main_Dealer_Popup, layout);
 
 				string[] options = new string[Global.Dealers.Count];
