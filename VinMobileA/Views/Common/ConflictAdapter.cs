@@ -113,7 +113,7 @@ namespace VinMobileA.Views.Common
             // Fixed slot order matching the button columns: slot 0 is EvePhone (Home), 1
             // CellPhone, 2 DayPhone (Work). A slot is null when that field is not in conflict, and
             // SetResolution ignores null.
-            var help = new CustomerFieldInfo[] {
+            var slotFields = new CustomerFieldInfo[] {
                 items.FirstOrDefault(f => f.Field == CustomerField.EvePhone),
                 items.FirstOrDefault(f => f.Field == CustomerField.CellPhone),
                 items.FirstOrDefault(f => f.Field == CustomerField.DayPhone)
@@ -150,7 +150,7 @@ namespace VinMobileA.Views.Common
                 existingButtons[i, 3] = existingRow.FindViewById<RadioButton>(Resource.Id.optionNone);
                 existingButtons[i, 3].Checked = true;
 
-                SetupMultiResolver(rg, existingRg, items, help, i, newButtons, existingButtons);
+                SetupMultiResolver(rg, existingRg, items, slotFields, i, newButtons, existingButtons);
             }
 
             return phone;
@@ -173,7 +173,7 @@ namespace VinMobileA.Views.Common
 
             // Slot 0 is Email (Primary), slot 1 EmailAlt (Alternate), matching button columns 0
             // and 1.
-            var help = new CustomerFieldInfo[] {
+            var slotFields = new CustomerFieldInfo[] {
                 items.FirstOrDefault(f => f.Field == CustomerField.Email),
                 items.FirstOrDefault(f => f.Field == CustomerField.EmailAlt)
             };
@@ -204,7 +204,7 @@ namespace VinMobileA.Views.Common
                 existingButtons[i, 2] = existingRow.FindViewById<RadioButton>(Resource.Id.optionNone);
                 existingButtons[i, 2].Checked = true;
 
-                SetupMultiResolver(rg, existingRg, items, help, i, newButtons, existingButtons);
+                SetupMultiResolver(rg, existingRg, items, slotFields, i, newButtons, existingButtons);
             }
 
             return emails;
