@@ -36,8 +36,7 @@ namespace VinMobileA
                 dstHeight = (int)Math.Floor(srcHeight * ((double)maxSize / srcWidth));
                 dstWidth = maxSize;
             }
-            var newimage = new ScaleDrawable(oldImage, 0, dstWidth, dstHeight);
-            return newimage;
+            return new ScaleDrawable(oldImage, 0, dstWidth, dstHeight);
         }
 
         /// <summary>
@@ -50,16 +49,16 @@ namespace VinMobileA
 
             try
             {
-                URL uu = new URL(url);
-                using (var uc = uu.OpenConnection())
+                URL imageUrl = new URL(url);
+                using (var connection = imageUrl.OpenConnection())
                 {
                     if (authenticate)
                     {
                         // Credentials go in request headers only when authenticate is true.
-                        uc.SetRequestProperty("Vin-Token", Global.Key);
-                        uc.SetRequestProperty("Vin-Password", Global.CurrentUserPassword);
+                        connection.SetRequestProperty("Vin-Token", Global.Key);
+                        connection.SetRequestProperty("Vin-Password", Global.CurrentUserPassword);
                     }
-                    using (var s = uc.InputStream)
+                    using (var s = connection.InputStream)
                     using (var ms = new MemoryStream())
                     {
                         byte[] buffer = new byte[1024];
