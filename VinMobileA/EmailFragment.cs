@@ -89,8 +89,7 @@ namespace VinMobileA
 
 			if (!string.IsNullOrEmpty(replyBody))
 			{
-				string temp = replyBody.Replace(@"\", string.Empty);
-				htmlReplyBody = temp + "<BR/>";
+				htmlReplyBody = replyBody.Replace(@"\", string.Empty) + "<BR/>";
 			}
 		}
 
