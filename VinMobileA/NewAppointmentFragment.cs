@@ -219,7 +219,7 @@ namespace VinMobileA
             popupWindow = Utils.DisplayPopup(tvButton[0], tvPopupHeader, popupView, this.view, "Select Appt Type", apptTypes, false, lst);
         }
 
-        private static int CompareByName(KeyValuePair<string, int> a, KeyValuePair<string, int> b)
+        private static int CompareByLabel(KeyValuePair<string, int> a, KeyValuePair<string, int> b)
         {
             return a.Key.CompareTo(b.Key);
         }
@@ -263,7 +263,7 @@ namespace VinMobileA
                     users.Add(new KeyValuePair<string, int>(user.FullName, user.UserID));
                 }
 
-                users.Sort(CompareByName);
+                users.Sort(CompareByLabel);
             }
 
             ListItemCollection<ListItemValue<int>> list = new ListItemCollection<ListItemValue<int>>();
