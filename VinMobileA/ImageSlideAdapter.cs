@@ -33,7 +33,7 @@ namespace VinMobileA
 		{
 			ViewPager imageViewPager = (ViewPager)container;
 			ImageViewTouch imageView = new ImageViewTouch(context);
-			imageView.Tag = (Java.Lang.Object) position;
+			imageView.Tag = position;
 
 			iw = new ImageWrapper(imageView, position);
 			string imageUrl = this.ImageUrls[position];
