@@ -252,7 +252,7 @@ namespace VinMobileA
         /// <summary>
         /// Sorts by display name with string.CompareTo, which follows the current culture.
         /// </summary>
-        static int CompareByKey(KeyValuePair<string, int> a, KeyValuePair<string, int> b) { return a.Key.CompareTo(b.Key); }
+        static int CompareByLabel(KeyValuePair<string, int> a, KeyValuePair<string, int> b) { return a.Key.CompareTo(b.Key); }
 
         async void LoadUsers()
         {
@@ -285,7 +285,7 @@ namespace VinMobileA
                 foreach (User user in Global.SalesReps)
                     users.Add(new KeyValuePair<string, int>(user.FullName, user.UserID));
 
-                users.Sort(CompareByKey);
+                users.Sort(CompareByLabel);
             }
 
             ListItemCollection<ListItemValue<int>> lUser = new ListItemCollection<ListItemValue<int>>();
@@ -332,7 +332,7 @@ namespace VinMobileA
                 foreach (EmailTemplate template in Global.EmailTemplates)
                     templates.Add(new KeyValuePair<string, int>(template.TemplateName, template.DealerILMTemplateID));
 
-                templates.Sort(CompareByKey);
+                templates.Sort(CompareByLabel);
             }
 
             ListItemCollection<ListItemValue<int>> lTemplate = new ListItemCollection<ListItemValue<int>>();

@@ -636,7 +636,7 @@ namespace VinMobileA {
 				foreach(var u in Global.SalesReps) {
 					users.Add(new KeyValuePair<string, int>(u.FullName, u.UserID));
 				}
-				users.Sort(CompareByKey);
+				users.Sort(CompareByLabel);
 			}
 			var items = new ListItemCollection<ListItemValue<int>>();
 			foreach(var u in users) {
@@ -680,7 +680,7 @@ namespace VinMobileA {
 					templates.Add(new KeyValuePair<string, int>(u.TemplateName, u.DealerILMTemplateID));
 				}
 				// Templates are sorted by name once and cached, the same way as users.
-				templates.Sort(CompareByKey);
+				templates.Sort(CompareByLabel);
 			}
 			var items = new ListItemCollection<ListItemValue<int>>();
 			foreach(var u in templates) {
@@ -694,7 +694,7 @@ namespace VinMobileA {
 		/// <summary>
 		/// Orders entries by display name using the culture-aware string comparison.
 		/// </summary>
-		private static int CompareByKey(KeyValuePair<string, int> a, KeyValuePair<string, int> b) {
+		private static int CompareByLabel(KeyValuePair<string, int> a, KeyValuePair<string, int> b) {
 			return a.Key.CompareTo(b.Key);
 		}
 
